@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class UnityScreenshot : MonoBehaviour 
+{
+	void OnMouseDown()
+	{
+		ScreenCapture.CaptureScreenshot(gameObject.name + ".png");	
+	}
+}

@@ -1,0 +1,277 @@
+using System;
+using System.IO;
+using UnityEngine;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
+
+
+public static class GameDataManager
+
+{
+    public static string GetAppDataPath(){
+        return Application.persistentDataPath;
+    }
+
+    // метод для получения автосейва игры
+    // параметр formatedStringFile позволяет получить автосейв, тип которого определяется этим параметром
+    // по умолчанию равняется false, поэтому будет вызываться метод LoadGameFromFile - старый формат автосейва
+    // возвращает ComplexGameInfo или null
+    public static ComplexGameInfo GetAutosaveGameData(bool formatedStringFile = false, bool multiplayerGame = false) {
+        string pathToFile = GetPathForAutoSaveFile(false, formatedStringFile, multiplayerGame);
+        ComplexGameInfo co = null;
+
+        if (formatedStringFile) {
+            co = LoadGameFromFileWithFormatedString(pathToFile);
+        }
+        else {
+            co = LoadGameFromFile(pathToFile);
+        }
+
+        return co;
+    }
+
+    // метод для проверки, есть ли начальный сейв для продолжения игры
+    public static bool IsAnyGameToContinue() {
+        bool gameToContinue = false;
+
+        ComplexGameInfo autoSavedGame = GetAutosaveGameData();
+        if (autoSavedGame != null) {
+            gameToContinue = autoSavedGame.IsGameUnfinished();
+        }
+
+        return gameToContinue;
+    }
+
+    // метод для выполнения нового открытого первоначального внутриигрового сохранения
+    // путь к файлу автосейва определяется тем, мультиплеерная ли текущая игра
+    public static void MakeAutoSave(bool backLogSave = false) {
+        if (GameState.GameStateInstance != null)
+        {
+            ComplexGameInfo co = new ComplexGameInfo(GameState.GameStateInstance);
+            SaveGameToFile(co, GetPathForAutoSaveFile(backLogSave, false, GameState.GameStateInstance.MultiplayerGame));
+        }
+    }
+
+    // метод для получения пути к файлу автосейва
+    public static string GetPathForAutoSaveFile(bool backLogSave = false, bool formatedStringLog = false, bool multiplayerGame = false) {
+        string fileName = "AUTOSAVE";
+
+        if (formatedStringLog)
+        {
+            fileName += "_FS";
+        }
+
+        if (multiplayerGame) {
+            fileName += "_MULTI";
+        }
+        fileName += ".gam";
+
+        if (backLogSave)
+        {
+            fileName = "BACKLOG_" + fileName;
+        }
+
+        return GetPathForFile(fileName);
+    }
+
+    public static string GetPathForFile(string fileName){
+        return GetAppDataPath() + "/" + fileName;
+    }
+ 
+    // метод для загрузки сохранения из файла
+    // метод возвращает null, если создать ComplexGameInfo не удалось
+    public static ComplexGameInfo LoadGameFromFile(string pathToFile) {
+        ComplexGameInfo co = null;
+
+        if (!String.IsNullOrEmpty(pathToFile)) {
+            // если файла с таким именем нету - загружать пока нечего
+            if (File.Exists(pathToFile)) {
+                using (Stream stream = new FileStream(pathToFile, FileMode.Open)) {
+                    IFormatter formatter = new BinaryFormatter();
+                    try{
+                        co = (ComplexGameInfo)formatter.Deserialize(stream);
+                    }catch{
+                        co = null;
+                    }
+                    stream.Dispose();
+                }
+            }
+        }
+
+        return co;
+    }
+
+    public static ComplexGameInfo LoadGameFromFormatedString(string savedGame) {
+        ComplexGameInfo co = null;
+
+        if (!String.IsNullOrEmpty(savedGame)) {
+            byte[] stringArray = Convert.FromBase64String(savedGame);
+
+            using (MemoryStream stream = new MemoryStream(stringArray)) {
+                IFormatter formatter = new BinaryFormatter();
+                try
+                {
+                    co = (ComplexGameInfo)formatter.Deserialize(stream);
+                }
+                catch
+                {
+                    co = null;
+                }
+                stream.Dispose();
+            }
+        }
+
+        return co;
+    }
+
+    // метод для загрузки объекта информации о промоушенах из файла
+    public static PromotionInfoList LoadPromotionInfoListFromFile(string pathToFile) {
+        PromotionInfoList pl = null;
+
+        if (!String.IsNullOrEmpty(pathToFile)) {
+            // если файла с таким именем нету - загружать пока нечего
+            if (File.Exists(pathToFile)) {
+                using (Stream stream = new FileStream(pathToFile, FileMode.Open)) {
+                    IFormatter formatter = new BinaryFormatter();
+                    try {
+                        pl = (PromotionInfoList)formatter.Deserialize(stream);
+                    }catch {
+                        pl = null;
+                    }
+                    stream.Dispose();
+                }
+            }
+        }
+
+        return pl;
+    }
+
+    // метод для загрузки текстуры из файла
+    public static Texture2D LoadTextureFromFile(string pathToFile) {
+        Texture2D texture = null;
+        byte[] texByte = null;
+
+        if (File.Exists(pathToFile)) {
+            texByte = System.IO.File.ReadAllBytes(pathToFile);
+        }
+
+        if (texByte != null) {
+            texture = new Texture2D(1, 1, TextureFormat.RGB24, false);
+            if (!texture.LoadImage(texByte)) {
+                texture = null;
+            }
+        }
+
+        return texture;
+    }
+
+    // метод для получения игрового сейва с помощью закодированной строки
+    public static ComplexGameInfo LoadGameFromFileWithFormatedString(string pathToFile) {
+        ComplexGameInfo co = null;
+
+        if (!String.IsNullOrEmpty(pathToFile)) {
+            // если файла с таким именем нету - загружать пока нечего
+            if (File.Exists(pathToFile)) {
+                using (Stream stream = new FileStream(pathToFile, FileMode.Open)) {
+                    string savedGame = "";
+                    try {
+                        using (StreamReader sr = new StreamReader(stream)) {
+                            // читаем весь файл в строку
+                            savedGame = sr.ReadToEnd();
+                            sr.Dispose();
+                        }
+                        // уже в Load делается проверка на строку null или empty, поэтому дополнительная здесь не нужна
+                        co = LoadGameFromFormatedString(savedGame);
+                    }catch {
+                        co = null;
+                    }
+                    stream.Dispose();
+                }
+            }
+        }
+        return co;
+    }
+
+    // метод для получения объекта информации о полученном результате хода из закодированной строки
+    public static ComplexPlayerTurnInfo GetPlayerTurnInfoFromFormatedString(string savedTurnInfo) {
+        ComplexPlayerTurnInfo co = null;
+
+        if (!String.IsNullOrEmpty(savedTurnInfo)) {
+            byte[] stringArray = Convert.FromBase64String(savedTurnInfo);
+
+            using (MemoryStream stream = new MemoryStream(stringArray)) {
+                IFormatter formatter = new BinaryFormatter();
+                try
+                {
+                    co = (ComplexPlayerTurnInfo)formatter.Deserialize(stream);
+                }
+                catch
+                {
+                    co = null;
+                }
+                stream.Dispose();
+            }
+        }
+
+        return co;
+    }
+ 
+    // метод для сохранения сохранения в файл
+    public static void SaveGameToFile(ComplexGameInfo gameInfo, string pathToFile) {
+        if (gameInfo != null && !String.IsNullOrEmpty(pathToFile)) {
+            using (Stream stream = File.Open(pathToFile, FileMode.Create)) {
+                IFormatter formatter = new BinaryFormatter();
+                formatter.Serialize(stream, gameInfo);
+                stream.Dispose();
+            }
+        }
+    }
+
+    // возвращает текстовое представление игрового сейва в случае, если разослать его по электронной почте стало проще, чем скинуть файл
+    public static string SaveGameToFormatedString(ComplexGameInfo gameInfo) {
+        string returnString = string.Empty;
+        if (gameInfo != null)
+        {
+            using (MemoryStream stream = new MemoryStream())
+            {
+                IFormatter formatter = new BinaryFormatter();
+                formatter.Serialize(stream, gameInfo);
+                returnString = Convert.ToBase64String(stream.ToArray());
+                stream.Dispose();
+            }
+        }
+
+        return returnString;
+    }
+
+    // метод для сохранения в файл объекта информации о промоушенах
+    public static void SavePromotionInfoListToFile(PromotionInfoList promotionInfoList, string pathToFile) {
+        if (promotionInfoList != null && !String.IsNullOrEmpty(pathToFile)) {
+            using (Stream stream = File.Open(pathToFile, FileMode.Create)) {
+                IFormatter formatter = new BinaryFormatter();
+                formatter.Serialize(stream, promotionInfoList);
+                stream.Dispose();
+            }
+        }
+    }
+
+    // метод для сохранения текстуры в файл
+    public static void SaveTextureToFile(Texture2D texture, string pathToFile) {
+        System.IO.File.WriteAllBytes(pathToFile, texture.EncodeToJPG());
+    }    
+
+    // метод для конвертирования объекта информации о полученном результате хода в закодированную строку
+    public static string ConvertPlayerTurnInfoToFormatedString(ComplexPlayerTurnInfo playerTurnInfo) {
+        string returnString = string.Empty;
+        if (playerTurnInfo != null) {
+            using (MemoryStream stream = new MemoryStream()) {
+                IFormatter formatter = new BinaryFormatter();
+                formatter.Serialize(stream, playerTurnInfo);
+                returnString = Convert.ToBase64String(stream.ToArray());
+                stream.Dispose();
+            }
+        }
+ 
+        return returnString;
+    }
+}

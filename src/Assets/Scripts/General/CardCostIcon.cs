@@ -1,0 +1,27 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class CardCostIcon : MonoBehaviour {
+
+
+	[SerializeField]
+	private Image coinImage;
+	[SerializeField]
+	private Image redGlowImage;
+	[SerializeField]
+	private Image valueIcon;
+	
+	private const string coinValueSpriteName = "coin_value{0}";
+
+	public void Setup(int cost, bool unaffordable) {
+
+		if (coinImage != null) {
+			valueIcon.sprite = QuanovoAtlasesCollector.Instance.UIAtlas.GetSpriteByName(string.Format(coinValueSpriteName, cost));
+			if (unaffordable) {
+				StartCoroutine(iTweenUI.FadeInImage(redGlowImage, 0.4f, iTween.EaseType.linear));
+			} else {
+				StartCoroutine(iTweenUI.FadeOutImage(redGlowImage, 0.4f, iTween.EaseType.linear));
+			}
+		}
+	}
+}

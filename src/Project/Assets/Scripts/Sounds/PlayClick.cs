@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class PlayClick : MonoBehaviour 
+{
+	void Start () {
+	}
+	
+	void Update () {
+	
+	}
+
+}
