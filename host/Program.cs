@@ -1,0 +1,22 @@
+// The start: registers the scenes, loads the first one and runs the loop with the text screen and typed commands.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+internal static class Program
+{
+    // The build list, index 0 first: scene name and the builder that creates its objects (none yet).
+    private static readonly KeyValuePair<string, Action>[] Scenes = { };
+
+    private static void Main()
+    {
+        foreach (KeyValuePair<string, Action> scene in Scenes)
+            SceneManager.AddToBuild(scene.Key, scene.Value);
+        if (Scenes.Length > 0)
+            SceneManager.LoadScene(0);
+        TextScreen.Run(Console.In, Console.Out);
+        // Unity ends the process with its worker threads when the player quits.
+        Environment.Exit(0);
+    }
+}

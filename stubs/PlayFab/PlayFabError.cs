@@ -1,0 +1,55 @@
+// Stand-in for PlayFab.PlayFabError and PlayFab.PlayFabErrorCode (PlayFab Unity SDK; codes as PlayFab numbers them).
+using System.Collections.Generic;
+using System.Text;
+
+namespace PlayFab
+{
+    public enum PlayFabErrorCode
+    {
+        Success = 0,
+        InvalidParams = 1000,
+        AccountNotFound = 1001,
+        InvalidUsernameOrPassword = 1003,
+        EmailAddressNotAvailable = 1006,
+        UsernameNotAvailable = 1009,
+        InvalidFacebookToken = 1013,
+        NameNotAvailable = 1058,
+        NotAuthenticated = 1074,
+        InvalidSharedGroupId = 1088
+    }
+
+    public class PlayFabError
+    {
+        public string ApiEndpoint;
+        public int HttpCode;
+        public string HttpStatus;
+        public PlayFabErrorCode Error;
+        public string ErrorMessage;
+        public Dictionary<string, List<string>> ErrorDetails;
+
+        public string GenerateErrorReport()
+        {
+            StringBuilder report = new StringBuilder();
+            if (string.IsNullOrEmpty(ErrorMessage))
+            {
+                report.Append(ApiEndpoint).Append(": ").Append("Http Code: ").Append(HttpCode.ToString())
+                    .Append("\nHttp Status: ").Append(HttpStatus).Append("\nError: ").Append(Error.ToString()).Append("\n");
+            }
+            else
+            {
+                report.Append(ApiEndpoint).Append(": ").Append(ErrorMessage);
+            }
+            if (ErrorDetails != null)
+            {
+                foreach (KeyValuePair<string, List<string>> pair in ErrorDetails)
+                {
+                    foreach (string message in pair.Value)
+                    {
+                        report.Append("\n").Append(pair.Key).Append(": ").Append(message);
+                    }
+                }
+            }
+            return report.ToString();
+        }
+    }
+}

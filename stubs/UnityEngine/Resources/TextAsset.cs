@@ -1,0 +1,50 @@
+// Stand-in for UnityEngine.TextAsset: a text file of the Resources folder (.txt, .csv, .json).
+using System.IO;
+using System.Text;
+
+namespace UnityEngine
+{
+    public class TextAsset : Object
+    {
+        byte[] data;
+        string content;
+
+        public TextAsset() : this("")
+        {
+        }
+
+        public TextAsset(string text)
+        {
+            content = text;
+            data = Encoding.UTF8.GetBytes(text);
+        }
+
+        public string text
+        {
+            get { return content; }
+        }
+
+        public byte[] bytes
+        {
+            get { return data; }
+        }
+
+        public override string ToString()
+        {
+            return content;
+        }
+
+        internal static Object Read(string file)
+        {
+            byte[] raw = File.ReadAllBytes(file);
+            TextAsset t = new TextAsset();
+            t.data = raw;
+            using (StreamReader reader = new StreamReader(new MemoryStream(raw), Encoding.UTF8, true))
+            {
+                t.content = reader.ReadToEnd();
+            }
+            t.name = Path.GetFileNameWithoutExtension(file);
+            return t;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+// Stand-in for UnityEngine.TouchScreenKeyboard (no on-screen keyboard on this platform).
+namespace UnityEngine
+{
+    public class TouchScreenKeyboard
+    {
+        public static bool isSupported { get { return false; } }
+
+        public bool active { get; set; }
+        public bool done { get; internal set; }
+        public bool wasCanceled { get; internal set; }
+    }
+}

@@ -1,0 +1,116 @@
+// Stand-in for UnityEngine.WWW: real HTTP through HttpClient (proxy from http_proxy), awaited by `yield return`.
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Text;
+using System.Threading;
+
+namespace UnityEngine
+{
+    public class WWW : CustomYieldInstruction, IDisposable
+    {
+        static HttpClient client;
+        static readonly object clientSync = new object();
+
+        readonly CancellationTokenSource cancel = new CancellationTokenSource();
+        volatile bool done;
+        byte[] responseBytes = new byte[0];
+        string responseError;
+        Dictionary<string, string> headers = new Dictionary<string, string>();
+
+        public WWW(string url)
+        {
+            this.url = url;
+            Send(new HttpRequestMessage(HttpMethod.Get, url));
+        }
+
+        public WWW(string url, WWWForm form)
+        {
+            this.url = url;
+            HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, url);
+            request.Content = new ByteArrayContent(form.data);
+            request.Content.Headers.ContentType = new MediaTypeHeaderValue("application/x-www-form-urlencoded");
+            Send(request);
+        }
+
+        public string url { get; private set; }
+
+        public bool isDone { get { return done; } }
+
+        public override bool keepWaiting { get { return !done; } }
+
+        public float progress { get { return done ? 1f : 0f; } }
+
+        public string error { get { return done ? responseError : null; } }
+
+        public byte[] bytes { get { return done ? responseBytes : new byte[0]; } }
+
+        public string text { get { return done ? Encoding.UTF8.GetString(responseBytes) : string.Empty; } }
+
+        public Dictionary<string, string> responseHeaders { get { return headers; } }
+
+        public void Dispose()
+        {
+            cancel.Cancel();
+        }
+
+        static HttpClient Client
+        {
+            get
+            {
+                lock (clientSync)
+                {
+                    if (client == null)
+                    {
+                        HttpClientHandler handler = new HttpClientHandler();
+                        string proxy = Environment.GetEnvironmentVariable("http_proxy");
+                        if (string.IsNullOrEmpty(proxy))
+                            proxy = Environment.GetEnvironmentVariable("HTTP_PROXY");
+                        if (!string.IsNullOrEmpty(proxy))
+                        {
+                            handler.Proxy = new WebProxy(new Uri(proxy), true);
+                            handler.UseProxy = true;
+                        }
+                        else
+                        {
+                            handler.UseProxy = false;
+                        }
+                        client = new HttpClient(handler);
+                    }
+                    return client;
+                }
+            }
+        }
+
+        async void Send(HttpRequestMessage request)
+        {
+            try
+            {
+                using (HttpResponseMessage response = await Client.SendAsync(request, cancel.Token).ConfigureAwait(false))
+                {
+                    Dictionary<string, string> h = new Dictionary<string, string>();
+                    h["STATUS"] = "HTTP/" + response.Version + " " + (int)response.StatusCode + " " + response.ReasonPhrase;
+                    foreach (KeyValuePair<string, IEnumerable<string>> header in response.Headers)
+                        h[header.Key.ToUpperInvariant()] = string.Join(", ", header.Value);
+                    foreach (KeyValuePair<string, IEnumerable<string>> header in response.Content.Headers)
+                        h[header.Key.ToUpperInvariant()] = string.Join(", ", header.Value);
+                    headers = h;
+                    responseBytes = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
+                    if (!response.IsSuccessStatusCode)
+                        responseError = (int)response.StatusCode + " " + response.ReasonPhrase;
+                }
+            }
+            catch (Exception e)
+            {
+                responseError = e.InnerException != null ? e.InnerException.Message : e.Message;
+            }
+            finally
+            {
+                request.Dispose();
+                done = true;
+            }
+        }
+    }
+}
