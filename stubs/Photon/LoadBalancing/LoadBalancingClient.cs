@@ -105,6 +105,7 @@ namespace ExitGames.Client.Photon.LoadBalancing
                     if (hopToMaster)
                     {
                         hopToMaster = false;
+                        if (State != ClientState.DisconnectingFromNameServer && State != ClientState.DisconnectingFromGameserver) continue;
                         OnStatusChanged(StatusCode.Disconnect);
                         OnStatusChanged(StatusCode.Connect);
                     }

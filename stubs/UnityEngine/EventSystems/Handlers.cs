@@ -55,9 +55,8 @@ namespace UnityEngine.EventSystems
             List<T> result = new List<T>();
             if (go == null || !go.activeInHierarchy)
                 return result;
-            foreach (Component c in go.m_components)
+            foreach (MonoBehaviour b in go.GetComponents<MonoBehaviour>())
             {
-                MonoBehaviour b = c as MonoBehaviour;
                 if (b != null && b is T && b.isActiveAndEnabled)
                     result.Add(b as T);
             }

@@ -82,7 +82,7 @@ namespace UnityEngine
 
         static void CopyFields(Component from, Component to, Dictionary<object, object> map)
         {
-            foreach (FieldInfo f in Serialization.Fields(from.GetType()))
+            foreach (FieldInfo f in Serializer.Fields(from.GetType()))
             {
                 f.SetValue(to, CopyValue(f.GetValue(from), f.FieldType, map, 0));
             }
@@ -104,11 +104,11 @@ namespace UnityEngine
                 object copy;
                 return map.TryGetValue(value, out copy) ? copy : value;
             }
-            if (Serialization.IsPlainValue(t)) return Serialization.Normalized(value, t, depth);
-            if (Serialization.IsCollection(t))
+            if (Serializer.IsPlainValue(t)) return Serializer.Normalized(value, t, depth);
+            if (Serializer.IsCollection(t))
             {
-                if (value == null) return Serialization.Normalized(null, t, depth);
-                Type element = Serialization.ElementType(t);
+                if (value == null) return Serializer.Normalized(null, t, depth);
+                Type element = Serializer.ElementType(t);
                 IList source = (IList)value;
                 IList list = t.IsArray ? (IList)Array.CreateInstance(element, source.Count) : (IList)Activator.CreateInstance(t);
                 for (int i = 0; i < source.Count; i++)
@@ -119,10 +119,10 @@ namespace UnityEngine
                 return list;
             }
             // [Serializable] class or struct.
-            if (depth >= Serialization.MaxDepth) return t.IsValueType ? Activator.CreateInstance(t) : null;
-            if (value == null) return Serialization.Normalized(null, t, depth);
-            object result = Serialization.NewInstance(t);
-            foreach (FieldInfo f in Serialization.Fields(t))
+            if (depth >= Serializer.MaxDepth) return t.IsValueType ? Activator.CreateInstance(t) : null;
+            if (value == null) return Serializer.Normalized(null, t, depth);
+            object result = Serializer.NewInstance(t);
+            foreach (FieldInfo f in Serializer.Fields(t))
             {
                 f.SetValue(result, CopyValue(f.GetValue(value), f.FieldType, map, depth + 1));
             }

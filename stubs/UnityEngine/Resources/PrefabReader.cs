@@ -66,7 +66,7 @@ namespace UnityEngine
                 foreach (JObject c in components)
                 {
                     string typeName = (string)c["type"];
-                    Type type = typeName == null ? null : Serialization.FindType(typeName);
+                    Type type = typeName == null ? null : Serializer.FindType(typeName);
                     if (type == null || !typeof(Component).IsAssignableFrom(type))
                     {
                         throw new InvalidDataException(ctx.file + ": unknown component type '" + typeName + "' on '" + here + "'");
@@ -129,10 +129,10 @@ namespace UnityEngine
         static void SetMember(object target, string name, JToken value, Context ctx)
         {
             Type type = target.GetType();
-            FieldInfo f = Serialization.FindField(type, name);
+            FieldInfo f = Serializer.FindField(type, name);
             if (f != null)
             {
-                if (!Serialization.IsSerializedField(f, type))
+                if (!Serializer.IsSerializedField(f, type))
                 {
                     throw new InvalidDataException(ctx.file + ": " + type.Name + "." + name + " is not a serialized field");
                 }
@@ -159,11 +159,11 @@ namespace UnityEngine
                 return Enum.ToObject(t, (long)token);
             }
             if (t == typeof(string) || t.IsPrimitive) return token.ToObject(t);
-            if (Serialization.IsCollection(t))
+            if (Serializer.IsCollection(t))
             {
                 JArray array = token as JArray;
                 if (array == null) throw new InvalidDataException(ctx.file + ": " + where + " needs a JSON array");
-                Type element = Serialization.ElementType(t);
+                Type element = Serializer.ElementType(t);
                 IList list = t.IsArray ? (IList)Array.CreateInstance(element, array.Count) : (IList)Activator.CreateInstance(t);
                 for (int i = 0; i < array.Count; i++)
                 {
@@ -175,7 +175,7 @@ namespace UnityEngine
             JObject obj = token as JObject;
             if (obj == null) throw new InvalidDataException(ctx.file + ": " + where + " needs a JSON object");
             // Nested [Serializable] object or engine struct (Vector3, Color, Rect...): given members over the current value.
-            object result = current ?? (t.IsValueType ? Activator.CreateInstance(t) : Serialization.NewInstance(t));
+            object result = current ?? (t.IsValueType ? Activator.CreateInstance(t) : Serializer.NewInstance(t));
             foreach (KeyValuePair<string, JToken> member in obj)
             {
                 SetMember(result, member.Key, member.Value, ctx);
@@ -187,8 +187,8 @@ namespace UnityEngine
         {
             if (token.Type == JTokenType.String)
             {
-                if (!Serialization.IsAssetType(t)) throw new InvalidDataException(ctx.file + ": " + where + " needs {\"ref\": path}");
-                return Serialization.Placeholder(t, (string)token);
+                if (!Serializer.IsAssetType(t)) throw new InvalidDataException(ctx.file + ": " + where + " needs {\"ref\": path}");
+                return Serializer.Placeholder(t, (string)token);
             }
             JObject obj = token as JObject;
             string path = obj == null ? null : (string)obj["ref"];

@@ -1,6 +1,5 @@
 // Stand-in for Unity's serialization rules: which fields a prefab, a scene and Instantiate carry, type lookup by name, blank assets.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -8,7 +7,7 @@ using System.Runtime.Serialization;
 
 namespace UnityEngine
 {
-    internal static class Serialization
+    internal static class Serializer
     {
         const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         internal const int MaxDepth = 7;

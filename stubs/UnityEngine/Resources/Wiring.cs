@@ -39,7 +39,7 @@ namespace UnityEngine
             {
                 foreach (Component c in go.GetComponents<Component>())
                 {
-                    if (!Serialization.IsEngineType(c.GetType())) WireComponent(c, roots, depth);
+                    if (!Serializer.IsEngineType(c.GetType())) WireComponent(c, roots, depth);
                 }
             }
         }
@@ -55,22 +55,22 @@ namespace UnityEngine
 
         static void WireComponent(Component owner, List<GameObject> roots, int depth)
         {
-            foreach (FieldInfo f in Serialization.Fields(owner.GetType()))
+            foreach (FieldInfo f in Serializer.Fields(owner.GetType()))
             {
-                if (Serialization.IsEngineType(f.DeclaringType)) continue;
+                if (Serializer.IsEngineType(f.DeclaringType)) continue;
                 object value = f.GetValue(owner);
                 if (value != null) 
                 {
-                    if (Serialization.IsSerializableObject(f.FieldType))
+                    if (Serializer.IsSerializableObject(f.FieldType))
                     {
-                        Serialization.NormalizeFields(value, 1);
+                        Serializer.NormalizeFields(value, 1);
                         if (f.FieldType.IsValueType) f.SetValue(owner, value);
                     }
                     continue;
                 }
                 if (!typeof(Object).IsAssignableFrom(f.FieldType))
                 {
-                    value = Serialization.Normalized(null, f.FieldType, 0);
+                    value = Serializer.Normalized(null, f.FieldType, 0);
                 }
                 else if (depth < MaxDepth)
                 {
@@ -82,7 +82,7 @@ namespace UnityEngine
 
         static Object Fill(Component owner, string field, Type type, List<GameObject> roots, int depth)
         {
-            if (Serialization.IsAssetType(type)) return Serialization.Placeholder(type, field);
+            if (Serializer.IsAssetType(type)) return Serializer.Placeholder(type, field);
             if (type == typeof(Object)) return null;
             bool rect = owner.transform is RectTransform || type == typeof(RectTransform) || type.Namespace == "UnityEngine.UI";
 
@@ -93,7 +93,7 @@ namespace UnityEngine
                 WireTree(template, new List<GameObject> { template }, depth + 1);
                 return made;
             }
-            if (type != typeof(GameObject) && !typeof(Transform).IsAssignableFrom(type) && !Serialization.IsEngineType(type))
+            if (type != typeof(GameObject) && !typeof(Transform).IsAssignableFrom(type) && !Serializer.IsEngineType(type))
             {
                 Component existing = FindExisting(owner, type, roots);
                 if (existing != null) return existing;
@@ -102,7 +102,7 @@ namespace UnityEngine
             if (rect && !(child.transform is RectTransform)) child.UseRectTransform();
             child.transform.SetParent(owner.transform, false);
             Object result = Put(child, type);
-            if (!Serialization.IsEngineType(type)) WireTree(child, roots, depth + 1);
+            if (!Serializer.IsEngineType(type)) WireTree(child, roots, depth + 1);
             return result;
         }
 
@@ -115,7 +115,7 @@ namespace UnityEngine
                 if (type == typeof(RectTransform) && !(go.transform is RectTransform)) go.UseRectTransform();
                 return go.transform;
             }
-            Type concrete = Serialization.Concrete(type);
+            Type concrete = Serializer.Concrete(type);
             if (concrete == null) return null;
             return go.AddComponent(concrete);
         }

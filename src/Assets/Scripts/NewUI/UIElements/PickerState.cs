@@ -1,0 +1,7 @@
+public enum PickerState
+{
+    Snaped = 0,
+    Snapping,
+    Dragging,
+    InertiaDragging
+}
