@@ -59,7 +59,7 @@ namespace UnityEngine
             {
                 if (Serializer.IsEngineType(f.DeclaringType)) continue;
                 object value = f.GetValue(owner);
-                if (value != null) 
+                if (value != null)
                 {
                     if (Serializer.IsSerializableObject(f.FieldType))
                     {
