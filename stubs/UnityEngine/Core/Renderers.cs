@@ -64,6 +64,7 @@ namespace UnityEngine
         public Mesh mesh { get { return m_Mesh; } set { m_Mesh = value; } }
     }
 
+    [RequireComponent(typeof(MeshRenderer))]
     public sealed class TextMesh : Component
     {
         [SerializeField] string m_Text = "";

@@ -13,7 +13,7 @@ public class CardCostIcon : MonoBehaviour {
 	
 	private const string coinValueSpriteName = "coin_value{0}";
 
-	public void Setup(int cost, bool unaffordable) {
+	public void Setup(int cost, bool unaffordable = false) {
 
 		if (coinImage != null) {
 			valueIcon.sprite = QuanovoAtlasesCollector.Instance.UIAtlas.GetSpriteByName(string.Format(coinValueSpriteName, cost));
