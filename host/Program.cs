@@ -6,8 +6,20 @@ using UnityEngine.SceneManagement;
 
 internal static class Program
 {
-    // The build list, index 0 first: scene name and the builder that creates its objects (none yet).
-    private static readonly KeyValuePair<string, Action>[] Scenes = { };
+    // The build list, index 0 first: scene name and the builder that creates its objects.
+    private static readonly KeyValuePair<string, Action>[] Scenes =
+    {
+        new KeyValuePair<string, Action>("Launch", LaunchScene),
+        new KeyValuePair<string, Action>("MainMenu", MainMenuScene.Build),
+        new KeyValuePair<string, Action>("GamePlay", GamePlayScene.Build),
+    };
+
+    // The launch scene: the launch screen hands over to the main menu; the purchaser lives from the start.
+    private static void LaunchScene()
+    {
+        new GameObject("Launch Screen").AddComponent<LaunchScreen>();
+        new GameObject("Purchaser").AddComponent<Purchaser>();
+    }
 
     private static void Main()
     {

@@ -521,7 +521,7 @@ public class MultiplayerOpenAndSavedRoomsWindow : MultiplayerWindowTemplate
             openRoomsList = filterRoomsPanel.FilterRoomsList(openRoomsList);
         }
 
-        savedGamesPanel.UpdateDisplayingList(savedGamesList, isAnyFilterOn);
+        savedGamesPanel.UpdateDisplayingList(savedGamesList, isAnyFilterOn, true);
         openRoomsPanel.UpdateDisplayingList(openRoomsList, isAnyFilterOn, !isSavedGamesListFull);
 
         if ((currentRoomsList == RoomsList.OpenRooms && openRoomsList.Count == 0) ||

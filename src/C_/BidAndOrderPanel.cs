@@ -154,7 +154,7 @@ public class BidAndOrderPanel : EdgePinedPanel
         BidResultConfirmedAsReaded = false;
 
         //setup orderView
-        orderView.Setup(playersInBid, bidValues, 0, BidOrderViewState.BidResult, true);
+        orderView.Setup(playersInBid, bidValues, bidWinner.ID, BidOrderViewState.BidResult, true);
         orderView.RefreshBidValues(bidValues);
         orderView.HighlightPlayer(bidWinner.ID);
         orderView.SetPlayerAsFirst(bidWinner.ID, true);

@@ -97,7 +97,7 @@ public class BidOrderView : MonoBehaviour
 	{
 		this.interactable = interactable;
 		if (playersToDisplay != null && playersToDisplay.Count > 1 && startPlayerID >= 0 &&
-            startPlayerID < playersToDisplay.Count)
+            getPlayerIndexOnList(playersToDisplay, startPlayerID) != -1)
         {
 
             if (bidValues == null)
@@ -448,7 +448,7 @@ public class BidOrderView : MonoBehaviour
 		{
 			if (index != -1)
 			{
-                SetPlayerAsFirst(index, true);
+                SetPlayerAsFirst(playersData[index].ID, true);
 			}
         }
         else if (BidOrderViewState == BidOrderViewState.BidResult) //sprawdź czy to ni jest panel weryfikacja bida.
@@ -457,7 +457,7 @@ public class BidOrderView : MonoBehaviour
             {
                 if (OnPlayerOrderViewClickedInBidResultState != null)
                 {
-                    OnPlayerOrderViewClickedInBidResultState.Invoke(this, index);
+                    OnPlayerOrderViewClickedInBidResultState.Invoke(this, playersData[index].ID);
                 }
             }
         }

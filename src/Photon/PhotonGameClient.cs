@@ -359,6 +359,9 @@ public class PhotonGameClient : LoadBalancingClient
                     Debug.LogError("SendNotif: Result not recived!");
                 }
             }
+            else if (response.Name.Equals("ArchieveGlobalChatMessage"))
+            {
+            }
             else if (response.Name.Equals("SetEmailNewsEnabled"))
             {
                 Debug.Log("Potwierdzenie z serwera: zmiana ustawień subskrybcji email.");

@@ -1360,7 +1360,7 @@ public class GameplayController : MonoBehaviour {
 			int playerID = logsToReplay [i].PlayerID;
 			switch (logsToReplay [i].LogType) {
 			case GameStateLogType.SelectPlayerToStartAfterBid:
-				if (gameState.SelectPlayerToStartGameAfterBid (gameState.BidWinner.ID, playerID)) {					
+				if (proceedingOK = gameState.SelectPlayerToStartGameAfterBid (gameState.BidWinner.ID, playerID)) {					
 					yield return StartCoroutine (proceedAIOrNotLocalPlayerSelectFirstPlayer (gameState.BidWinner.ID, playerID));
 				}
 				break;

@@ -1086,6 +1086,7 @@ public class MultiplayerHelper : MonoBehaviour
                         RaiseEventOptions raiseEventOptions = RaiseEventOptions.Default;
 
                         raiseEventOptions.Flags = sendToWebhookFlag;
+                        raiseEventOptions.Receivers = ReceiverGroup.Others;
 
                         started = photonGameClient.OpRaiseEvent(CustomGameEventCode.GameStarts, null, true, raiseEventOptions);
 
@@ -1423,7 +1424,7 @@ public class MultiplayerHelper : MonoBehaviour
     public List<RoomGameInfo> GetOpenRoomsList()
     {
         List<RoomInfo> photonRooms = getOpenRoomsInfoList();
-        List<RoomGameInfo> openSavedGames = photonGameClient.OpenSavedGames;
+        List<RoomGameInfo> openSavedGames = new List<RoomGameInfo>(photonGameClient.OpenSavedGames);
         List<RoomGameInfo> openGames = new List<RoomGameInfo>();
         Debug.Log("Open Photon Rooms: " + photonRooms.Count + " Open Rooms saved on playfab: " + openSavedGames.Count);
         for (int i = 0; i < photonRooms.Count; i++)
@@ -1964,6 +1965,7 @@ public class MultiplayerHelper : MonoBehaviour
             photonGameClient.OnPropertiesUpdated += OnPropertiesUpdated;
             photonGameClient.OnCustomSteamEvent += OnCustomSteamEvent;
             photonGameClient.OnDisconnect += OnDisconnected;
+            photonGameClient.OnErrorEstablishingPhotonConnection += OnErrorEstablishingPhotonConnection;
             photonGameClient.OnGlobalChatHistoryRecived += OnGlobalChatHistoryRecived;
 
             photonGameClient.NickName = PlayFabIntegration.PlayFabIntegrationInstance.DisplayName;
@@ -1976,6 +1978,7 @@ public class MultiplayerHelper : MonoBehaviour
             photonGameClient.loadBalancingPeer.CrcEnabled = true;
         }
 
+        if (photonServicer == null)
         photonServicer = PhotonServicer.CreatePhotonServicer(GameClientService);
     }
 

@@ -255,14 +255,14 @@ public class CardsPanel : MonoBehaviour
 
                     List<GoodInfo> goods = gs.CurrentPlayer.GetOwnedGoodsHardCopy();
 
-                    bigBuilldersCardView.Setup(ExpansionCardType.Builders, !gs.HasCurrentPlayerEnougdGoodsToClaimBuilldersCard(), goods, gs.IsAnyActionExpected);
+                    bigBuilldersCardView.Setup(0, !gs.HasCurrentPlayerEnougdGoodsToClaimBuilldersCard(), goods, gs.IsAnyActionExpected);
                     break;
                 case ExpansionCardType.Settlers:
                     bigCard = Instantiate(bigSettlersCardPrefab).GetComponent<BigCardView>();
                     bigSettlersCardView = bigCard.GetComponent<BigSettlersCardView>();
                     bigSettlersCardView.OnBigExpansionCardSelected += OnBigExpansionCardSelected;
 
-                    bigSettlersCardView.Setup(ExpansionCardType.Settlers, !gs.CanPlayerSelectSettlersCard(gs.CurrentPlayer.ID, false) && !gs.SettlersCardUsedInCurrentTurn, GameState.SettlersCardActionsSet, false);
+                    bigSettlersCardView.Setup(2, !gs.CanPlayerSelectSettlersCard(gs.CurrentPlayer.ID, false) && !gs.SettlersCardUsedInCurrentTurn, GameState.SettlersCardActionsSet, false);
                     break;
                 default:
                     Debug.LogError("Nieznany typ karty");
@@ -273,7 +273,7 @@ public class CardsPanel : MonoBehaviour
         if (bigCard != null)
         {
             Vector3 presentFromPosition = smallExpansionCardsPanel.GetWolrdPositionOfSmallExpansionCardSlot(expansionCardType);
-            presentFromPosition = this.transform.InverseTransformVector(presentFromPosition);
+            presentFromPosition = this.transform.InverseTransformPoint(presentFromPosition);
             selectedExpansionCardType = expansionCardType;
             presentCardView(bigCard, presentFromPosition);
 

@@ -40,7 +40,7 @@ public class ChatMessageView : MonoBehaviour
             senderIconImage.transform.SetAsFirstSibling();
         }
 
-        if (messageInfo.SenderColor != PlayerColorType.Unknown)
+        if (messageInfo.SenderColor != PlayerColor.NoColor)
         {
             senderIconImage.sprite = GlobalConsts.GetPlayerIconSpriteFromPlayerColor(messageInfo.SenderColor);
             background.enabled = true;  

@@ -511,18 +511,18 @@ public class AchievementsManager : MonoBehaviour
 
                     int[] endGameGoodsAmountsWithoutUniversalGoods = GoodInfo.GetArrayOfAmountOfGoodsFromCollection(humanPlayerResults.OwnedGoods, false);
 
-                    if (endGameGoodsAmountsWithoutUniversalGoods[GoodInfo.GetIndexFromGoodType(GoodType.Universal)] == 0)
+                    if (endGameGoodsAmountsWithoutUniversalGoods[GoodInfo.GetIndexFromGoodType(GoodType.Universal, true)] == 0)
                     {
                         unlockAchievement("A_029");
                     }
 
-                    if (endGameGoodsAmountsWithoutUniversalGoods[GoodInfo.GetIndexFromGoodType(GoodType.Ruby)] == 0)
+                    if (endGameGoodsAmountsWithoutUniversalGoods[GoodInfo.GetIndexFromGoodType(GoodType.Ruby, true)] == 0)
                     {
                         unlockAchievement("A_030");
                     }
 
-                    if (endGameGoodsAmountsWithoutUniversalGoods[GoodInfo.GetIndexFromGoodType(GoodType.Carrot)] == 0 &&
-                        endGameGoodsAmountsWithoutUniversalGoods[GoodInfo.GetIndexFromGoodType(GoodType.Iron)] == 0)
+                    if (endGameGoodsAmountsWithoutUniversalGoods[GoodInfo.GetIndexFromGoodType(GoodType.Carrot, true)] == 0 &&
+                        endGameGoodsAmountsWithoutUniversalGoods[GoodInfo.GetIndexFromGoodType(GoodType.Iron, true)] == 0)
                     {
                         unlockAchievement("A_031");
                     }

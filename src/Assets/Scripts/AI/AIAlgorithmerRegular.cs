@@ -358,9 +358,9 @@ MoveInfo afterMoveToChange = null;
                 }
             }
         }
-        if (cleanNum > 0) // add skip
+        if (cleanNum > 0 && bestMove.DoneMoves[toInd - cleanNum].ActionInfo.ActionType != ActionType.SkipAction) // add skip
         {
-            bestMove.DoneMoves.Insert(toInd - cleanNum, MoveInfo.GetPassMoveInfo(playerInfo.ID));
+            bestMove.DoneMoves.Insert(toInd - cleanNum, MoveInfo.GetSkipActionMoveInfo(playerInfo.ID));
         }
     }
     private bool makePathsShorter_shouldBeChanged(ComplexPlayerTurnInfo bestMove, int k)
@@ -1053,7 +1053,7 @@ MoveInfo afterMoveToChange = null;
         double rez = positionMultiplicator * number;
 
         double enemyBonus = 0;
-        if (move.BuildersUsed)
+        if (move.SettlersUsed)
         {
             int settlersArmyId = settlersIndexPrev(move);
             for (int k = 0; k < observerEnemies.Count; k++)

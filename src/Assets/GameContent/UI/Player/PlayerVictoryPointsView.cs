@@ -17,7 +17,7 @@ public class PlayerVictoryPointsView : MonoBehaviour
    GameState gameState = GameState.GameStateInstance;
    int regionsVP = gameState.GetPlayersVictoryPoinstForRegions(playerInfo.ID);
    int continentsVP = gameState.GetPlayersVictoryPointsForContinents(playerInfo.ID);
-   int goodsVP = playerInfo.GetVictoryPointFromOwnedGoods(totalVP: true);
+   int goodsVP = playerInfo.GetVictoryPointFromOwnedGoods(calculateUniversalGoods: true);
    Refresh(regionsVP, continentsVP, goodsVP);
   }
  }

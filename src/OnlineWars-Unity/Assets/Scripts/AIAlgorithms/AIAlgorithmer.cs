@@ -644,6 +644,7 @@ public class AIAlgorithmer
         {
             GoodInfo.AddGoodsToGoodsCollection(goods, goodsInfoFromCard);
         }
+        bool hasBuildersGoods = GoodInfo.DoesGoodsCollectionContainsGoodsCollection(goods, GameState.GetBuildersGoodsCollection()); // borrowed token goods do not count
 
         double heuristicBase = GetHeuristicVictoryPointsForGoodsCollection(goods, true, goodsInfoFromCard);
         bool isAlteredByBoard = false;
@@ -661,7 +662,7 @@ public class AIAlgorithmer
             heuristic = heuristicBase + (heuristic - heuristicBase) * goodsOnBoardWeight;
         }
         List<GoodInfo> builders = GameState.GetBuildersGoodsCollection();
-        if (!gameState.BuilderCardUsed && GoodInfo.DoesGoodsCollectionContainsGoodsCollection(goods, builders))
+        if (!gameState.BuilderCardUsed && hasBuildersGoods)
         {
             isBuilderAllowedForPlayer = true;
         }
@@ -850,7 +851,7 @@ public class AIAlgorithmer
         }
     }
 
-    public static AIAlgorithmer GetAIOfType(PlayerType playerType, int playerId, Board boardOfPlayer, double[] aiparameters)
+    public static AIAlgorithmer GetAIOfType(PlayerType playerType, int playerId, Board boardOfPlayer, double[] aiparameters = null)
     {
         AIAlgorithmer aiAlgorithmer = null;
         switch (playerType)

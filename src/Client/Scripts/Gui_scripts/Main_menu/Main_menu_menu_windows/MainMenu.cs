@@ -75,6 +75,7 @@ public class MainMenu : MainMenuWindowTemplate {
 		base.Awake();
 
 		wordPressNewsChecker.OnUnreadNewsValueChanged += OnUnreadNewsValueChanged;
+		wordPressNewsChecker.CheckForNews();
 
 		if (newGameButton != null)
 		{

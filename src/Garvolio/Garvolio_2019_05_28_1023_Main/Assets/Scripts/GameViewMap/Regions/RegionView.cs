@@ -340,11 +340,11 @@ public class RegionView : MonoBehaviour
 
                 FxSingleton.Instance.PlayFx(SoundType.SailArmies);
 
-                troopsToMove.View.FadeOut(doNotDestroy: false, onAnimationEnded: null);
+                troopsToMove.View.FadeOut(true, null);
 
                 if (troops[playerID].View.Amount == 1)
                 {
-                    troops[playerID].View.FadeOut(doNotDestroy: true, onAnimationEnded: OnTroopsAnimationEnded);
+                    troops[playerID].View.FadeOut(true, OnTroopsAnimationEnded);
                     troops[playerID].animating = true;
                 }
                 else 
@@ -794,7 +794,7 @@ public class RegionView : MonoBehaviour
                                                                     position, Quaternion.identity);
 
         newTroops.View = newOneTroopsForPlayerInStartRegion.GetComponent<TroopsView>();
-        newTroops.View.SetAmount(amount, visible: false);
+        newTroops.View.SetAmount(amount, animated: false);
         newTroops.View.SetOwnerPlayerColor(playerColor);
 
         newTroops.ShipView = null;
@@ -887,7 +887,7 @@ public class RegionView : MonoBehaviour
         {
             float fadeEndAlpha = 0.01f;
             float fadeStartAlpha = 1.0f - fadeEndAlpha;
-            troopsViewToMove.FadeBackgroundWithAmountTextToAlpha(startAlpha: 0.0f, endAlpha: fadeStartAlpha, animTime: fadeEndAlpha);
+            troopsViewToMove.FadeBackgroundWithAmountTextToAlpha(fadeEndAlpha, moveingTroopsTime);
         }
     }
 
