@@ -57,11 +57,11 @@ internal static class GamePlayScene
         controller.Set("undoMoveButton", undo).Set("endTurnButton", endTurn).Set("endTurnButtonGlowAnimator", endTurn.With<Animator>())
                   .Set("showResultsButton", showResults).Set("showResultsGlowAnimator", showResults.With<Animator>());
 
-        Add<PopUpWindowWithMessage>(canvas, "Pop Up Window With Message");
-        Add<PopUpWindowPlayerTurn>(canvas, "Pop Up Window Player Turn");
-        Add<PopUpWindowPlayerSurrender>(canvas, "Pop Up Window Player Surrender");
-        Add<LoadingPopUpWindow>(canvas, "Loading Pop Up Window");
-        Add<PopUpGameplayMenu>(canvas, "Pop Up Gameplay Menu");
+        PopUp<PopUpWindowWithMessage>(canvas, "Pop Up Window With Message");
+        PopUp<PopUpWindowPlayerTurn>(canvas, "Pop Up Window Player Turn");
+        PopUp<PopUpWindowPlayerSurrender>(canvas, "Pop Up Window Player Surrender");
+        PopUp<LoadingPopUpWindow>(canvas, "Loading Pop Up Window");
+        PopUp<PopUpGameplayMenu>(canvas, "Pop Up Gameplay Menu");
     }
 
     // The small cards (and the expansion cards) on the panel; a clicked one is shown big.
@@ -92,6 +92,7 @@ internal static class GamePlayScene
         order.Set("positionMarkers", markers)
              .Set("playerBidOrderSlotPrefab", Prefab("Gameplay Prefabs/Player Bid Order Slot"))
              .Set("playerBidOrderViewPrefab", Prefab("Gameplay Prefabs/Player Order View"));
+        // The bid's buttons can be silenced, so they carry their click sound.
         BidControlPanel control = Add<BidControlPanel>(bid, "Bid Control Panel");
         foreach (string name in new[] { "decreaseButton", "increaseButton" })
             control.Set(name, Add<Button>(control, name).With<PlaySoundOnClick>().GetComponent<Button>());

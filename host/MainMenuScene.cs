@@ -38,13 +38,13 @@ internal static class MainMenuScene
         MultiplayerNewRoomSettingsWindow newRoom = Add<MultiplayerNewRoomSettingsWindow>(canvas, "Multiplayer New Room Settings Window").Inactive();
         Add<ChatPanel>(canvas, "Chat Panel");
 
-        Add<PopUpWindowWithMessage>(canvas, "Pop Up Window With Message");
-        Add<LoadingPopUpWindow>(canvas, "Loading Pop Up Window");
-        Add<InputPopUpWindow>(canvas, "Input Pop Up Window");
-        ColorSelectionPopUp colors = Add<ColorSelectionPopUp>(canvas, "Color Selection Pop Up");
+        PopUp<PopUpWindowWithMessage>(canvas, "Pop Up Window With Message");
+        PopUp<LoadingPopUpWindow>(canvas, "Loading Pop Up Window");
+        PopUp<InputPopUpWindow>(canvas, "Input Pop Up Window");
+        ColorSelectionPopUp colors = PopUp<ColorSelectionPopUp>(canvas, "Color Selection Pop Up");
         colors.Set("playerColorSelectionPanel", Add<PlayerColorSelectionPanel>(colors, "Player Color Selection Panel")
             .Set("colorButtonPrefab", Prefab("Main Menu Prefabs/Player Color Button")));
-        Add<WebViewPopUpWindow>(canvas, "Web View Pop Up Window");
+        PopUp<WebViewPopUpWindow>(canvas, "Web View Pop Up Window");
 
         Add<LanguageManager>(null, "Language Manager").Set("languageSelectionWindow", languages);
         CanvasGroup newsBadge = Add<CanvasGroup>(mainMenu, "News Badge");

@@ -50,6 +50,7 @@ namespace UnityEngine
                 StartPhase();
                 UpdatePhase();
                 CoroutinePhase();
+                StartPhase();
                 EndOfFramePhase();
                 ProcessDestroyQueue();
                 Input.EndFrame();

@@ -10,6 +10,29 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract class UnityEventBase
     {
+        // The inspector's entries of a scene or prefab file: a method by name on the target's components.
+        [SerializeField] private List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+
+        internal void InvokePersistent(object arg)
+        {
+            if (m_PersistentCalls == null)
+                return;
+            foreach (PersistentCall call in m_PersistentCalls.ToArray())
+            {
+                GameObject target = call.m_Target as GameObject;
+                if (target == null && call.m_Target is Component)
+                    target = ((Component)call.m_Target).gameObject;
+                if (target != null)
+                    target.SendMessageToComponents(call.m_MethodName, arg);
+            }
+        }
+    }
+
+    [Serializable]
+    internal sealed class PersistentCall
+    {
+        [SerializeField] internal Object m_Target;
+        [SerializeField] internal string m_MethodName;
     }
 
     [Serializable]
@@ -39,6 +62,7 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
+            InvokePersistent(null);
             // Like Unity: listeners added or removed while invoking take effect on the next Invoke.
             foreach (UnityAction call in Calls.ToArray())
                 call();
@@ -72,6 +96,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0)
         {
+            InvokePersistent(arg0);
             foreach (UnityAction<T0> call in Calls.ToArray())
                 call(arg0);
         }
