@@ -1,0 +1,266 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// Accounts and purchases as a player reaches them: the game started from the host's scenes, its windows clicked and
+// typed into through the text screen, PlayFab, Facebook and the store answered by their stand-ins, log-ins reaching the
+// Photon server stand-in.
+public class AccountTests : IDisposable
+{
+    const string Login = "Canvas/Multiplayer Login Window/";
+    const string SignUpWindow = "Canvas/Multiplayer Sign Up Window/";
+    const string Account = "Canvas/Multiplayer User Account Window/";
+    const string PopUp = "Canvas/Pop Up Window With Message/";
+    const string Maps = "Canvas/Maps Window/";
+    const string RoomsWindow = "Canvas/Multiplayer Rooms Window/";
+
+    static bool scenesRegistered;
+
+    readonly PhotonServer.Server server = new PhotonServer.Server();
+    readonly StringWriter errors = new StringWriter();
+    readonly TextWriter previousErrorWriter;
+
+    public AccountTests()
+    {
+        PlayerLoop.Reset();
+        Games.UseNewDataFolder();
+        Environment.SetEnvironmentVariable("PHOTON_SERVER", "127.0.0.1:" + server.Start(0));
+        previousErrorWriter = Console.Error;
+        Console.SetError(errors);
+        StandInStore.Reset();
+        StartGame();
+    }
+
+    public void Dispose()
+    {
+        PlayerLoop.Reset();
+        server.Stop();
+        Console.SetError(previousErrorWriter);
+    }
+
+    // A new run of the game: the host's build list, the launch scene (with the Purchaser) handing over to the main
+    // menu, the language chosen on the first launch. The store is set up anew, as in a new process.
+    void StartGame()
+    {
+        typeof(Purchaser).GetField("m_StoreController", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        if (!scenesRegistered)
+        {
+            FieldInfo scenes = Type.GetType("Program, Host", true).GetField("Scenes", BindingFlags.NonPublic | BindingFlags.Static);
+            foreach (KeyValuePair<string, Action> scene in (KeyValuePair<string, Action>[])scenes.GetValue(null))
+            {
+                SceneManager.AddToBuild(scene.Key, scene.Value);
+            }
+            scenesRegistered = true;
+        }
+        SceneManager.LoadScene(0);
+        RunUntil(() => Shows("Canvas/Language Selection Window/confirmButton"));
+        Click("Canvas/Language Selection Window/confirmButton");
+        RunUntil(() => Shows("Canvas/Main Menu/onlineGameButton"));
+    }
+
+    #region screen helpers
+
+    // Frames until the condition holds; network answers come in real time.
+    static void RunUntil(Func<bool> condition, double seconds = 20)
+    {
+        DateTime end = DateTime.UtcNow.AddSeconds(seconds);
+        while (!condition() && DateTime.UtcNow < end)
+        {
+            PlayerLoop.Frame();
+            Thread.Sleep(2);
+        }
+        Assert.True(condition(), "timed out; screen:\n" + TextScreen.Render());
+    }
+
+    static bool Shows(string path)
+    {
+        foreach (string line in TextScreen.Render().Split('\n'))
+        {
+            int start = line.IndexOf("] ", StringComparison.Ordinal) + 2;
+            string shown = start > 1 ? line.Substring(start) : string.Empty;
+            if (shown == path || shown.StartsWith(path + " \"", StringComparison.Ordinal))
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
+    // The text shown at the path, or null.
+    static string TextAt(string path)
+    {
+        foreach (string line in TextScreen.Render().Split('\n'))
+        {
+            string start = "[text] " + path + " \"";
+            if (line.StartsWith(start, StringComparison.Ordinal))
+            {
+                return line.Substring(start.Length, line.Length - start.Length - 1);
+            }
+        }
+        return null;
+    }
+
+    static void Click(string path)
+    {
+        Assert.StartsWith("clicked", TextScreen.Execute("click " + path));
+        PlayerLoop.RunFor(0.5f);
+    }
+
+    static void TypeInto(string path, string text)
+    {
+        Assert.StartsWith("typed", TextScreen.Execute("type " + path + " " + text));
+    }
+
+    // The pop-up's message once it has shown; its confirm button closes it.
+    static string PopUpMessage()
+    {
+        RunUntil(() => Shows(PopUp + "MessageLabel"));
+        PlayerLoop.RunFor(0.5f);
+        string message = TextAt(PopUp + "MessageLabel");
+        Click(PopUp + "ConfirmButton");
+        return message;
+    }
+
+    // The path of a map's element in the maps window, found by its name on the screen.
+    static string MapElement(string mapName)
+    {
+        foreach (string line in TextScreen.Render().Split('\n'))
+        {
+            if (line.StartsWith("[text] ", StringComparison.Ordinal) && line.EndsWith("/mapNameLabel \"" + mapName + "\"", StringComparison.Ordinal))
+            {
+                return line.Substring(7, line.LastIndexOf("/mapNameLabel", StringComparison.Ordinal) - 7) + "/";
+            }
+        }
+        throw new InvalidOperationException("no map " + mapName + " on the screen");
+    }
+
+    #endregion
+
+    #region account steps
+
+    void SignUp(string username, string email, string displayName, string password)
+    {
+        Click("Canvas/Main Menu/onlineGameButton");
+        Click(Login + "signUpButton");
+        if (!GlobalPrefs.PrivacyPolicy)
+        {
+            Click(SignUpWindow + "agreeToPrivacyPolicy");
+        }
+        TypeInto(SignUpWindow + "usernameInput", username);
+        TypeInto(SignUpWindow + "emailInput", email);
+        TypeInto(SignUpWindow + "displayNameInput", displayName);
+        TypeInto(SignUpWindow + "passwordInput", password);
+        TypeInto(SignUpWindow + "password2Input", password);
+        Click(SignUpWindow + "confirmButton");
+    }
+
+    // From the rooms window: settings, manage account, sign out; back in the main menu.
+    void SignOut()
+    {
+        Click(RoomsWindow + "settingsButton");
+        Click("Canvas/Settings Window/manageAccountButton");
+        Click(Account + "signOutButton");
+        RunUntil(() => Shows("Canvas/Main Menu/onlineGameButton"));
+        Assert.False(MultiplayerHelper.Instance.IsConnected);
+    }
+
+    // The login window's fields; the password field submits.
+    void LogIn(string username, string password)
+    {
+        Click("Canvas/Main Menu/onlineGameButton");
+        TypeInto(Login + "usernameInput", username);
+        TypeInto(Login + "passwordInput", password);
+    }
+
+    #endregion
+
+    [Fact]
+    public void SignUpThenLogIn()
+    {
+        SignUp("alice", "alice@example.com", "Alice", "secret1");
+        RunUntil(() => Shows(RoomsWindow + "createRoomButton"));
+        Assert.True(MultiplayerHelper.Instance.IsConnected);
+        SignOut();
+
+        LogIn("alice", "secret1");
+        RunUntil(() => Shows(RoomsWindow + "createRoomButton"));
+        Assert.True(MultiplayerHelper.Instance.IsConnected);
+        Click(RoomsWindow + "settingsButton");
+        Click("Canvas/Settings Window/manageAccountButton");
+        Assert.Equal("alice", TextAt(Account + "usernameLabel"));
+        Assert.Equal("alice@example.com", TextAt(Account + "emailLabel"));
+        Assert.Equal("Alice", MultiplayerHelper.Instance.DisplayName);
+        Assert.DoesNotContain("Exception", errors.ToString());
+    }
+
+    [Fact]
+    public void TakenUsernameIsRefused()
+    {
+        SignUp("alice", "alice@example.com", "Alice", "secret1");
+        RunUntil(() => Shows(RoomsWindow + "createRoomButton"));
+        SignOut();
+
+        SignUp("alice", "other@example.com", "Other", "secret2");
+        Assert.Equal("Message from the server: This username is already taken.", PopUpMessage());
+        Assert.True(Shows(SignUpWindow + "confirmButton"));
+        Assert.False(MultiplayerHelper.Instance.IsConnected);
+    }
+
+    [Fact]
+    public void WrongPasswordIsRefused()
+    {
+        SignUp("alice", "alice@example.com", "Alice", "secret1");
+        RunUntil(() => Shows(RoomsWindow + "createRoomButton"));
+        SignOut();
+
+        LogIn("alice", "Secret1");
+        Assert.Equal("Message from the server: Invalid username or password", PopUpMessage());
+        Assert.True(Shows(Login + "confirmButton"));
+        Assert.False(MultiplayerHelper.Instance.IsConnected);
+    }
+
+    [Fact]
+    public void PurchasesAnsweredUnpaidLeaveTheMapsAndTheExpansionLocked()
+    {
+        Click("Canvas/Main Menu/newGameButton");
+        string map4 = MapElement("Northern Seas");
+
+        Click(map4 + "buyMapButton");
+        Assert.Equal("Purchase Failed. Reson: PaymentDeclined", PopUpMessage());
+        Click(Maps + "Game Settings Panel/lockedMountainsExpansionButton");
+        Assert.Equal("Purchase Failed. Reson: PaymentDeclined", PopUpMessage());
+        Click(Maps + "allExpansionsBundleListElement/buyButton");
+        Assert.Equal("Purchase Failed. Reson: PaymentDeclined", PopUpMessage());
+
+        Assert.False(GlobalConsts.IsMapBought(4));
+        Assert.False(GlobalConsts.IsMapBought(7));
+        Assert.False(GlobalConsts.IsBought(GlobalConsts.GetMountainsExpansionInAppID()));
+        Assert.True(Shows(map4 + "lockButton"));
+        Assert.True(Shows(Maps + "Game Settings Panel/lockedMountainsExpansionButton"));
+        Assert.False(Shows(Maps + "Game Settings Panel/mountainsExpansionToggle"));
+    }
+
+    [Fact]
+    public void APurchaseTheTestMarksPaidUnlocksTheMap()
+    {
+        Click("Canvas/Main Menu/newGameButton");
+        StandInStore.MarkPaid(GlobalConsts.GetMapInAppID(4));
+
+        Click(MapElement("Northern Seas") + "buyMapButton");
+        RunUntil(() => GlobalConsts.IsMapBought(4));
+
+        string map4 = MapElement("Northern Seas");
+        Assert.False(Shows(map4 + "lockButton"));
+        Assert.False(Shows(map4 + "buyMapButton"));
+        Assert.False(Shows(PopUp + "MessageLabel"));
+        Assert.False(GlobalConsts.IsMapBought(5));
+        Assert.True(Shows(MapElement("Highlands") + "lockButton"));
+        Assert.DoesNotContain("Exception", errors.ToString());
+    }
+}
