@@ -166,6 +166,8 @@ internal static class MainMenuScene
         foreach (string tab in new[] { "All", "Unlocked", "New" })
         {
             RectTransform panel = Add<RectTransform>(window, tab + "Panel");
+            // The window opens on the All tab.
+            panel.gameObject.SetActive(tab == "All");
             window.Set(tab + "Panel", panel.gameObject)
                   .Set(tab.ToLower() + "AchievementsListContainerTransform", Add<RectTransform>(panel, "List"));
         }

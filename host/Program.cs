@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Game.Tests")]
+
 internal static class Program
 {
     // The build list, index 0 first: scene name and the builder that creates its objects.
@@ -21,10 +23,16 @@ internal static class Program
         new GameObject("Purchaser").AddComponent<Purchaser>();
     }
 
-    private static void Main()
+    // The build list given to the scene manager (the tests start the game the same way).
+    internal static void RegisterScenes()
     {
         foreach (KeyValuePair<string, Action> scene in Scenes)
             SceneManager.AddToBuild(scene.Key, scene.Value);
+    }
+
+    private static void Main()
+    {
+        RegisterScenes();
         if (Scenes.Length > 0)
             SceneManager.LoadScene(0);
         TextScreen.Run(Console.In, Console.Out);

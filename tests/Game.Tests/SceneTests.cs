@@ -1,0 +1,438 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The screen jobs as a player meets them: the game started from the host's build list, its windows and the gameplay
+// panels clicked through the text screen, the AI players thinking on their worker thread.
+public class SceneTests : IDisposable
+{
+    const string MainMenu = "Canvas/Main Menu/";
+    const string PopUp = "Canvas/Pop Up Window With Message/";
+    const string Tutorial = "Canvas/Tutorial Message View/";
+    const string Bid = "Canvas/Bid And Order Panel/";
+    const string FirstCard = "Canvas/Cards Panel/Small Cards Panel/cardsContainer/Small Card Slot/Small Card View(Clone)";
+    const string FirstActionsSet = "Canvas/Cards Panel/Big Card View(Clone)/Actions Set 1";
+    const string Menu = "Canvas/Pop Up Gameplay Menu/";
+    const string Winner = "Canvas/End Game Panel/gameResultsContainer/playerResultViewPrefab(Clone)/";
+    const string Achievements = "Canvas/Achievements Window/";
+
+    static bool scenesRegistered;
+
+    readonly StringWriter errors = new StringWriter();
+    readonly TextWriter previousErrorWriter;
+    string dataFolder;
+
+    public SceneTests()
+    {
+        PlayerLoop.Reset();
+        dataFolder = Games.UseNewDataFolder();
+        previousErrorWriter = Console.Error;
+        Console.SetError(errors);
+        if (!scenesRegistered)
+        {
+            Program.RegisterScenes();
+            scenesRegistered = true;
+        }
+    }
+
+    public void Dispose()
+    {
+        PlayerLoop.Reset();
+        Console.SetError(previousErrorWriter);
+    }
+
+    #region screen helpers
+
+    // Frames until the condition holds (the AI answers in real time).
+    void RunUntil(Func<bool> condition, double seconds = 30)
+    {
+        DateTime end = DateTime.UtcNow.AddSeconds(seconds);
+        while (!condition() && DateTime.UtcNow < end)
+        {
+            PlayerLoop.RunFor(0.1f);
+            Thread.Sleep(1);
+        }
+        Assert.True(condition(), "timed out in scene " + SceneManager.GetActiveScene().name + "; screen:\n" + TextScreen.Render() + "\nerrors:\n" + errors);
+    }
+
+    // A usable control or a shown text at the path.
+    static bool Shows(string path)
+    {
+        foreach (string line in TextScreen.Render().Split('\n'))
+        {
+            if (!line.Contains(" disabled] ") && (line.EndsWith("] " + path, StringComparison.Ordinal) || line.Contains("] " + path + " \"")))
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
+    // The text shown at the path (a label or a control's caption), or null.
+    static string TextAt(string path)
+    {
+        foreach (string line in TextScreen.Render().Split('\n'))
+        {
+            int start = line.IndexOf("] " + path + " \"", StringComparison.Ordinal);
+            if (line.StartsWith("[", StringComparison.Ordinal) && start > 0 && line.IndexOf("] ", StringComparison.Ordinal) == start)
+            {
+                start += path.Length + 4;
+                return line.Substring(start, line.Length - start - 1);
+            }
+        }
+        return null;
+    }
+
+    // The texts shown under the path, in screen order.
+    static List<string> TextsUnder(string path)
+    {
+        List<string> texts = new List<string>();
+        foreach (string line in TextScreen.Render().Split('\n'))
+        {
+            if (line.StartsWith("[text] " + path, StringComparison.Ordinal))
+            {
+                texts.Add(line.Substring(line.IndexOf(" \"", StringComparison.Ordinal) + 2).TrimEnd('"'));
+            }
+        }
+        return texts;
+    }
+
+    void Click(string path)
+    {
+        RunUntil(() => Shows(path));
+        Assert.StartsWith("clicked", TextScreen.Execute("click " + path));
+        PlayerLoop.RunFor(0.5f);
+    }
+
+    #endregion
+
+    #region game steps
+
+    // The launch scene hands over to the main menu; the language is asked on the first launch only.
+    void Launch()
+    {
+        SceneManager.LoadScene(0);
+        RunUntil(() => Shows(MainMenu + "newGameButton") || Shows("Canvas/Language Selection Window/confirmButton"));
+        if (Shows("Canvas/Language Selection Window/confirmButton"))
+        {
+            Click("Canvas/Language Selection Window/Languages/English");
+            Click("Canvas/Language Selection Window/confirmButton");
+        }
+        RunUntil(() => Shows(MainMenu + "newGameButton"));
+    }
+
+    // A new run of the game on the same data folder (PlayerPrefs read again from its file).
+    void Restart()
+    {
+        string folder = dataFolder;
+        Games.UseNewDataFolder();
+        PlayerLoop.Reset();
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", folder);
+        Launch();
+    }
+
+    // Map 1, Alice (asked for her name on the first game) and two AI players added in the players window.
+    void SetUpGame()
+    {
+        Click(MainMenu + "newGameButton");
+        Click("Canvas/Maps Window/confirmButton");
+        RunUntil(() => Shows("Canvas/Input Pop Up Window/inputField"));
+        Assert.StartsWith("typed", TextScreen.Execute("type Canvas/Input Pop Up Window/inputField Alice"));
+        PlayerLoop.RunFor(0.5f);
+        Click("Canvas/Players Window/Players List/Add Player Button");
+        Click("Canvas/Players Window/confirmButton");
+        RunUntil(() => Shows(Bid + "Bid Control Panel/confirmButton"));
+    }
+
+    // Through the tutorial messages, the bid (Alice bids nothing) and the AI turns up to Alice's choice of a card.
+    void PlayUntilAlicesTurn()
+    {
+        RunUntil(() =>
+        {
+            foreach (string button in new[] { Tutorial + "confirmButton", Bid + "Bid Control Panel/confirmButton",
+                                              Bid + "bidResultControlPanel/confirmButton", Bid + "selectingFirstPlayerControlPanel/confirmButton" })
+            {
+                if (Shows(button))
+                {
+                    Click(button);
+                    return false;
+                }
+            }
+            return TextAt("Canvas/Current Player Panel/playerNameLabel") == "Alice" && Shows(FirstCard)
+                && !Shows("Canvas/Pop Up Window Player Turn/bakcgroundClickDetector");
+        });
+    }
+
+    // The first card of the row with its first set of actions, the turn ended without using them.
+    void TakeTheFirstCardAndEndTheTurn()
+    {
+        Click(FirstCard);
+        Click(FirstActionsSet);
+        Click("Canvas/End Turn/End Turn Button");
+        if (Shows(PopUp + "ConfirmButton"))
+        {
+            Assert.Equal("Do you want to skip the remaining actions?", TextAt(PopUp + "MessageLabel"));
+            Click(PopUp + "ConfirmButton");
+        }
+    }
+
+    void OpenTheGameplayMenu()
+    {
+        Assert.Equal("pressed Escape", TextScreen.Execute("key Escape"));
+        RunUntil(() => Shows(Menu + "backToMenuButton"));
+    }
+
+    // A game of "Player 0" (the human) and two easy AIs on map 1, autosaved at the human's last turn with a clear lead:
+    // the human's turns as the hard AI takes them, the AIs taking the free card.
+    void SaveAGameLeftAtTheHumansLastTurn()
+    {
+        GameState game = Games.New(3, seed: 3, playerTypes: new[] { PlayerType.Human, PlayerType.AIEasy, PlayerType.AIEasy });
+        dataFolder = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
+        Games.Start(game, first: 0);
+        while (game.RoundNumber < game.RoundsAmount || game.CurrentPlayer.ID != 0)
+        {
+            if (game.CurrentPlayer.ID != 0)
+            {
+                Games.PlayCheapTurn(game);
+                continue;
+            }
+            Board copy = game.Board.GetLogicCopyOfBoard();
+            ComplexPlayerTurnInfo turn = AIAlgorithmer.GetAIOfType(PlayerType.AIHard, 0, copy).getMove();
+            foreach (MoveInfo move in turn.DoneMoves)
+            {
+                if (move.ActionData != null && move.ActionData.TargetRegion != null)
+                {
+                    move.ActionData.TargetRegion = game.Board.GetRegion(move.ActionData.TargetRegion.GetFullRegionID());
+                }
+                if (move.ActionData != null && move.ActionData.SourceRegion != null)
+                {
+                    move.ActionData.SourceRegion = game.Board.GetRegion(move.ActionData.SourceRegion.GetFullRegionID());
+                }
+            }
+            UnityEngine.Object.Destroy(copy.gameObject);
+            Games.Replay(game, turn);
+        }
+        Assert.True(game.GetPlayersVictoryPoints(0) > game.GetPlayersVictoryPoints(1) + 5);
+        Assert.True(game.GetPlayersVictoryPoints(0) > game.GetPlayersVictoryPoints(2) + 5);
+        GameDataManager.MakeAutoSave();
+        PlayerLoop.Reset();
+    }
+
+    #endregion
+
+    [Fact]
+    public void LaunchReachesTheMainMenuWithNothingToContinue()
+    {
+        SceneManager.LoadScene(0);
+        RunUntil(() => Shows("Canvas/Language Selection Window/confirmButton"));
+        Click("Canvas/Language Selection Window/Languages/English");
+        Click("Canvas/Language Selection Window/confirmButton");
+        RunUntil(() => Shows(MainMenu + "newGameButton"));
+        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        Assert.True(Shows(MainMenu + "onlineGameButton"));
+        Assert.False(Shows(MainMenu + "continueGameButton"));
+    }
+
+    [Fact]
+    public void GameSetUpInTheWindowsReachesTheBidWithTheTutorialMessages()
+    {
+        Launch();
+        SetUpGame();
+        Assert.Equal("GamePlay", SceneManager.GetActiveScene().name);
+        Assert.Equal("Alice", TextAt(Bid + "Bid Control Panel/playerLabel"));
+        List<string> players = TextsUnder("Canvas/Players Panel/");
+        Assert.Equal(3, players.Count);
+        Assert.Contains("Alice: 11 Coins, 0 VP", string.Join("|", players));
+
+        List<string> titles = new List<string>();
+        for (int i = 0; i < 3; i++)
+        {
+            RunUntil(() => Shows(Tutorial + "confirmButton"));
+            string title = TextAt(Tutorial + "titleLabel");
+            titles.Add(title);
+            Click(Tutorial + "confirmButton");
+            RunUntil(() => TextAt(Tutorial + "titleLabel") != title);
+        }
+        Assert.Equal(new[] { "Goal of the game", "Scoring", "The bid" }, titles.ToArray());
+        Assert.False(Shows(Tutorial + "confirmButton"));
+        Assert.True(Shows(Bid + "Bid Control Panel/confirmButton"));
+    }
+
+    [Fact]
+    public void TheTutorialGameFromTheHelpShowsItsMessagesAgain()
+    {
+        Launch();
+        for (int message = 0; message < TutorialController.TutorialMessagesCount; message++)
+        {
+            GlobalPrefs.SetTutorialMessageAsShowed(message);
+        }
+        Click(MainMenu + "helpButton");
+        Click("Canvas/Help Window/playeTutorialButton");
+        RunUntil(() => Shows(Tutorial + "confirmButton"));
+        Assert.Equal("Goal of the game", TextAt(Tutorial + "titleLabel"));
+        Assert.Equal("Build the greatest empire before the cards run out. ", TextAt(Tutorial + "Image With Label(Clone)/label"));
+
+        // The first turn explains itself.
+        PlayerLoop.RunFor(0.5f);
+        RunUntil(() =>
+        {
+            if (TextAt(Tutorial + "titleLabel") == "Your turn")
+            {
+                return true;
+            }
+            foreach (string button in new[] { Tutorial + "confirmButton", Bid + "Bid Control Panel/confirmButton",
+                                              Bid + "bidResultControlPanel/confirmButton", Bid + "selectingFirstPlayerControlPanel/confirmButton" })
+            {
+                if (Shows(button))
+                {
+                    Click(button);
+                    break;
+                }
+            }
+            return false;
+        });
+        Assert.Equal("Take one card from the row and pay its cost in coins. ", TextAt(Tutorial + "Image With Label(Clone)/label"));
+    }
+
+    [Fact]
+    public void UndoTakesBackTheCardAndItsMoves()
+    {
+        Launch();
+        SetUpGame();
+        PlayUntilAlicesTurn();
+        string money = TextAt("Canvas/Current Player Panel/moneyLabel");
+        Assert.False(Shows("Canvas/Undo Button"));
+
+        Click(FirstCard);
+        Click(FirstActionsSet);
+        RunUntil(() => Shows("Canvas/Expected Actions Panel/actionsContainer/actionLabelPrefab(Clone)"));
+        Click("Canvas/Undo Button");
+
+        RunUntil(() => Shows(FirstCard) && !Shows("Canvas/Expected Actions Panel/actionsContainer/actionLabelPrefab(Clone)"));
+        Assert.False(Shows("Canvas/Undo Button"));
+        Assert.False(Shows("Canvas/End Turn/End Turn Button"));
+        Assert.Equal(money, TextAt("Canvas/Current Player Panel/moneyLabel"));
+        Assert.Equal("Alice", TextAt("Canvas/Current Player Panel/playerNameLabel"));
+    }
+
+    [Fact]
+    public void TheGameplayMenuReplaysRestartsAndSurrenders()
+    {
+        Launch();
+        SetUpGame();
+        PlayUntilAlicesTurn();
+        TakeTheFirstCardAndEndTheTurn();
+        PlayUntilAlicesTurn();
+        List<string> players = TextsUnder("Canvas/Players Panel/");
+
+        // Replay: the last round is shown again and the game is back at Alice's turn as it was.
+        OpenTheGameplayMenu();
+        Click(Menu + "replayButton");
+        RunUntil(() => TextAt("Canvas/Current Player Panel/playerNameLabel") != "Alice");
+        PlayUntilAlicesTurn();
+        Assert.Equal(players, TextsUnder("Canvas/Players Panel/"));
+
+        // Restart, confirmed: the bid again with the coins of the start.
+        OpenTheGameplayMenu();
+        Click(Menu + "restartGameButton");
+        Assert.Equal("Do you want to play again?", TextAt(PopUp + "MessageLabel"));
+        Click(PopUp + "ConfirmButton");
+        RunUntil(() => Shows(Bid + "Bid Control Panel/confirmButton"));
+        Assert.Equal("1/10", TextAt("Canvas/Menu Button"));
+        Assert.Equal("11", TextAt(Bid + "Bid Control Panel/playerMoneyLabel"));
+
+        // Surrender, confirmed: with no human left the game goes back to the menu.
+        PlayUntilAlicesTurn();
+        OpenTheGameplayMenu();
+        Click(Menu + "surrenderButton");
+        Assert.Equal("Do you really want to surrender?", TextAt(PopUp + "MessageLabel"));
+        Click(PopUp + "ConfirmButton");
+        RunUntil(() => Shows("Canvas/Pop Up Window Player Surrender/ConfirmButton"));
+        Assert.Equal("Alice has surrendered", TextAt("Canvas/Pop Up Window Player Surrender/TitleLabel"));
+        Click("Canvas/Pop Up Window Player Surrender/ConfirmButton");
+        RunUntil(() => Shows(MainMenu + "newGameButton"));
+    }
+
+    [Fact]
+    public void ContinueResumesAGameLeftMidwayAfterARestart()
+    {
+        Launch();
+        SetUpGame();
+        PlayUntilAlicesTurn();
+        TakeTheFirstCardAndEndTheTurn();
+        PlayUntilAlicesTurn();
+        List<string> players = TextsUnder("Canvas/Players Panel/");
+        string round = TextAt("Canvas/Menu Button");
+
+        Restart();
+        Click(MainMenu + "continueGameButton");
+        RunUntil(() => Shows(FirstCard));
+        Assert.Equal("Alice", TextAt("Canvas/Current Player Panel/playerNameLabel"));
+        Assert.Equal(players, TextsUnder("Canvas/Players Panel/"));
+        Assert.Equal(round, TextAt("Canvas/Menu Button"));
+
+        // The game goes on from there.
+        TakeTheFirstCardAndEndTheTurn();
+        RunUntil(() => TextAt("Canvas/Current Player Panel/playerNameLabel") != "Alice");
+    }
+
+    [Fact]
+    public void AWonGameEndsWithTheWinnerListedAndItsAchievementsInTheMenu()
+    {
+        SaveAGameLeftAtTheHumansLastTurn();
+        Launch();
+        Click(MainMenu + "achievementsButton");
+        Assert.Equal("0/75", TextAt(Achievements + "achievementsCounter"));
+        Click(Achievements + "backButton");
+
+        Click(MainMenu + "continueGameButton");
+        RunUntil(() => Shows(FirstCard));
+        Assert.Equal("10/10", TextAt("Canvas/Menu Button"));
+        TakeTheFirstCardAndEndTheTurn();
+
+        // The AI players take their last turns, then the results.
+        RunUntil(() => Shows("Canvas/End Game Panel/backToMenuButton"));
+        Assert.Equal("1", TextAt(Winner + "placeLabel"));
+        Assert.Equal("Player 0", TextAt(Winner + "playerNameLabel"));
+        Assert.Equal(1, GlobalPrefs.AmountOfWonGames);
+
+        Click("Canvas/End Game Panel/backToMenuButton");
+        RunUntil(() => Shows(MainMenu + "achievementsButton"));
+        Assert.False(Shows(MainMenu + "continueGameButton"));
+        Click(MainMenu + "achievementsButton");
+        int unlocked = AchievementsManager.GetNumberOfUnlockedAchievements();
+        Assert.True(unlocked > 0);
+        Assert.Equal(unlocked + "/75", TextAt(Achievements + "achievementsCounter"));
+        Assert.Equal("First Victory", TextAt(Achievements + "AllPanel/List/Achievement List Element(Clone)/titleLabel"));
+        Assert.Empty(TextsUnder(Achievements + "UnlockedPanel/"));
+
+        Click(Achievements + "unlockedTabButton");
+        Assert.Empty(TextsUnder(Achievements + "AllPanel/"));
+        Assert.Equal("First Victory", TextAt(Achievements + "UnlockedPanel/List/Achievement List Element(Clone)/titleLabel"));
+        Assert.Equal("Win a game.", TextAt(Achievements + "UnlockedPanel/List/Achievement List Element(Clone)/descriptionLabel"));
+        Assert.Equal(unlocked * 2, TextsUnder(Achievements + "UnlockedPanel/").Count);
+    }
+
+    [Fact]
+    public void SettingsSetInTheWindowAreKeptAfterARestart()
+    {
+        Launch();
+        Click(MainMenu + "settingsButton");
+        Assert.Equal("set Canvas/Settings Window/musicSlider", TextScreen.Execute("type Canvas/Settings Window/musicSlider 0.3"));
+        Assert.Contains("[toggle off] Canvas/Settings Window/colorblindModeToggle", TextScreen.Render());
+        Click("Canvas/Settings Window/colorblindModeToggle");
+        Click("Canvas/Settings Window/backButton");
+
+        Restart();
+        Click(MainMenu + "settingsButton");
+        string screen = TextScreen.Render();
+        Assert.Contains("[slider 0.30] Canvas/Settings Window/musicSlider", screen);
+        Assert.Contains("[slider 1.00] Canvas/Settings Window/soundFxSlider", screen);
+        Assert.Contains("[toggle on] Canvas/Settings Window/colorblindModeToggle", screen);
+        Assert.Equal(0.3f, GlobalPrefs.MusicVolume, 3);
+    }
+}
