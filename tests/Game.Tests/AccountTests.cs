@@ -1,12 +1,9 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.Purchasing;
-using UnityEngine.SceneManagement;
 using Xunit;
+using static GameScreen;
 
 // Accounts and purchases as a player reaches them: the game started from the host's scenes, its windows clicked and
 // typed into through the text screen, PlayFab, Facebook and the store answered by their stand-ins, log-ins reaching the
@@ -20,19 +17,14 @@ public class AccountTests : IDisposable
     const string Maps = "Canvas/Maps Window/";
     const string RoomsWindow = "Canvas/Multiplayer Rooms Window/";
 
-    static bool scenesRegistered;
-
     readonly PhotonServer.Server server = new PhotonServer.Server();
-    readonly StringWriter errors = new StringWriter();
-    readonly TextWriter previousErrorWriter;
 
     public AccountTests()
     {
         PlayerLoop.Reset();
         Games.UseNewDataFolder();
         Environment.SetEnvironmentVariable("PHOTON_SERVER", "127.0.0.1:" + server.Start(0));
-        previousErrorWriter = Console.Error;
-        Console.SetError(errors);
+        GameScreen.CaptureErrors();
         StandInStore.Reset();
         StartGame();
     }
@@ -41,7 +33,7 @@ public class AccountTests : IDisposable
     {
         PlayerLoop.Reset();
         server.Stop();
-        Console.SetError(previousErrorWriter);
+        GameScreen.RestoreErrors();
     }
 
     // A new run of the game: the host's build list, the launch scene (with the Purchaser) handing over to the main
@@ -49,73 +41,13 @@ public class AccountTests : IDisposable
     void StartGame()
     {
         typeof(Purchaser).GetField("m_StoreController", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        if (!scenesRegistered)
-        {
-            FieldInfo scenes = Type.GetType("Program, Host", true).GetField("Scenes", BindingFlags.NonPublic | BindingFlags.Static);
-            foreach (KeyValuePair<string, Action> scene in (KeyValuePair<string, Action>[])scenes.GetValue(null))
-            {
-                SceneManager.AddToBuild(scene.Key, scene.Value);
-            }
-            scenesRegistered = true;
-        }
-        SceneManager.LoadScene(0);
+        GameScreen.Start();
         RunUntil(() => Shows("Canvas/Language Selection Window/confirmButton"));
         Click("Canvas/Language Selection Window/confirmButton");
         RunUntil(() => Shows("Canvas/Main Menu/onlineGameButton"));
     }
 
     #region screen helpers
-
-    // Frames until the condition holds; network answers come in real time.
-    static void RunUntil(Func<bool> condition, double seconds = 20)
-    {
-        DateTime end = DateTime.UtcNow.AddSeconds(seconds);
-        while (!condition() && DateTime.UtcNow < end)
-        {
-            PlayerLoop.Frame();
-            Thread.Sleep(2);
-        }
-        Assert.True(condition(), "timed out; screen:\n" + TextScreen.Render());
-    }
-
-    static bool Shows(string path)
-    {
-        foreach (string line in TextScreen.Render().Split('\n'))
-        {
-            int start = line.IndexOf("] ", StringComparison.Ordinal) + 2;
-            string shown = start > 1 ? line.Substring(start) : string.Empty;
-            if (shown == path || shown.StartsWith(path + " \"", StringComparison.Ordinal))
-            {
-                return true;
-            }
-        }
-        return false;
-    }
-
-    // The text shown at the path, or null.
-    static string TextAt(string path)
-    {
-        foreach (string line in TextScreen.Render().Split('\n'))
-        {
-            string start = "[text] " + path + " \"";
-            if (line.StartsWith(start, StringComparison.Ordinal))
-            {
-                return line.Substring(start.Length, line.Length - start.Length - 1);
-            }
-        }
-        return null;
-    }
-
-    static void Click(string path)
-    {
-        Assert.StartsWith("clicked", TextScreen.Execute("click " + path));
-        PlayerLoop.RunFor(0.5f);
-    }
-
-    static void TypeInto(string path, string text)
-    {
-        Assert.StartsWith("typed", TextScreen.Execute("type " + path + " " + text));
-    }
 
     // The pop-up's message once it has shown; its confirm button closes it.
     static string PopUpMessage()
@@ -196,7 +128,7 @@ public class AccountTests : IDisposable
         Assert.Equal("alice", TextAt(Account + "usernameLabel"));
         Assert.Equal("alice@example.com", TextAt(Account + "emailLabel"));
         Assert.Equal("Alice", MultiplayerHelper.Instance.DisplayName);
-        Assert.DoesNotContain("Exception", errors.ToString());
+        Assert.DoesNotContain("Exception", GameScreen.Errors);
     }
 
     [Fact]
@@ -243,7 +175,7 @@ public class AccountTests : IDisposable
         Assert.False(GlobalConsts.IsBought(GlobalConsts.GetMountainsExpansionInAppID()));
         Assert.True(Shows(map4 + "lockButton"));
         Assert.True(Shows(Maps + "Game Settings Panel/lockedMountainsExpansionButton"));
-        Assert.False(Shows(Maps + "Game Settings Panel/mountainsExpansionToggle"));
+        Assert.False(Listed(Maps + "Game Settings Panel/mountainsExpansionToggle"));
     }
 
     [Fact]
@@ -256,11 +188,11 @@ public class AccountTests : IDisposable
         RunUntil(() => GlobalConsts.IsMapBought(4));
 
         string map4 = MapElement("Northern Seas");
-        Assert.False(Shows(map4 + "lockButton"));
-        Assert.False(Shows(map4 + "buyMapButton"));
-        Assert.False(Shows(PopUp + "MessageLabel"));
+        Assert.False(Listed(map4 + "lockButton"));
+        Assert.False(Listed(map4 + "buyMapButton"));
+        Assert.False(Listed(PopUp + "MessageLabel"));
         Assert.False(GlobalConsts.IsMapBought(5));
         Assert.True(Shows(MapElement("Highlands") + "lockButton"));
-        Assert.DoesNotContain("Exception", errors.ToString());
+        Assert.DoesNotContain("Exception", GameScreen.Errors);
     }
 }

@@ -1,23 +1,14 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
 public class MenuTests
 {
-    static string UseNewDataFolder()
-    {
-        string dir = Path.Combine(Path.GetTempPath(), "menu-tests-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        Environment.SetEnvironmentVariable("GAME_DATA_PATH", dir);
-        return dir;
-    }
-
     // PlayerPrefs reads its file again when the data folder changes: leave the folder and come back.
     static void Restart(string dataFolder)
     {
-        UseNewDataFolder();
+        Games.UseNewDataFolder();
         PlayerLoop.Reset();
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataFolder);
     }
@@ -26,7 +17,7 @@ public class MenuTests
     public void SettingsAndPreferencesSurviveARestart()
     {
         PlayerLoop.Reset();
-        string dataFolder = UseNewDataFolder();
+        string dataFolder = Games.UseNewDataFolder();
         Assert.Equal(1f, GlobalPrefs.MusicVolume);
         Assert.True(GlobalPrefs.Force60FPS);
         Assert.False(GlobalPrefs.IsAnyLanguageSet);
@@ -70,7 +61,7 @@ public class MenuTests
     public void ChoosingALanguageChangesTheTexts()
     {
         PlayerLoop.Reset();
-        UseNewDataFolder();
+        Games.UseNewDataFolder();
         for (int i = 0; i < Localization.knownLanguages.Length; i++)
         {
             Assert.Equal(Localization.knownLanguages[i], GlobalConsts.GetEnglishLanguageName((Language)(i + 1)));
@@ -102,7 +93,7 @@ public class MenuTests
     public void FreeMapsAreOpenAndMapFourIsLockedUntilBought()
     {
         PlayerLoop.Reset();
-        UseNewDataFolder();
+        Games.UseNewDataFolder();
         for (int map = 1; map <= 3; map++)
         {
             Assert.True(GlobalConsts.IsMapBought(map));
@@ -124,7 +115,7 @@ public class MenuTests
     public void UnlockedAchievementsAreListedWithTheirDates()
     {
         PlayerLoop.Reset();
-        UseNewDataFolder();
+        Games.UseNewDataFolder();
         Localization.language = "English";
         Assert.Equal(0, AchievementsManager.GetNumberOfUnlockedAchievements());
         ComplexAchievementData locked = AchievementsManager.GetAchievementDataForAchievementID("A_008");

@@ -1,15 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Reflection;
-using System.Threading;
 using ExitGames.Client.Photon;
 using ExitGames.Client.Photon.LoadBalancing;
 using PlayFab;
 using PlayFab.ClientModels;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
+using static GameScreen;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 // Online play as the game joins it: the host's scenes, the local player ("Anna") logged in through the login window and
@@ -25,12 +22,8 @@ public class OnlineTests : IDisposable
     const string PopUp = "Canvas/Pop Up Window With Message/";
     const string Chat = "Canvas/Chat Panel/";
 
-    static bool scenesRegistered;
-
     readonly PhotonServer.Server server = new PhotonServer.Server();
     readonly List<PhotonGameClient> others = new List<PhotonGameClient>();
-    readonly StringWriter errors = new StringWriter();
-    readonly TextWriter previousErrorWriter;
 
     // The game started from the host's build list (the launch scene hands over to the main menu), in English.
     public OnlineTests()
@@ -38,21 +31,11 @@ public class OnlineTests : IDisposable
         PlayerLoop.Reset();
         Games.UseNewDataFolder();
         Environment.SetEnvironmentVariable("PHOTON_SERVER", "127.0.0.1:" + server.Start(0));
-        previousErrorWriter = Console.Error;
-        Console.SetError(errors);
+        GameScreen.CaptureErrors();
         try
         {
             GlobalPrefs.Language = Language.English;
-            if (!scenesRegistered)
-            {
-                FieldInfo scenes = Type.GetType("Program, Host", true).GetField("Scenes", BindingFlags.NonPublic | BindingFlags.Static);
-                foreach (KeyValuePair<string, Action> scene in (KeyValuePair<string, Action>[])scenes.GetValue(null))
-                {
-                    SceneManager.AddToBuild(scene.Key, scene.Value);
-                }
-                scenesRegistered = true;
-            }
-            SceneManager.LoadScene(0);
+            GameScreen.Start();
             RunUntil(() => Shows("Canvas/Main Menu/onlineGameButton"));
         }
         catch
@@ -71,64 +54,28 @@ public class OnlineTests : IDisposable
         PlayerLoop.Reset();
         server.Stop();
         NewGameData.Instance.MultiplayerGame = false;
-        Console.SetError(previousErrorWriter);
+        GameScreen.RestoreErrors();
     }
 
     #region frames, screen and players
 
-    // Frames until the condition holds; the other players' clients are serviced between frames, answers come in real time.
-    void RunUntil(Func<bool> condition, double seconds = 20)
+    // Frames until the condition holds; the other players' clients are serviced between frames.
+    void RunUntil(Func<bool> condition)
     {
-        DateTime end = DateTime.UtcNow.AddSeconds(seconds);
-        while (!condition() && DateTime.UtcNow < end)
-        {
-            PlayerLoop.Frame();
-            foreach (PhotonGameClient other in others)
-            {
-                other.Service();
-            }
-            Thread.Sleep(2);
-        }
-        Assert.True(condition(), "timed out in scene " + SceneManager.GetActiveScene().name + "; screen:\n" + TextScreen.Render() + "\nerrors:\n" + errors);
-    }
-
-    static bool Shows(string path)
-    {
-        foreach (string line in TextScreen.Render().Split('\n'))
-        {
-            int start = line.IndexOf("] ", StringComparison.Ordinal) + 2;
-            if (start > 1 && string.CompareOrdinal(line, start, path, 0, path.Length) == 0
-                && (line.Length == start + path.Length || line[start + path.Length] == ' '))
-            {
-                return true;
-            }
-        }
-        return false;
-    }
-
-    static string TextAt(string path)
-    {
-        foreach (string line in TextScreen.Render().Split('\n'))
-        {
-            string start = "[text] " + path + " \"";
-            if (line.StartsWith(start, StringComparison.Ordinal))
-            {
-                return line.Substring(start.Length, line.Length - start.Length - 1);
-            }
-        }
-        return null;
+        GameScreen.RunUntil(condition, 20, ServiceOthers);
     }
 
     void Click(string path)
     {
-        RunUntil(() => Shows(path) && !TextScreen.Render().Contains(" disabled] " + path));
-        Assert.StartsWith("clicked", TextScreen.Execute("click " + path));
-        PlayerLoop.RunFor(0.5f);
+        GameScreen.Click(path, ServiceOthers);
     }
 
-    static void TypeInto(string path, string text)
+    void ServiceOthers()
     {
-        Assert.StartsWith("typed", TextScreen.Execute("type " + path + " " + text));
+        foreach (PhotonGameClient other in others)
+        {
+            other.Service();
+        }
     }
 
     // A player with an account logs in through the login window (the password field submits) and lands in the rooms window.
@@ -243,7 +190,7 @@ public class OnlineTests : IDisposable
 
     void AssertNoExceptionLogged()
     {
-        Assert.DoesNotContain("Exception", errors.ToString());
+        Assert.DoesNotContain("Exception", GameScreen.Errors);
     }
 
     #endregion

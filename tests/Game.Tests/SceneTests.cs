@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static GameScreen;
 
 // The screen jobs as a player meets them: the game started from the host's build list, its windows and the gameplay
 // panels clicked through the text screen, the AI players thinking on their worker thread.
@@ -20,72 +19,22 @@ public class SceneTests : IDisposable
     const string Winner = "Canvas/End Game Panel/gameResultsContainer/playerResultViewPrefab(Clone)/";
     const string Achievements = "Canvas/Achievements Window/";
 
-    static bool scenesRegistered;
-
-    readonly StringWriter errors = new StringWriter();
-    readonly TextWriter previousErrorWriter;
     string dataFolder;
 
     public SceneTests()
     {
         PlayerLoop.Reset();
         dataFolder = Games.UseNewDataFolder();
-        previousErrorWriter = Console.Error;
-        Console.SetError(errors);
-        if (!scenesRegistered)
-        {
-            Program.RegisterScenes();
-            scenesRegistered = true;
-        }
+        GameScreen.CaptureErrors();
     }
 
     public void Dispose()
     {
         PlayerLoop.Reset();
-        Console.SetError(previousErrorWriter);
+        GameScreen.RestoreErrors();
     }
 
     #region screen helpers
-
-    // Frames until the condition holds (the AI answers in real time).
-    void RunUntil(Func<bool> condition, double seconds = 30)
-    {
-        DateTime end = DateTime.UtcNow.AddSeconds(seconds);
-        while (!condition() && DateTime.UtcNow < end)
-        {
-            PlayerLoop.RunFor(0.1f);
-            Thread.Sleep(1);
-        }
-        Assert.True(condition(), "timed out in scene " + SceneManager.GetActiveScene().name + "; screen:\n" + TextScreen.Render() + "\nerrors:\n" + errors);
-    }
-
-    // A usable control or a shown text at the path.
-    static bool Shows(string path)
-    {
-        foreach (string line in TextScreen.Render().Split('\n'))
-        {
-            if (!line.Contains(" disabled] ") && (line.EndsWith("] " + path, StringComparison.Ordinal) || line.Contains("] " + path + " \"")))
-            {
-                return true;
-            }
-        }
-        return false;
-    }
-
-    // The text shown at the path (a label or a control's caption), or null.
-    static string TextAt(string path)
-    {
-        foreach (string line in TextScreen.Render().Split('\n'))
-        {
-            int start = line.IndexOf("] " + path + " \"", StringComparison.Ordinal);
-            if (line.StartsWith("[", StringComparison.Ordinal) && start > 0 && line.IndexOf("] ", StringComparison.Ordinal) == start)
-            {
-                start += path.Length + 4;
-                return line.Substring(start, line.Length - start - 1);
-            }
-        }
-        return null;
-    }
 
     // The texts shown under the path, in screen order.
     static List<string> TextsUnder(string path)
@@ -101,29 +50,9 @@ public class SceneTests : IDisposable
         return texts;
     }
 
-    void Click(string path)
-    {
-        RunUntil(() => Shows(path));
-        Assert.StartsWith("clicked", TextScreen.Execute("click " + path));
-        PlayerLoop.RunFor(0.5f);
-    }
-
     #endregion
 
     #region game steps
-
-    // The launch scene hands over to the main menu; the language is asked on the first launch only.
-    void Launch()
-    {
-        SceneManager.LoadScene(0);
-        RunUntil(() => Shows(MainMenu + "newGameButton") || Shows("Canvas/Language Selection Window/confirmButton"));
-        if (Shows("Canvas/Language Selection Window/confirmButton"))
-        {
-            Click("Canvas/Language Selection Window/Languages/English");
-            Click("Canvas/Language Selection Window/confirmButton");
-        }
-        RunUntil(() => Shows(MainMenu + "newGameButton"));
-    }
 
     // A new run of the game on the same data folder (PlayerPrefs read again from its file).
     void Restart()
@@ -132,7 +61,7 @@ public class SceneTests : IDisposable
         Games.UseNewDataFolder();
         PlayerLoop.Reset();
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", folder);
-        Launch();
+        StartToMainMenu();
     }
 
     // Map 1, Alice (asked for her name on the first game) and two AI players added in the players window.
@@ -227,7 +156,7 @@ public class SceneTests : IDisposable
     [Fact]
     public void LaunchReachesTheMainMenuWithNothingToContinue()
     {
-        SceneManager.LoadScene(0);
+        GameScreen.Start();
         RunUntil(() => Shows("Canvas/Language Selection Window/confirmButton"));
         Click("Canvas/Language Selection Window/Languages/English");
         Click("Canvas/Language Selection Window/confirmButton");
@@ -240,7 +169,7 @@ public class SceneTests : IDisposable
     [Fact]
     public void GameSetUpInTheWindowsReachesTheBidWithTheTutorialMessages()
     {
-        Launch();
+        StartToMainMenu();
         SetUpGame();
         Assert.Equal("GamePlay", SceneManager.GetActiveScene().name);
         Assert.Equal("Alice", TextAt(Bid + "Bid Control Panel/playerLabel"));
@@ -265,7 +194,7 @@ public class SceneTests : IDisposable
     [Fact]
     public void TheTutorialGameFromTheHelpShowsItsMessagesAgain()
     {
-        Launch();
+        StartToMainMenu();
         for (int message = 0; message < TutorialController.TutorialMessagesCount; message++)
         {
             GlobalPrefs.SetTutorialMessageAsShowed(message);
@@ -301,7 +230,7 @@ public class SceneTests : IDisposable
     [Fact]
     public void UndoTakesBackTheCardAndItsMoves()
     {
-        Launch();
+        StartToMainMenu();
         SetUpGame();
         PlayUntilAlicesTurn();
         string money = TextAt("Canvas/Current Player Panel/moneyLabel");
@@ -322,7 +251,7 @@ public class SceneTests : IDisposable
     [Fact]
     public void TheGameplayMenuReplaysRestartsAndSurrenders()
     {
-        Launch();
+        StartToMainMenu();
         SetUpGame();
         PlayUntilAlicesTurn();
         TakeTheFirstCardAndEndTheTurn();
@@ -360,7 +289,7 @@ public class SceneTests : IDisposable
     [Fact]
     public void ContinueResumesAGameLeftMidwayAfterARestart()
     {
-        Launch();
+        StartToMainMenu();
         SetUpGame();
         PlayUntilAlicesTurn();
         TakeTheFirstCardAndEndTheTurn();
@@ -384,7 +313,7 @@ public class SceneTests : IDisposable
     public void AWonGameEndsWithTheWinnerListedAndItsAchievementsInTheMenu()
     {
         SaveAGameLeftAtTheHumansLastTurn();
-        Launch();
+        StartToMainMenu();
         Click(MainMenu + "achievementsButton");
         Assert.Equal("0/75", TextAt(Achievements + "achievementsCounter"));
         Click(Achievements + "backButton");
@@ -420,7 +349,7 @@ public class SceneTests : IDisposable
     [Fact]
     public void SettingsSetInTheWindowAreKeptAfterARestart()
     {
-        Launch();
+        StartToMainMenu();
         Click(MainMenu + "settingsButton");
         Assert.Equal("set Canvas/Settings Window/musicSlider", TextScreen.Execute("type Canvas/Settings Window/musicSlider 0.3"));
         Assert.Contains("[toggle off] Canvas/Settings Window/colorblindModeToggle", TextScreen.Render());
