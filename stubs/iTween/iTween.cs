@@ -289,44 +289,28 @@ public class iTween : MonoBehaviour
         delay = args.Contains("delay") ? (float)args["delay"] : 0f;
         isLocal = args.Contains("islocal") && (bool)args["islocal"];
 
-        loopType = LoopType.none;
-        if (args.Contains("looptype"))
-        {
-            object value = args["looptype"];
-            if (value is LoopType)
-                loopType = (LoopType)value;
-            else
-            {
-                try
-                {
-                    loopType = (LoopType)Enum.Parse(typeof(LoopType), (string)value, true);
-                }
-                catch
-                {
-                    Debug.LogWarning("iTween: Unsupported loopType supplied! Default will be used.");
-                }
-            }
-        }
-
-        easeType = DefaultEaseType;
-        if (args.Contains("easetype"))
-        {
-            object value = args["easetype"];
-            if (value is EaseType)
-                easeType = (EaseType)value;
-            else
-            {
-                try
-                {
-                    easeType = (EaseType)Enum.Parse(typeof(EaseType), (string)value, true);
-                }
-                catch
-                {
-                    Debug.LogWarning("iTween: Unsupported easeType supplied! Default will be used.");
-                }
-            }
-        }
+        loopType = ReadEnum(args, "looptype", LoopType.none, "iTween: Unsupported loopType supplied! Default will be used.");
+        easeType = ReadEnum(args, "easetype", DefaultEaseType, "iTween: Unsupported easeType supplied! Default will be used.");
         ease = EaseFunction(easeType);
+    }
+
+    // An enum argument given as the enum or by name (any case); the fallback when missing or unknown.
+    static T ReadEnum<T>(Hashtable args, string key, T fallback, string warning) where T : struct
+    {
+        if (!args.Contains(key))
+            return fallback;
+        object value = args[key];
+        if (value is T)
+            return (T)value;
+        try
+        {
+            return (T)Enum.Parse(typeof(T), (string)value, true);
+        }
+        catch
+        {
+            Debug.LogWarning(warning);
+            return fallback;
+        }
     }
 
     void Dispose()
