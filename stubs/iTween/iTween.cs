@@ -614,6 +614,17 @@ public class iTween : MonoBehaviour
             rend.material.color = colors[2];
     }
 
+    // The "x", "y" and "z" arguments, where given, replace those parts of the target.
+    void ReadAxes(ref Vector3 target)
+    {
+        if (tweenArguments.Contains("x"))
+            target.x = (float)tweenArguments["x"];
+        if (tweenArguments.Contains("y"))
+            target.y = (float)tweenArguments["y"];
+        if (tweenArguments.Contains("z"))
+            target.z = (float)tweenArguments["z"];
+    }
+
     void GenerateMoveToTargets()
     {
         vector3s = new Vector3[3];
@@ -622,12 +633,7 @@ public class iTween : MonoBehaviour
             vector3s[1] = (Vector3)tweenArguments["position"];
         else
         {
-            if (tweenArguments.Contains("x"))
-                vector3s[1].x = (float)tweenArguments["x"];
-            if (tweenArguments.Contains("y"))
-                vector3s[1].y = (float)tweenArguments["y"];
-            if (tweenArguments.Contains("z"))
-                vector3s[1].z = (float)tweenArguments["z"];
+            ReadAxes(ref vector3s[1]);
         }
         if (tweenArguments.Contains("orienttopath") && (bool)tweenArguments["orienttopath"])
             tweenArguments["looktarget"] = vector3s[1];
@@ -740,12 +746,7 @@ public class iTween : MonoBehaviour
             vector3s[1] = (Vector3)tweenArguments["scale"];
         else
         {
-            if (tweenArguments.Contains("x"))
-                vector3s[1].x = (float)tweenArguments["x"];
-            if (tweenArguments.Contains("y"))
-                vector3s[1].y = (float)tweenArguments["y"];
-            if (tweenArguments.Contains("z"))
-                vector3s[1].z = (float)tweenArguments["z"];
+            ReadAxes(ref vector3s[1]);
         }
         if (tweenArguments.Contains("speed"))
             time = Math.Abs(Vector3.Distance(vector3s[0], vector3s[1])) / (float)tweenArguments["speed"];
@@ -761,12 +762,7 @@ public class iTween : MonoBehaviour
     {
         vector3s = new Vector3[3];
         vector3s[0] = vector3s[1] = isLocal ? transform.localRotation.eulerAngles : transform.rotation.eulerAngles;
-        if (tweenArguments.Contains("x"))
-            vector3s[1].x = (float)tweenArguments["x"];
-        if (tweenArguments.Contains("y"))
-            vector3s[1].y = (float)tweenArguments["y"];
-        if (tweenArguments.Contains("z"))
-            vector3s[1].z = (float)tweenArguments["z"];
+        ReadAxes(ref vector3s[1]);
         // the shortest way round
         vector3s[1] = new Vector3(Clerp(vector3s[0].x, vector3s[1].x, 1f), Clerp(vector3s[0].y, vector3s[1].y, 1f),
             Clerp(vector3s[0].z, vector3s[1].z, 1f));
