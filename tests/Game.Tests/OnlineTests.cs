@@ -297,8 +297,7 @@ public class OnlineTests : IDisposable
         // Anna takes the free card, skips its actions and ends her turn: it reaches Bob, and the turn is his again.
         Click("Canvas/Cards Panel/Small Cards Panel/cardsContainer/Small Card Slot/Small Card View(Clone)");
         Click(FirstButton("Canvas/Cards Panel/Big Card View(Clone)/Actions Set", "Canvas/Cards Panel/Big Card View(Clone)/Main Actions Set"));
-        Click("Canvas/End Turn/End Turn Button");
-        Click(PopUp + "ConfirmButton");
+        EndTheTurn();
         RunUntil(() => Last(bobGot, MultiplayerHelper.CustomGameEventCode.MoveCompleteTurn) != null);
         ComplexPlayerTurnInfo annaTurn = GameDataManager.GetPlayerTurnInfoFromFormatedString((string)Last(bobGot, MultiplayerHelper.CustomGameEventCode.MoveCompleteTurn)[245]);
         Assert.Equal(annaId, annaTurn.PlayerId);

@@ -101,12 +101,7 @@ public class SceneTests : IDisposable
     {
         Click(FirstCard);
         Click(FirstActionsSet);
-        Click("Canvas/End Turn/End Turn Button");
-        if (Shows(PopUp + "ConfirmButton"))
-        {
-            Assert.Equal("Do you want to skip the remaining actions?", TextAt(PopUp + "MessageLabel"));
-            Click(PopUp + "ConfirmButton");
-        }
+        EndTheTurn();
     }
 
     void OpenTheGameplayMenu()
@@ -295,7 +290,9 @@ public class SceneTests : IDisposable
         TakeTheFirstCardAndEndTheTurn();
         PlayUntilAlicesTurn();
         List<string> players = TextsUnder("Canvas/Players Panel/");
-        string round = TextAt("Canvas/Menu Button");
+        // The round label fades to a new number a moment after the round begins.
+        string round = GameState.GameStateInstance.RoundNumber + "/10";
+        RunUntil(() => TextAt("Canvas/Menu Button") == round);
 
         Restart();
         Click(MainMenu + "continueGameButton");

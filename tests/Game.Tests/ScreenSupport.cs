@@ -120,6 +120,21 @@ static class GameScreen
         PlayerLoop.RunFor(0.5f);
     }
 
+    // Ends the human's turn. With more than one action left the button skips one of them, each skip confirmed.
+    public static void EndTheTurn()
+    {
+        const string popUp = "Canvas/Pop Up Window With Message/";
+        do
+        {
+            Click("Canvas/End Turn/End Turn Button");
+            if (Shows(popUp + "ConfirmButton"))
+            {
+                Assert.Equal("Do you want to skip the remaining actions?", TextAt(popUp + "MessageLabel"));
+                Click(popUp + "ConfirmButton");
+            }
+        } while (Shows("Canvas/End Turn/End Turn Button"));
+    }
+
     public static void TypeInto(string path, string text)
     {
         Assert.StartsWith("typed", TextScreen.Execute("type " + path + " " + text));
