@@ -13,7 +13,6 @@ public class AccountTests : IDisposable
     const string Login = "Canvas/Multiplayer Login Window/";
     const string SignUpWindow = "Canvas/Multiplayer Sign Up Window/";
     const string Account = "Canvas/Multiplayer User Account Window/";
-    const string PopUp = "Canvas/Pop Up Window With Message/";
     const string Maps = "Canvas/Maps Window/";
     const string RoomsWindow = "Canvas/Multiplayer Rooms Window/";
 

@@ -19,7 +19,6 @@ public class OnlineTests : IDisposable
     const string OpenRooms = RoomsWindow + "Open Rooms Panel/listContainerTransform/Open Room List Element(Clone)";
     const string NewRoom = "Canvas/Multiplayer New Room Settings Window/";
     const string RoomWindow = "Canvas/Multiplayer Room Window/";
-    const string PopUp = "Canvas/Pop Up Window With Message/";
     const string Chat = "Canvas/Chat Panel/";
 
     readonly PhotonServer.Server server = new PhotonServer.Server();

@@ -10,7 +10,6 @@ using static GameScreen;
 public class SceneTests : IDisposable
 {
     const string MainMenu = "Canvas/Main Menu/";
-    const string PopUp = "Canvas/Pop Up Window With Message/";
     const string Tutorial = "Canvas/Tutorial Message View/";
     const string Bid = "Canvas/Bid And Order Panel/";
     const string FirstCard = "Canvas/Cards Panel/Small Cards Panel/cardsContainer/Small Card Slot/Small Card View(Clone)";

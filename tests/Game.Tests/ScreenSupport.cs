@@ -9,6 +9,7 @@ using Xunit;
 static class GameScreen
 {
     const string LanguageWindow = "Canvas/Language Selection Window/";
+    public const string PopUp = "Canvas/Pop Up Window With Message/";
 
     static bool scenesRegistered;
     static StringWriter errors = new StringWriter();
@@ -123,14 +124,13 @@ static class GameScreen
     // Ends the human's turn. With more than one action left the button skips one of them, each skip confirmed.
     public static void EndTheTurn()
     {
-        const string popUp = "Canvas/Pop Up Window With Message/";
         do
         {
             Click("Canvas/End Turn/End Turn Button");
-            if (Shows(popUp + "ConfirmButton"))
+            if (Shows(PopUp + "ConfirmButton"))
             {
-                Assert.Equal("Do you want to skip the remaining actions?", TextAt(popUp + "MessageLabel"));
-                Click(popUp + "ConfirmButton");
+                Assert.Equal("Do you want to skip the remaining actions?", TextAt(PopUp + "MessageLabel"));
+                Click(PopUp + "ConfirmButton");
             }
         } while (Shows("Canvas/End Turn/End Turn Button"));
     }
