@@ -97,18 +97,6 @@ namespace PhotonServer
             Log("stopped");
         }
 
-        // Ends the game connections of a user as a server timeout would (its actors become inactive).
-        public void Disconnect(string userId)
-        {
-            Peer[] open;
-            lock (gate) open = peers.Where(p => p.UserId == userId && p.Service == "game").ToArray();
-            foreach (Peer peer in open)
-            {
-                peer.Connection.Close();
-                lock (gate) Closed(peer, null);
-            }
-        }
-
         private void AcceptLoop(TcpListener acceptor)
         {
             while (true)

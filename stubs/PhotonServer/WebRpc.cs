@@ -1,5 +1,4 @@
 // Stands in for the web service behind Photon's WebRPC calls (the game's cloud code): game lists, details, deletion, notifications, global chat archive.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,15 +10,7 @@ namespace PhotonServer
     {
         private const int GlobalChatArchiveSize = 100;
 
-        private readonly List<string> notifications = new List<string>();
-        private readonly Dictionary<string, bool> emailNewsEnabled = new Dictionary<string, bool>();
         private readonly List<KeyValuePair<long, Dictionary<string, object>>> globalChatArchive = new List<KeyValuePair<long, Dictionary<string, object>>>();
-
-        // The SendNotif calls received so far, as "GameId ActorNr NotType".
-        public string[] GetNotifications()
-        {
-            lock (gate) return notifications.ToArray();
-        }
 
         private void WebRpc(Peer peer, WireMessage m)
         {
@@ -43,8 +34,6 @@ namespace PhotonServer
                     break;
                 case "SendNotif":
                     {
-                        string note = Arg(args, "GameId") + " " + Arg(args, "ActorNr") + " " + Arg(args, "NotType");
-                        notifications.Add(note);
                         Dictionary<string, object> result = new Dictionary<string, object>();
                         result["GameId"] = Arg(args, "GameId");
                         result["ActorNr"] = Arg(args, "ActorNr");
@@ -53,7 +42,6 @@ namespace PhotonServer
                     }
                     break;
                 case "SetEmailNewsEnabled":
-                    emailNewsEnabled[peer.UserId] = string.Equals(Arg(args, "EmailNewsEnabled"), "True", StringComparison.OrdinalIgnoreCase);
                     break;
                 case "ArchieveGlobalChatMessage":
                     {

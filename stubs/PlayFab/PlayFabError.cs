@@ -1,6 +1,5 @@
 // Stand-in for PlayFab.PlayFabError and PlayFab.PlayFabErrorCode (PlayFab Unity SDK; codes as PlayFab numbers them).
 using System.Collections.Generic;
-using System.Text;
 
 namespace PlayFab
 {
@@ -26,30 +25,5 @@ namespace PlayFab
         public PlayFabErrorCode Error;
         public string ErrorMessage;
         public Dictionary<string, List<string>> ErrorDetails;
-
-        public string GenerateErrorReport()
-        {
-            StringBuilder report = new StringBuilder();
-            if (string.IsNullOrEmpty(ErrorMessage))
-            {
-                report.Append(ApiEndpoint).Append(": ").Append("Http Code: ").Append(HttpCode.ToString())
-                    .Append("\nHttp Status: ").Append(HttpStatus).Append("\nError: ").Append(Error.ToString()).Append("\n");
-            }
-            else
-            {
-                report.Append(ApiEndpoint).Append(": ").Append(ErrorMessage);
-            }
-            if (ErrorDetails != null)
-            {
-                foreach (KeyValuePair<string, List<string>> pair in ErrorDetails)
-                {
-                    foreach (string message in pair.Value)
-                    {
-                        report.Append("\n").Append(pair.Key).Append(": ").Append(message);
-                    }
-                }
-            }
-            return report.ToString();
-        }
     }
 }

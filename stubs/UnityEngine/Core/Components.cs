@@ -88,7 +88,6 @@ namespace UnityEngine
         [SerializeField] float m_RateOverTimeMultiplier = 10f;
         [SerializeField] Mesh m_ShapeMesh;
         [SerializeField] ParticleSystemShapeType m_ShapeType;
-        bool m_playing;
 
         public MainModule main { get { return new MainModule(this); } }
 
@@ -96,7 +95,7 @@ namespace UnityEngine
 
         public ShapeModule shape { get { return new ShapeModule(this); } }
 
-        public void Play() { m_playing = true; }
+        public void Play() { }
 
         public struct MainModule
         {
@@ -289,17 +288,6 @@ namespace UnityEngine
         public int pathCount
         {
             get { return Lengths().Length; }
-            set
-            {
-                int[] cur = Lengths();
-                int[] next = new int[Math.Max(0, value)];
-                int keep = 0;
-                for (int i = 0; i < next.Length && i < cur.Length; i++) { next[i] = cur[i]; keep += cur[i]; }
-                Vector2[] pts = new Vector2[keep];
-                Array.Copy(m_Points ?? new Vector2[0], pts, keep);
-                m_Points = pts;
-                m_PathLengths = next;
-            }
         }
 
         public Vector2[] GetPath(int index)

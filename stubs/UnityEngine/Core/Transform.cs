@@ -77,12 +77,6 @@ namespace UnityEngine
             return rotation * direction;
         }
 
-        public Vector3 InverseTransformVector(Vector3 vector)
-        {
-            Vector3 v = ReferenceEquals(m_parent, null) ? vector : m_parent.InverseTransformVector(vector);
-            return DivideScale(Quaternion.Inverse(m_localRotation) * v, m_localScale);
-        }
-
         static Vector3 DivideScale(Vector3 p, Vector3 s)
         {
             return new Vector3(s.x == 0f ? 0f : p.x / s.x, s.y == 0f ? 0f : p.y / s.y, s.z == 0f ? 0f : p.z / s.z);

@@ -55,11 +55,6 @@ namespace UnityEngine.Events
             Calls.RemoveAll(c => c == call);
         }
 
-        public void RemoveAllListeners()
-        {
-            Calls.Clear();
-        }
-
         public void Invoke()
         {
             InvokePersistent(null);
@@ -87,11 +82,6 @@ namespace UnityEngine.Events
         public void RemoveListener(UnityAction<T0> call)
         {
             Calls.RemoveAll(c => c == call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            Calls.Clear();
         }
 
         public void Invoke(T0 arg0)

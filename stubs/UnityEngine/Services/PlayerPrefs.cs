@@ -127,25 +127,6 @@ namespace UnityEngine
             return GetString(key, string.Empty);
         }
 
-        public static bool HasKey(string key)
-        {
-            lock (sync)
-            {
-                Store s = Current;
-                return s.ints.ContainsKey(key) || s.floats.ContainsKey(key) || s.strings.ContainsKey(key);
-            }
-        }
-
-        public static void DeleteKey(string key)
-        {
-            lock (sync)
-            {
-                Store s = Current;
-                Remove(s, key);
-                Write(s);
-            }
-        }
-
         public static void DeleteAll()
         {
             lock (sync)
