@@ -1,15 +1,15 @@
 // Stand-in for the game's Steamworks.NET glue (SteamManager): prints what it would send to Steam.
-using System;
+using UnityEngine;
 
 public static class SteamManager
 {
     public static void UploadCurrentStatistics()
     {
-        Console.WriteLine("Steam: StoreStats");
+        Debug.Log("Steam: StoreStats");
     }
 
     public static void UnlockAchievement(string achievementId)
     {
-        Console.WriteLine("Steam: SetAchievement " + achievementId);
+        Debug.Log("Steam: SetAchievement " + achievementId);
     }
 }

@@ -886,7 +886,6 @@ public class RegionView : MonoBehaviour
         if (fade)
         {
             float fadeEndAlpha = 0.01f;
-            float fadeStartAlpha = 1.0f - fadeEndAlpha;
             troopsViewToMove.FadeBackgroundWithAmountTextToAlpha(fadeEndAlpha, moveingTroopsTime);
         }
     }
