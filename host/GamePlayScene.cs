@@ -18,6 +18,7 @@ internal static class GamePlayScene
         Add<AIHelper>(null, "AI Helper");
         AchievementsManager achievements = Add<AchievementsManager>(null, "Achievements Manager");
         Add<SpriteRenderer>(null, "Selection Shade").With<SelectionShade>();
+        Add<AudioSource>(null, "Music").With<MusicOnOff>().With<GamePlayeSoundtrackRandomizer>();
 
         Canvas canvas = Add<Canvas>(null, "Canvas");
         canvas.With<RectTransform>();
@@ -25,16 +26,18 @@ internal static class GamePlayScene
         canvas.With<MainCanvasManager>().Set("canvasRectTransform", canvas.transform).Set("canvasScaler", canvas.GetComponent<CanvasScaler>());
 
         Add<Button>(canvas, "Menu Button").With<MenuButton>();
+        Add<RoundTimer>(canvas, "Round Timer");
         Add<CurrentPlayerPanel>(canvas, "Current Player Panel");
-        Add<PlayersPanel>(canvas, "Players Panel");
+        Add<PlayersPanel>(canvas, "Players Panel").Set("playerLinePrefab", Prefab("Gameplay Prefabs/Player Line").GetComponent<Text>());
         BuildCards(Add<CardsPanel>(canvas, "Cards Panel"));
         BuildBid(Add<BidAndOrderPanel>(canvas, "Bid And Order Panel"));
-        Add<ExpectedActionsPanel>(canvas, "Expected Actions Panel");
+        Add<ExpectedActionsPanel>(canvas, "Expected Actions Panel").Set("actionViewPrefab", Prefab("Cards/ActionView").GetComponent<ActionView>());
         Add<ChoosePlayerPanel>(canvas, "Choose Player Panel");
         Add<ChooseActionsPanel>(canvas, "Choose Actions Panel");
         Add<EndBidWindow>(canvas, "End Bid Window");
         Add<LastRoundNotificationPanel>(canvas, "Last Round Notification Panel");
-        Add<EndGamePanel>(canvas, "End Game Panel");
+        Add<EndGamePanel>(canvas, "End Game Panel")
+            .Set("playerResultViewPrefab", Prefab("Gameplay Prefabs/Player Game Result Data View").GetComponent<PlayerResultDataView>());
         // The achievements panel's chat is not used in a game.
         AchievementsPanel achievementsPanel = Add<AchievementsPanel>(canvas, "Achievements Panel");
         achievementsPanel.Set("achievementsManager", achievements).Set("achievementViewPrefab", Prefab("Gameplay Prefabs/Achievement View"))
@@ -78,8 +81,10 @@ internal static class GamePlayScene
             .Set("smallCardBackgroundPrefab", Prefab("Gameplay Prefabs/Small Card Background"))
             .Set("cardCostSlotPrefab", Prefab("Gameplay Prefabs/Card Cost Slot"));
         SmallExpansionCardsPanel expansion = Add<SmallExpansionCardsPanel>(cards, "Small Expansion Cards Panel");
+        SmallSettlersCardView settlers = Add<Button>(expansion, "Settlers Card").With<SmallSettlersCardView>();
+        Own<CardCostIcon>(settlers, "cardCostIcon");
         expansion.Set("smallBuildersCardView", Add<Button>(expansion, "Builders Card").With<SmallBuildersCardView>())
-                 .Set("smallSettlersCardView", Add<Button>(expansion, "Settlers Card").With<SmallSettlersCardView>());
+                 .Set("smallSettlersCardView", settlers);
     }
 
     // The bid, its result and the choice of the first player share the order view and have a control strip each.

@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
@@ -36,10 +35,9 @@ public class AccountTests : IDisposable
     }
 
     // A new run of the game: the host's build list, the launch scene (with the Purchaser) handing over to the main
-    // menu, the language chosen on the first launch. The store is set up anew, as in a new process.
+    // menu, the language chosen on the first launch.
     void StartGame()
     {
-        typeof(Purchaser).GetField("m_StoreController", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         GameScreen.Start();
         RunUntil(() => Shows("Canvas/Language Selection Window/confirmButton"));
         Click("Canvas/Language Selection Window/confirmButton");
@@ -56,19 +54,6 @@ public class AccountTests : IDisposable
         string message = TextAt(PopUp + "MessageLabel");
         Click(PopUp + "ConfirmButton");
         return message;
-    }
-
-    // The path of a map's element in the maps window, found by its name on the screen.
-    static string MapElement(string mapName)
-    {
-        foreach (string line in TextScreen.Render().Split('\n'))
-        {
-            if (line.StartsWith("[text] ", StringComparison.Ordinal) && line.EndsWith("/mapNameLabel \"" + mapName + "\"", StringComparison.Ordinal))
-            {
-                return line.Substring(7, line.LastIndexOf("/mapNameLabel", StringComparison.Ordinal) - 7) + "/";
-            }
-        }
-        throw new InvalidOperationException("no map " + mapName + " on the screen");
     }
 
     #endregion

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 using static GameScreen;
 
@@ -15,8 +17,12 @@ public class SceneTests : IDisposable
     const string FirstCard = "Canvas/Cards Panel/Small Cards Panel/cardsContainer/Small Card Slot/Small Card View(Clone)";
     const string FirstActionsSet = "Canvas/Cards Panel/Big Card View(Clone)/Actions Set 1";
     const string Menu = "Canvas/Pop Up Gameplay Menu/";
-    const string Winner = "Canvas/End Game Panel/gameResultsContainer/playerResultViewPrefab(Clone)/";
+    const string Winner = "Canvas/End Game Panel/gameResultsContainer/Player Game Result Data View(Clone)/";
     const string Achievements = "Canvas/Achievements Window/";
+    const string Maps = "Canvas/Maps Window/";
+    const string Cards = "Canvas/Cards Panel/";
+    const string Expected = "Canvas/Expected Actions Panel/";
+    const string SettlersCard = "Canvas/Cards Panel/Small Expansion Cards Panel/Settlers Card";
 
     string dataFolder;
 
@@ -47,6 +53,40 @@ public class SceneTests : IDisposable
             }
         }
         return texts;
+    }
+
+    // The path of a scene object on the screen.
+    static string PathOf(Component component)
+    {
+        string path = component.name;
+        for (Transform parent = component.transform.parent; parent != null; parent = parent.parent)
+        {
+            path = parent.name + "/" + path;
+        }
+        return path;
+    }
+
+    static string SmallCard(int index)
+    {
+        return Cards + "Small Cards Panel/cardsContainer/Small Card Slot" + (index > 0 ? "#" + (index + 1) : "") + "/Small Card View(Clone)";
+    }
+
+    // The goods the player's line in the Players Panel shows with the sprite (collected, or taken from a good token).
+    static int GoodsListedFor(string playerName, string sprite)
+    {
+        int listed = 0;
+        foreach (Text line in UnityEngine.Object.FindObjectOfType<PlayersPanel>().GetComponentsInChildren<Text>())
+        {
+            if (line.text.TrimStart('>', ' ').StartsWith(playerName + ":", StringComparison.Ordinal))
+            {
+                foreach (GoodInTierCollectionView good in line.GetComponentsInChildren<GoodInTierCollectionView>())
+                {
+                    Sprite shown = good.transform.Find("mainImage").GetComponent<Image>().sprite;
+                    listed += shown != null && shown.name == sprite ? 1 : 0;
+                }
+            }
+        }
+        return listed;
     }
 
     #endregion
@@ -101,6 +141,74 @@ public class SceneTests : IDisposable
         Click(FirstCard);
         Click(FirstActionsSet);
         EndTheTurn();
+    }
+
+    // Through the bid and the turn pop-ups of a game at one device up to a player's choice of a card.
+    static void PlayUntilACardIsToBeTaken()
+    {
+        RunUntil(() =>
+        {
+            foreach (string button in new[] { Bid + "Bid Control Panel/confirmButton", Bid + "bidResultControlPanel/confirmButton",
+                                              Bid + "selectingFirstPlayerControlPanel/confirmButton", "Canvas/Pop Up Window Player Turn/ConfirmButton" })
+            {
+                if (Shows(button))
+                {
+                    Click(button);
+                    return false;
+                }
+            }
+            return GameState.GameStateInstance.IsCardSelectionOperationExpected && Shows(SmallCard(0));
+        });
+    }
+
+    // The cheapest card of the row that the current player can pay and wants, or -1.
+    static int CheapestCard(Predicate<Card> wanted)
+    {
+        GameState game = GameState.GameStateInstance;
+        int found = -1;
+        for (int i = 0; i < game.NumberOfExposedCards; i++)
+        {
+            if (game.CanCurrentPlayerSelectCard(i) && wanted(game.GetExposedCard(i)) && (found < 0 || game.GetExposedCardCost(i) < game.GetExposedCardCost(found)))
+            {
+                found = i;
+            }
+        }
+        return found;
+    }
+
+    static void TakeCard(int index)
+    {
+        Click(SmallCard(index));
+        Click(FirstActionsSet);
+    }
+
+    // Ends the turn, its actions skipped. The Builders, offered once the player has a good of each kind, are claimed
+    // and build a city at the start; whether they were.
+    static bool EndTheTurnClaimingTheBuilders()
+    {
+        GameState game = GameState.GameStateInstance;
+        string cities = TextAt("Canvas/Current Player Panel/citiesLabel");
+        bool claimed = false;
+        while (Shows("Canvas/End Turn/End Turn Button"))
+        {
+            if (game.GetExpectedActionInfo() != null && game.GetExpectedActionInfo().ActionType == ActionType.DecideIfClaimBuilders)
+            {
+                RunUntil(() => TextAt(PopUp + "MessageLabel") == "Do you want to claim the builders?");
+                Click(PopUp + "ConfirmButton");
+                Assert.Equal("Build a city", TextAt(Expected + "actionsContainer/ActionView(Clone)/Description"));
+                Click(PathOf(game.Board.GetStartRegion().RegionView));
+                Assert.Equal(int.Parse(cities) - 1, int.Parse(TextAt("Canvas/Current Player Panel/citiesLabel")));
+                Assert.True(Listed(Cards + "Small Expansion Cards Panel/Builders Card") && !Shows(Cards + "Small Expansion Cards Panel/Builders Card"));
+                claimed = true;
+            }
+            Click("Canvas/End Turn/End Turn Button");
+            if (Shows(PopUp + "ConfirmButton"))
+            {
+                Assert.Equal("Do you want to skip the remaining actions?", TextAt(PopUp + "MessageLabel"));
+                Click(PopUp + "ConfirmButton");
+            }
+        }
+        return claimed;
     }
 
     void OpenTheGameplayMenu()
@@ -167,9 +275,10 @@ public class SceneTests : IDisposable
         SetUpGame();
         Assert.Equal("GamePlay", SceneManager.GetActiveScene().name);
         Assert.Equal("Alice", TextAt(Bid + "Bid Control Panel/playerLabel"));
+        // A line a player, with his points split into regions, continents and goods.
         List<string> players = TextsUnder("Canvas/Players Panel/");
-        Assert.Equal(3, players.Count);
-        Assert.Contains("Alice: 11 Coins, 0 VP", string.Join("|", players));
+        Assert.Equal(3 * 4, players.Count);
+        Assert.Contains("Alice: 11 Coins, 0 VP|0|0|0", string.Join("|", players));
 
         List<string> titles = new List<string>();
         for (int i = 0; i < 3; i++)
@@ -232,10 +341,10 @@ public class SceneTests : IDisposable
 
         Click(FirstCard);
         Click(FirstActionsSet);
-        RunUntil(() => Shows("Canvas/Expected Actions Panel/actionsContainer/actionLabelPrefab(Clone)"));
+        RunUntil(() => Listed(Expected + "actionsContainer/ActionView(Clone)/Description"));
         Click("Canvas/Undo Button");
 
-        RunUntil(() => Shows(FirstCard) && !Shows("Canvas/Expected Actions Panel/actionsContainer/actionLabelPrefab(Clone)"));
+        RunUntil(() => Shows(FirstCard) && !Listed(Expected + "actionsContainer/ActionView(Clone)/Description"));
         Assert.False(Shows("Canvas/Undo Button"));
         Assert.False(Shows("Canvas/End Turn/End Turn Button"));
         Assert.Equal(money, TextAt("Canvas/Current Player Panel/moneyLabel"));
@@ -323,6 +432,14 @@ public class SceneTests : IDisposable
         RunUntil(() => Shows("Canvas/End Game Panel/backToMenuButton"));
         Assert.Equal("1", TextAt(Winner + "placeLabel"));
         Assert.Equal("Player 0", TextAt(Winner + "playerNameLabel"));
+        // The winner's points split as the board gives them.
+        GameState game = GameState.GameStateInstance;
+        int regions = game.GetPlayersVictoryPoinstForRegions(0), continents = game.GetPlayersVictoryPointsForContinents(0);
+        int goods = game.Players[0].GetVictoryPointFromOwnedGoods(true);
+        Assert.Equal(regions.ToString(), TextAt(Winner + "Points/regionsVictoryPointsText"));
+        Assert.Equal(continents.ToString(), TextAt(Winner + "Points/continentsVictoryPointsText"));
+        Assert.Equal(goods.ToString(), TextAt(Winner + "Points/goodsVictoryPointsText"));
+        Assert.Equal((regions + continents + goods).ToString(), TextAt(Winner + "victoryPointsLabel"));
         Assert.Equal(1, GlobalPrefs.AmountOfWonGames);
 
         Click("Canvas/End Game Panel/backToMenuButton");
@@ -359,5 +476,114 @@ public class SceneTests : IDisposable
         Assert.Contains("[slider 1.00] Canvas/Settings Window/soundFxSlider", screen);
         Assert.Contains("[toggle on] Canvas/Settings Window/colorblindModeToggle", screen);
         Assert.Equal(0.3f, GlobalPrefs.MusicVolume, 3);
+    }
+
+    [Fact]
+    public void ABoughtSeaMapWithTheMountainsPlaysTheShipTheSettlersAndTheBuilders()
+    {
+        StartToMainMenu();
+        for (int message = 0; message < TutorialController.TutorialMessagesCount; message++)
+        {
+            GlobalPrefs.SetTutorialMessageAsShowed(message);
+        }
+        // Map 4 and the expansion bought in the maps window, the store answering paid for the two.
+        StandInStore.MarkPaid(GlobalConsts.GetMapInAppID(4));
+        StandInStore.MarkPaid(GlobalConsts.GetMountainsExpansionInAppID());
+        Click(MainMenu + "newGameButton");
+        string map4 = MapElement("Northern Seas");
+        Click(map4 + "buyMapButton");
+        Click(Maps + "Game Settings Panel/lockedMountainsExpansionButton");
+        Click(Maps + "Game Settings Panel/mountainsExpansionToggle");
+        Click(map4 + "mapButton");
+        Click(Maps + "confirmButton");
+        // Alice and a second player at the same device.
+        RunUntil(() => Shows("Canvas/Input Pop Up Window/inputField"));
+        TypeInto("Canvas/Input Pop Up Window/inputField", "Alice");
+        PlayerLoop.RunFor(0.5f);
+        Click("Canvas/Players Window/Players List/Player List Element(Clone)#2/playerTypeDecreaseButton");
+        Click("Canvas/Players Window/confirmButton");
+        PlayUntilACardIsToBeTaken();
+
+        GameState game = GameState.GameStateInstance;
+        Assert.True(game.SeaMapRulesApplied && game.MountainsBuildersSettlersGame);
+        Assert.Contains(game.Board.GetRegions(), region => region.MountainToken);
+        foreach (Region region in game.Board.GetRegions())
+        {
+            Assert.Equal(region.MountainToken, region.RegionView.transform.Find("Mountain Token PositionMarker").gameObject.activeSelf);
+        }
+        Transform settlersCost = UnityEngine.Object.FindObjectOfType<SmallSettlersCardView>().transform.Find("cardCostIcon");
+        Assert.True(settlersCost.gameObject.activeInHierarchy);
+
+        // The first player collects a good of each kind for the Builders; the other takes a ship (offered on two
+        // turns) and the Settlers.
+        int collector = game.CurrentPlayer.ID;
+        string collectorName = game.CurrentPlayer.Name;
+        int shipsOffered = 0;
+        bool settlersUsed = false, buildersClaimed = false;
+        while (!(buildersClaimed && settlersUsed && shipsOffered == 2))
+        {
+            PlayUntilACardIsToBeTaken();
+            Assert.False(game.IsCurrentGameEnded);
+            PlayerInfo player = game.CurrentPlayer;
+            int shipCard = CheapestCard(card => card.ActionsInfo[0].ActionType == ActionType.MoveArmies && card.ActionsInfo[0].Amount >= 2);
+            int settlersCard = CheapestCard(card => card.ActionsInfo[0].ActionType == ActionType.PlaceNewArmies);
+            if (player.ID == collector)
+            {
+                bool first = player.OwnedGoods.Count == 0;
+                TakeCard(Math.Max(0, CheapestCard(card => card.GoodInfo.GoodType >= GoodType.Tree
+                                                         && GoodInfo.GetAmountOfGoodInCollection(player.OwnedGoods, card.GoodInfo.GoodType) == 0)));
+                if (first)
+                {
+                    Assert.Equal(player.OwnedGoods[0].Amount, GoodsListedFor(collectorName, "goods_progress"));
+                }
+                buildersClaimed |= EndTheTurnClaimingTheBuilders();
+            }
+            else if (shipsOffered < 2 && shipCard >= 0)
+            {
+                TakeCard(shipCard);
+                Assert.Equal("Move armies", TextAt(Expected + "actionsContainer/ActionView(Clone)/Description"));
+                Assert.True(Shows(Expected + "addShipButton"));
+                if (shipsOffered++ == 0)
+                {
+                    // For a coin the move goes over water too: one army over land, then on over the sea.
+                    string coins = TextAt("Canvas/Current Player Panel/moneyLabel");
+                    Click(Expected + "addShipButton");
+                    Assert.Equal("Move armies over land or water", TextAt(Expected + "actionsContainer/ActionView(Clone)/Description"));
+                    Assert.False(Listed(Expected + "addShipButton"));
+                    Assert.Equal(int.Parse(coins) - 1, int.Parse(TextAt("Canvas/Current Player Panel/moneyLabel")));
+                    Region start = game.Board.GetStartRegion();
+                    Region land = start.GetListOfNeighbours(false).Find(region => !region.MountainToken);
+                    Region sea = land.GetListOfNeighbours(true).Find(region => !land.GetListOfNeighbours(false).Contains(region));
+                    Click(PathOf(start.RegionView));
+                    Click(PathOf(land.RegionView));
+                    Click(PathOf(land.RegionView));
+                    Click(PathOf(sea.RegionView));
+                    Assert.Equal("1", TextAt(PathOf(sea.RegionView) + "/Troops/Amount"));
+                }
+                buildersClaimed |= EndTheTurnClaimingTheBuilders();
+            }
+            else if (!settlersUsed && settlersCard >= 0)
+            {
+                // The Settlers: 2 coins to the other player, whose cities may take this turn's new armies.
+                TakeCard(settlersCard);
+                string coins = TextAt("Canvas/Current Player Panel/moneyLabel");
+                int collectorCoins = game.Players[collector].Money;
+                Click(SettlersCard);
+                Click(Cards + "Big Settlers Card(Clone)/Actions Set 1");
+                Click("Canvas/Choose Player Panel/" + collectorName);
+                Assert.Equal(int.Parse(coins) - 2, int.Parse(TextAt("Canvas/Current Player Panel/moneyLabel")));
+                Assert.Contains(collectorName + ": " + (collectorCoins + 2) + " Coins", string.Join("|", TextsUnder("Canvas/Players Panel/")));
+                Assert.True(Listed(SettlersCard) && !Shows(SettlersCard));
+                Assert.False(settlersCost.gameObject.activeInHierarchy);
+                settlersUsed = true;
+                buildersClaimed |= EndTheTurnClaimingTheBuilders();
+            }
+            else
+            {
+                TakeCard(0);
+                buildersClaimed |= EndTheTurnClaimingTheBuilders();
+            }
+        }
+        Assert.DoesNotContain("'costIcon' is inactive", GameScreen.Errors);
     }
 }

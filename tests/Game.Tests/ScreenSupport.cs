@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -37,11 +38,13 @@ static class GameScreen
         }
     }
 
-    // A new run of the game: the host's build list (registered once per process), the launch scene loaded. Its web
-    // requests (the main menu's news check) go to a closed loopback port, so no traffic leaves the machine.
+    // A new run of the game: the host's build list (registered once per process), the launch scene loaded, the store
+    // set up anew as in a new process. Its web requests (the main menu's news check) go to a closed loopback port, so
+    // no traffic leaves the machine.
     public static void Start()
     {
         Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:9");
+        typeof(Purchaser).GetField("m_StoreController", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         if (!scenesRegistered)
         {
             Program.RegisterScenes();
@@ -111,6 +114,19 @@ static class GameScreen
             }
         }
         return null;
+    }
+
+    // The path of a map's element in the maps window, found by its name on the screen.
+    public static string MapElement(string mapName)
+    {
+        foreach (string line in TextScreen.Render().Split('\n'))
+        {
+            if (line.StartsWith("[text] ", StringComparison.Ordinal) && line.EndsWith("/mapNameLabel \"" + mapName + "\"", StringComparison.Ordinal))
+            {
+                return line.Substring(7, line.LastIndexOf("/mapNameLabel", StringComparison.Ordinal) - 7) + "/";
+            }
+        }
+        throw new InvalidOperationException("no map " + mapName + " on the screen");
     }
 
     // Clicks the control once it is shown and usable.

@@ -18,15 +18,13 @@ public class ExpectedActionsPanel : EdgePinedPanel
     [SerializeField]
     private RectTransform actionsContainer;
     [SerializeField]
-    private Text actionLabelPrefab;
+    private ActionView actionViewPrefab;
     [SerializeField]
     private Button addShipButton;
     [SerializeField]
     private Button skipActionButton;
 
-    private List<Text> actionLabels = new List<Text>();
-
-    private const int addShipCost = 1;
+    private List<ActionView> actionViews = new List<ActionView>();
 
     protected override void Awake()
     {
@@ -45,24 +43,26 @@ public class ExpectedActionsPanel : EdgePinedPanel
     public void SetupWindow(List<ActionInfo> expectedActions, PlayerColor color, bool interactable)
     {
         playerColorImage.color = GlobalConsts.GetColorFromPlayerColor(color);
+        // Shown as on the cards; the Builders decision is asked by its pop-up.
+        List<ActionInfo> shownActions = expectedActions.FindAll(action => action.ActionType != ActionType.DecideIfClaimBuilders);
 
-        for (int i = 0; i < expectedActions.Count; i++)
+        for (int i = 0; i < shownActions.Count; i++)
         {
-            if (actionLabels.Count == i)
+            if (actionViews.Count == i)
             {
-                actionLabels.Add(Instantiate(actionLabelPrefab, actionsContainer, false));
+                actionViews.Add(Instantiate(actionViewPrefab, actionsContainer, false));
             }
 
-            actionLabels[i].text = string.Format("{0} x{1}", expectedActions[i].ActionType, expectedActions[i].Amount);
+            actionViews[i].Setup(shownActions[i]);
         }
 
-        for (int i = actionLabels.Count - 1; i >= expectedActions.Count; i--)
+        for (int i = actionViews.Count - 1; i >= shownActions.Count; i--)
         {
-            Destroy(actionLabels[i].gameObject);
-            actionLabels.RemoveAt(i);
+            Destroy(actionViews[i].gameObject);
+            actionViews.RemoveAt(i);
         }
 
-        addShipButton.gameObject.SetActive(canCurrentPlayerAddShip(expectedActions));
+        addShipButton.gameObject.SetActive(GameState.GameStateInstance.CanCurrentPlayerAddShip());
         addShipButton.interactable = interactable;
         skipActionButton.interactable = interactable;
     }
@@ -83,18 +83,6 @@ public class ExpectedActionsPanel : EdgePinedPanel
         {
             startPanelVisibleAnimation(false);
         }
-    }
-
-    // On sea maps a ship (for a coin, once a turn) turns the card's land movement into a movement over water.
-    private static bool canCurrentPlayerAddShip(List<ActionInfo> expectedActions)
-    {
-        GameState gameState = GameState.GameStateInstance;
-        PlayerInfo player = gameState.CurrentPlayer;
-
-        return gameState.SeaMapRulesApplied
-            && !player.PlayerUsedAddShipToRegularMovementAction
-            && player.Money >= addShipCost
-            && ActionInfo.IncludesActionType(ActionType.MoveArmies, expectedActions);
     }
 
     private void OnAddShipButtonClicked()

@@ -3,8 +3,9 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The list of all players with their coins and victory points; the current player is marked, the surrendered
-/// ones are dimmed. Goods taken with a card fly to the current player's line.
+/// The list of all players with their coins and victory points (split into regions, continents and goods) and their
+/// goods; the current player is marked, the surrendered ones are dimmed. Goods taken with a card fly to the current
+/// player's line.
 /// </summary>
 public class PlayersPanel : MonoBehaviour
 {
@@ -35,6 +36,8 @@ public class PlayersPanel : MonoBehaviour
 
                 playerLines[i].text = getPlayerLineText(players[i], gameState);
                 playerLines[i].color = lineColor;
+                playerLines[i].GetComponentInChildren<PlayerVictoryPointsView>().Refresh(players[i]);
+                playerLines[i].GetComponentInChildren<PlayerVictoryPointsAndGoodsView>().Refresh(players[i]);
             }
 
             for (int i = playerLines.Count - 1; i >= players.Length; i--)

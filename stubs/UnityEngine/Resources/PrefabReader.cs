@@ -191,9 +191,11 @@ namespace UnityEngine
                 return Serializer.Placeholder(t, (string)token);
             }
             JObject obj = token as JObject;
-            string path = obj == null ? null : (string)obj["ref"];
+            string prefab = obj == null ? null : (string)obj["prefab"];
+            string path = obj == null ? null : prefab ?? (string)obj["ref"];
             if (path == null) throw new InvalidDataException(ctx.file + ": " + where + " needs {\"ref\": path}");
-            GameObject target = Find(ctx.root, path);
+            // {"prefab": path}: another prefab file, as the inspector references a prefab asset.
+            GameObject target = prefab != null ? Resources.Load<GameObject>(prefab) : Find(ctx.root, path);
             if (target == null) throw new InvalidDataException(ctx.file + ": " + where + ": no object '" + path + "'");
             if (t == typeof(GameObject) || t == typeof(Object)) return target;
             if (typeof(Transform).IsAssignableFrom(t))

@@ -556,6 +556,14 @@ public class GameState
     }
 
     /// <summary>
+    /// On sea maps a ship (once a turn, for a coin) turns the expected MoveArmies into MoveArmiesOverWater.
+    /// </summary>
+    public bool CanCurrentPlayerAddShip()
+    {
+        return state.SeaMapRulesApplied && !state.Turn.ShipUsed && hasExpectedAction(ActionType.MoveArmies) && CurrentPlayer.Money >= shipCost;
+    }
+
+    /// <summary>
     /// Settlers: in a game with the expansion, once per game, during the player's turn while PlaceNewArmies is expected, for 2 coins.
     /// </summary>
     public bool CanPlayerSelectSettlersCard(int playerId, bool ignoreMoney)
@@ -988,7 +996,7 @@ public class GameState
     private bool addShip()
     {
         TurnState turn = state.Turn;
-        if (!state.SeaMapRulesApplied || turn.ShipUsed || !hasExpectedAction(ActionType.MoveArmies) || CurrentPlayer.Money < shipCost)
+        if (!CanCurrentPlayerAddShip())
         {
             return false;
         }
