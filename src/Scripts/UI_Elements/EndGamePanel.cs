@@ -91,8 +91,9 @@ public class EndGamePanel : EdgePinedPanel
         PlayerInfo[] playersByPlace = gameState.GetPlayerInWinOrderInSet(out results);
 
         setResultsTitleLabel.text = string.Format("\u03a3 {0}/{1}", playersByPlace[0].FinishedGamesResultsCount, gameState.GamesAmountInSet);
-        setupResultViews(setResultViews, setResultsContainer, playersByPlace, results);
+        // Shown first: the views made in it wake up with it.
         setSetResultVisible(true);
+        setupResultViews(setResultViews, setResultsContainer, playersByPlace, results);
     }
 
     public void HideEndPanelGame()
