@@ -112,7 +112,6 @@ public class AccountTests : IDisposable
         Assert.Equal("alice", TextAt(Account + "usernameLabel"));
         Assert.Equal("alice@example.com", TextAt(Account + "emailLabel"));
         Assert.Equal("Alice", MultiplayerHelper.Instance.DisplayName);
-        Assert.DoesNotContain("Exception", GameScreen.Errors);
     }
 
     [Fact]
@@ -145,7 +144,7 @@ public class AccountTests : IDisposable
     public void PurchasesAnsweredUnpaidLeaveTheMapsAndTheExpansionLocked()
     {
         Click("Canvas/Main Menu/newGameButton");
-        string map4 = MapElement("Northern Seas");
+        string map4 = ElementShowing("mapNameLabel", "Northern Seas");
 
         Click(map4 + "buyMapButton");
         Assert.Equal("Purchase Failed. Reson: PaymentDeclined", PopUpMessage());
@@ -168,15 +167,14 @@ public class AccountTests : IDisposable
         Click("Canvas/Main Menu/newGameButton");
         StandInStore.MarkPaid(GlobalConsts.GetMapInAppID(4));
 
-        Click(MapElement("Northern Seas") + "buyMapButton");
+        Click(ElementShowing("mapNameLabel", "Northern Seas") + "buyMapButton");
         RunUntil(() => GlobalConsts.IsMapBought(4));
 
-        string map4 = MapElement("Northern Seas");
+        string map4 = ElementShowing("mapNameLabel", "Northern Seas");
         Assert.False(Listed(map4 + "lockButton"));
         Assert.False(Listed(map4 + "buyMapButton"));
         Assert.False(Listed(PopUp + "MessageLabel"));
         Assert.False(GlobalConsts.IsMapBought(5));
-        Assert.True(Shows(MapElement("Highlands") + "lockButton"));
-        Assert.DoesNotContain("Exception", GameScreen.Errors);
+        Assert.True(Shows(ElementShowing("mapNameLabel", "Highlands") + "lockButton"));
     }
 }

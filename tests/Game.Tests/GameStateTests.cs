@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -57,11 +56,13 @@ public class GameStateTests
             if (index < 0 || !game.CanCurrentPlayerSelectCard(index)) return false;
             Card card = cards[index];
             int money = game.CurrentPlayer.Money;
+            int goodsLeft = game.GetNumberOfGoodsLeftOfType(card.GoodInfo.GoodType, false);
 
             Assert.False(game.SelectCard(1, index));
             Assert.True(game.SelectCard(0, index));
             Assert.Equal(money - game.GetExposedCardCost(index), game.CurrentPlayer.Money);
             Assert.Equal(card.GoodInfo.Amount, game.CurrentPlayer.GetAmountOfGood(card.GoodInfo.GoodType));
+            Assert.Equal(goodsLeft - card.GoodInfo.Amount, game.GetNumberOfGoodsLeftOfType(card.GoodInfo.GoodType, false));
             Assert.Null(game.GetExposedCardsList()[index]);
             Assert.False(game.IsCardSelectionOperationExpected);
             Assert.True(game.IsActionsSetSelectionOperationExpected);
@@ -573,22 +574,5 @@ public class GameStateTests
             Assert.Equal(0, game.Players[0].GetAmountOfGood(token, true));
             return true;
         });
-    }
-
-    [Fact]
-    public void RulesTables()
-    {
-        Assert.Equal(new[] { 14, 11, 9, 8 }, new[] { 2, 3, 4, 5 }.Select(GameState.GetStartMoneyForPlayersNumber));
-        Assert.Equal(new[] { 13, 10, 8, 7 }, new[] { 2, 3, 4, 5 }.Select(GameState.GetRoundsAmountForPlayersNumber));
-        GameState game = Games.New(2, seed: 1);
-        Assert.Equal(new[] { 0, 1, 1, 2, 2, 3 }, new[] { 0, 1, 2, 3, 4, 5 }.Select(game.GetExposedCardCost));
-        Assert.Equal(0, game.GetExposedCardCost(6));
-        Assert.Equal(5, GameState.GetBuildersGoodsCollection().Count);
-        Assert.Equal(ActionType.BuildCity, GameState.BuildersCardAction.ActionType);
-        Assert.Equal(ActionType.AddSettlersToActions, Assert.Single(GameState.SettlersCardActionsSet).ActionType);
-        // Deck and face-up cards hold all goods of the game.
-        int trees = 0;
-        foreach (Card card in new Deck(2).Cards) if (card.GoodInfo.GoodType == GoodType.Tree) trees += card.GoodInfo.Amount;
-        Assert.Equal(trees, game.GetNumberOfGoodsLeftOfType(GoodType.Tree, false));
     }
 }

@@ -187,11 +187,6 @@ public class OnlineTests : IDisposable
         return events.FindLast(e => e.Code == code);
     }
 
-    void AssertNoExceptionLogged()
-    {
-        Assert.DoesNotContain("Exception", GameScreen.Errors);
-    }
-
     #endregion
 
     [Fact]
@@ -223,7 +218,6 @@ public class OnlineTests : IDisposable
         Assert.Equal("Anna", bob.CurrentRoom.Players[1].NickName);
         Assert.Equal(1, bob.CurrentRoom.CustomProperties["pc0"]);
         Assert.Equal(true, bob.CurrentRoom.CustomProperties["r1"]);
-        AssertNoExceptionLogged();
     }
 
     [Fact]
@@ -250,7 +244,6 @@ public class OnlineTests : IDisposable
         RunUntil(() => TextAt(RoomWindow + "roomNameLabel") == "Bob's table");
         RunUntil(() => bob.CurrentRoom.PlayerCount == 2);
         Assert.Equal("Anna", bob.CurrentRoom.Players[2].NickName);
-        AssertNoExceptionLogged();
     }
 
     [Fact]
@@ -303,7 +296,6 @@ public class OnlineTests : IDisposable
         Assert.Equal(0, annaTurn.SelectedActionCardId);
         Assert.Equal(2, bob.CurrentRoom.CustomProperties["t"]);
         Assert.Equal("Bob", bob.CurrentRoom.CustomProperties["tn"]);
-        AssertNoExceptionLogged();
     }
 
     [Fact]
@@ -346,7 +338,6 @@ public class OnlineTests : IDisposable
         List<ChatMessageInfo> history;
         Assert.True(MultiplayerHelper.Instance.GetRoomChatHistory(out history));
         Assert.Equal(new[] { "Hi Bob", "Hi Anna" }, history.ConvertAll(m => m.Message));
-        AssertNoExceptionLogged();
     }
 
     [Fact]
@@ -365,7 +356,6 @@ public class OnlineTests : IDisposable
         Assert.Contains(Localization.Get("GameFullKey"), TextAt(PopUp + "MessageLabel"));
         Assert.False(MultiplayerHelper.Instance.IsConnectedAndInRoom);
         Assert.Equal(2, bob.CurrentRoom.PlayerCount);
-        AssertNoExceptionLogged();
     }
 
     [Fact]
@@ -382,7 +372,6 @@ public class OnlineTests : IDisposable
         PlayerLoop.RunFor(1f);
         Assert.False(MultiplayerHelper.Instance.IsConnectedAndInRoom);
         Assert.Equal(1, bob.CurrentRoom.PlayerCount);
-        AssertNoExceptionLogged();
     }
 
     [Fact]
@@ -401,6 +390,5 @@ public class OnlineTests : IDisposable
         RunUntil(() => Shows(PopUp + "MessageLabel"));
         Assert.Contains(Localization.Get("GameDoesNotExistKey"), TextAt(PopUp + "MessageLabel"));
         Assert.False(MultiplayerHelper.Instance.IsConnectedAndInRoom);
-        AssertNoExceptionLogged();
     }
 }

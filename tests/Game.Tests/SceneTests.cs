@@ -182,7 +182,7 @@ public class SceneTests : IDisposable
         Click(FirstActionsSet);
     }
 
-    // Ends the turn, its actions skipped. The Builders, offered once the player has a good of each kind, are claimed
+    // Ends the turn, its actions skipped in the expected actions panel. The Builders, offered once the player has a good of each kind, are claimed
     // and build a city at the start; whether they were.
     static bool EndTheTurnClaimingTheBuilders()
     {
@@ -198,8 +198,14 @@ public class SceneTests : IDisposable
                 Assert.Equal("Build a city", TextAt(Expected + "actionsContainer/ActionView(Clone)/Description"));
                 Click(PathOf(game.Board.GetStartRegion().RegionView));
                 Assert.Equal(int.Parse(cities) - 1, int.Parse(TextAt("Canvas/Current Player Panel/citiesLabel")));
+                Assert.Equal("1", TextAt(PathOf(game.Board.GetStartRegion().RegionView) + "/City(Clone)/Amount"));
                 Assert.True(Listed(Cards + "Small Expansion Cards Panel/Builders Card") && !Shows(Cards + "Small Expansion Cards Panel/Builders Card"));
                 claimed = true;
+            }
+            else if (Shows(Expected + "skipActionButton"))
+            {
+                Click(Expected + "skipActionButton");
+                continue;
             }
             Click("Canvas/End Turn/End Turn Button");
             if (Shows(PopUp + "ConfirmButton"))
@@ -209,6 +215,26 @@ public class SceneTests : IDisposable
             }
         }
         return claimed;
+    }
+
+    // The tutorial's messages marked as seen.
+    static void SkipTheTutorial()
+    {
+        for (int message = 0; message < TutorialController.TutorialMessagesCount; message++)
+        {
+            GlobalPrefs.SetTutorialMessageAsShowed(message);
+        }
+    }
+
+    // A game of players at one device saved, the game left to go on from the main menu's Continue.
+    void SaveForContinue(GameState game)
+    {
+        dataFolder = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
+        SkipTheTutorial();
+        GameDataManager.MakeAutoSave();
+        PlayerLoop.Reset();
+        StartToMainMenu();
+        Click(MainMenu + "continueGameButton");
     }
 
     void OpenTheGameplayMenu()
@@ -231,21 +257,12 @@ public class SceneTests : IDisposable
                 Games.PlayCheapTurn(game);
                 continue;
             }
+            // The hard AI's turn on a copy of the board reaches the game's board as an online turn does, in its saved form.
             Board copy = game.Board.GetLogicCopyOfBoard();
             ComplexPlayerTurnInfo turn = AIAlgorithmer.GetAIOfType(PlayerType.AIHard, 0, copy).getMove();
-            foreach (MoveInfo move in turn.DoneMoves)
-            {
-                if (move.ActionData != null && move.ActionData.TargetRegion != null)
-                {
-                    move.ActionData.TargetRegion = game.Board.GetRegion(move.ActionData.TargetRegion.GetFullRegionID());
-                }
-                if (move.ActionData != null && move.ActionData.SourceRegion != null)
-                {
-                    move.ActionData.SourceRegion = game.Board.GetRegion(move.ActionData.SourceRegion.GetFullRegionID());
-                }
-            }
+            string sent = GameDataManager.ConvertPlayerTurnInfoToFormatedString(turn);
             UnityEngine.Object.Destroy(copy.gameObject);
-            Games.Replay(game, turn);
+            Games.Replay(game, GameDataManager.GetPlayerTurnInfoFromFormatedString(sent));
         }
         Assert.True(game.GetPlayersVictoryPoints(0) > game.GetPlayersVictoryPoints(1) + 5);
         Assert.True(game.GetPlayersVictoryPoints(0) > game.GetPlayersVictoryPoints(2) + 5);
@@ -467,7 +484,17 @@ public class SceneTests : IDisposable
         Assert.Equal("set Canvas/Settings Window/musicSlider", TextScreen.Execute("type Canvas/Settings Window/musicSlider 0.3"));
         Assert.Contains("[toggle off] Canvas/Settings Window/colorblindModeToggle", TextScreen.Render());
         Click("Canvas/Settings Window/colorblindModeToggle");
+        Click("Canvas/Settings Window/force60FPSToggle");
         Click("Canvas/Settings Window/backButton");
+        // The game set up last, with good tokens, is offered again.
+        Click(MainMenu + "newGameButton");
+        Click("Canvas/Maps Window/Game Settings Panel/goodsTokensToggle");
+        Click("Canvas/Maps Window/confirmButton");
+        RunUntil(() => Shows("Canvas/Input Pop Up Window/inputField"));
+        TypeInto("Canvas/Input Pop Up Window/inputField", "Alice");
+        PlayerLoop.RunFor(0.5f);
+        Click("Canvas/Players Window/confirmButton");
+        RunUntil(() => Shows(Bid + "Bid Control Panel/confirmButton"));
 
         Restart();
         Click(MainMenu + "settingsButton");
@@ -475,22 +502,27 @@ public class SceneTests : IDisposable
         Assert.Contains("[slider 0.30] Canvas/Settings Window/musicSlider", screen);
         Assert.Contains("[slider 1.00] Canvas/Settings Window/soundFxSlider", screen);
         Assert.Contains("[toggle on] Canvas/Settings Window/colorblindModeToggle", screen);
-        Assert.Equal(0.3f, GlobalPrefs.MusicVolume, 3);
+        Assert.Contains("[toggle off] Canvas/Settings Window/force60FPSToggle", screen);
+        Assert.Equal(0.3f, GameObject.Find("Music").GetComponent<AudioSource>().volume, 3);
+        Assert.Equal(30, Application.targetFrameRate);
+        Click("Canvas/Settings Window/backButton");
+        Click(MainMenu + "newGameButton");
+        Assert.Contains("[toggle on] Canvas/Maps Window/Game Settings Panel/goodsTokensToggle", TextScreen.Render());
+        Click("Canvas/Maps Window/confirmButton");
+        Assert.Equal("Alice", TextAt("Canvas/Players Window/Players List/Player List Element(Clone)/playerNameInput"));
+        Assert.True(Shows("Canvas/Players Window/Players List/Player List Element(Clone)#2/playerNameInput"));
     }
 
     [Fact]
     public void ABoughtSeaMapWithTheMountainsPlaysTheShipTheSettlersAndTheBuilders()
     {
         StartToMainMenu();
-        for (int message = 0; message < TutorialController.TutorialMessagesCount; message++)
-        {
-            GlobalPrefs.SetTutorialMessageAsShowed(message);
-        }
+        SkipTheTutorial();
         // Map 4 and the expansion bought in the maps window, the store answering paid for the two.
         StandInStore.MarkPaid(GlobalConsts.GetMapInAppID(4));
         StandInStore.MarkPaid(GlobalConsts.GetMountainsExpansionInAppID());
         Click(MainMenu + "newGameButton");
-        string map4 = MapElement("Northern Seas");
+        string map4 = ElementShowing("mapNameLabel", "Northern Seas");
         Click(map4 + "buyMapButton");
         Click(Maps + "Game Settings Panel/lockedMountainsExpansionButton");
         Click(Maps + "Game Settings Panel/mountainsExpansionToggle");
@@ -585,5 +617,70 @@ public class SceneTests : IDisposable
             }
         }
         Assert.DoesNotContain("'costIcon' is inactive", GameScreen.Errors);
+    }
+
+    [Fact]
+    public void ASetOfThreeGamesEndsWithTheResultsOfTheSet()
+    {
+        // Two players at one device, the last turn of the set's third game left.
+        GameState saved = Games.New(2, seed: 5, gamesInSet: 3);
+        for (int played = 0; played < 2; played++)
+        {
+            Games.Start(saved);
+            while (!saved.IsCurrentGameEnded)
+            {
+                Games.PlayCheapTurn(saved);
+            }
+            saved.StartNewGameInSet();
+        }
+        Games.Start(saved);
+        while (saved.RoundNumber < saved.RoundsAmount || saved.CurrentPlayer.ID != 1)
+        {
+            Games.PlayCheapTurn(saved);
+        }
+        SaveForContinue(saved);
+
+        PlayUntilACardIsToBeTaken();
+        TakeTheFirstCardAndEndTheTurn();
+        RunUntil(() => Shows("Canvas/End Game Panel/backToMenuButton"));
+        Assert.Equal("3/3", TextAt("Canvas/End Game Panel/gameResultsTitleLabel"));
+        Assert.Equal("\u03a3 3/3", TextAt("Canvas/End Game Panel/setResultsTitleLabel"));
+        Assert.False(Listed("Canvas/End Game Panel/nextGameButton"));
+        // Each player's line of the set sums his three games.
+        foreach (PlayerInfo player in GameState.GameStateInstance.Players)
+        {
+            string line = ElementShowing("playerNameLabel", player.Name, "Canvas/End Game Panel/setResultsContainer/");
+            Assert.Equal(player.GetGameResult(0).TotalVPs + player.GetGameResult(1).TotalVPs + player.GetGameResult(2).TotalVPs,
+                         int.Parse(TextAt(line + "victoryPointsLabel")));
+        }
+    }
+
+    [Fact]
+    public void AfterASurrenderTheBidWinnerChoosesWhoStarts()
+    {
+        // Three players at one device; the first has surrendered before the bid.
+        GameState saved = Games.New(3, seed: 3);
+        Assert.True(saved.MarkPlayerAsSurrendered(0));
+        SaveForContinue(saved);
+
+        // Player 1 bids nothing, Player 2 raises the bid to 1.
+        Click(Bid + "Bid Control Panel/confirmButton");
+        RunUntil(() => TextAt(Bid + "Bid Control Panel/playerLabel") == "Player 2");
+        Click(Bid + "Bid Control Panel/increaseButton");
+        Click(Bid + "Bid Control Panel/increaseButton");
+        Click(Bid + "Bid Control Panel/decreaseButton");
+        Assert.Equal("1", TextAt(Bid + "Bid Control Panel/currentBidLevelLabel"));
+        Click(Bid + "Bid Control Panel/confirmButton");
+
+        // The winner picks Player 1 in the order view, the only other player in the game, and confirms him.
+        RunUntil(() => Shows(Bid + "bidResultControlPanel/confirmButton"));
+        Assert.Equal("Player 2 won the bid", TextAt(Bid + "bidResultControlPanel/playerLabel"));
+        Assert.False(Listed(Bid + "Order View/Player Order View(Clone)#3/playerButton"));
+        Click(ElementShowing("playerNameLabel", "Player 1", Bid) + "playerButton");
+        RunUntil(() => Shows(Bid + "selectingFirstPlayerControlPanel/confirmButton"));
+        Assert.Equal("Player 2: choose who starts the game", TextAt(Bid + "selectingFirstPlayerControlPanel/playerLabel"));
+        Click(Bid + "selectingFirstPlayerControlPanel/confirmButton");
+        PlayUntilACardIsToBeTaken();
+        Assert.Equal("Player 1", TextAt("Canvas/Current Player Panel/playerNameLabel"));
     }
 }

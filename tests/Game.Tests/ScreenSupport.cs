@@ -29,6 +29,7 @@ static class GameScreen
         Console.SetError(errors);
     }
 
+    // Ends the capture; a test fails when the game logged an exception meanwhile.
     public static void RestoreErrors()
     {
         if (previousErrorWriter != null)
@@ -36,6 +37,7 @@ static class GameScreen
             Console.SetError(previousErrorWriter);
             previousErrorWriter = null;
         }
+        Assert.DoesNotContain("Exception", errors.ToString());
     }
 
     // A new run of the game: the host's build list (registered once per process), the launch scene loaded, the store
@@ -45,6 +47,7 @@ static class GameScreen
     {
         Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:9");
         typeof(Purchaser).GetField("m_StoreController", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        screenLines = null;
         if (!scenesRegistered)
         {
             Program.RegisterScenes();
@@ -82,6 +85,20 @@ static class GameScreen
         Assert.True(condition(), "timed out in scene " + SceneManager.GetActiveScene().name + "; screen:\n" + TextScreen.Render() + "\nerrors:\n" + errors);
     }
 
+    static string[] screenLines;
+    static int screenFrame;
+
+    // The screen's lines, rendered once a frame (anew after a command of these helpers).
+    static string[] ScreenLines()
+    {
+        if (screenLines == null || screenFrame != Time.frameCount)
+        {
+            screenLines = TextScreen.Render().Split('\n');
+            screenFrame = Time.frameCount;
+        }
+        return screenLines;
+    }
+
     // A usable control or a shown text at the path.
     public static bool Shows(string path)
     {
@@ -91,7 +108,7 @@ static class GameScreen
     // Anything on the screen at the path (with usableOnly, not a disabled control).
     public static bool Listed(string path, bool usableOnly = false)
     {
-        foreach (string line in TextScreen.Render().Split('\n'))
+        foreach (string line in ScreenLines())
         {
             if (!(usableOnly && line.Contains(" disabled] ")) && (line.EndsWith("] " + path, StringComparison.Ordinal) || line.Contains("] " + path + " \"")))
             {
@@ -104,7 +121,7 @@ static class GameScreen
     // The text shown at the path (a label or a control's caption), or null.
     public static string TextAt(string path)
     {
-        foreach (string line in TextScreen.Render().Split('\n'))
+        foreach (string line in ScreenLines())
         {
             int start = line.IndexOf("] " + path + " \"", StringComparison.Ordinal);
             if (line.StartsWith("[", StringComparison.Ordinal) && start > 0 && line.IndexOf("] ", StringComparison.Ordinal) == start)
@@ -116,17 +133,17 @@ static class GameScreen
         return null;
     }
 
-    // The path of a map's element in the maps window, found by its name on the screen.
-    public static string MapElement(string mapName)
+    // The path of the element (a map in the maps window, a player's line of results) under the path whose label shows the text.
+    public static string ElementShowing(string label, string text, string under = "")
     {
-        foreach (string line in TextScreen.Render().Split('\n'))
+        foreach (string line in ScreenLines())
         {
-            if (line.StartsWith("[text] ", StringComparison.Ordinal) && line.EndsWith("/mapNameLabel \"" + mapName + "\"", StringComparison.Ordinal))
+            if (line.StartsWith("[text] " + under, StringComparison.Ordinal) && line.EndsWith("/" + label + " \"" + text + "\"", StringComparison.Ordinal))
             {
-                return line.Substring(7, line.LastIndexOf("/mapNameLabel", StringComparison.Ordinal) - 7) + "/";
+                return line.Substring(7, line.LastIndexOf("/" + label, StringComparison.Ordinal) - 7) + "/";
             }
         }
-        throw new InvalidOperationException("no map " + mapName + " on the screen");
+        throw new InvalidOperationException("no " + label + " " + text + " on the screen");
     }
 
     // Clicks the control once it is shown and usable.
@@ -134,6 +151,7 @@ static class GameScreen
     {
         RunUntil(() => Shows(path), between: between);
         Assert.StartsWith("clicked", TextScreen.Execute("click " + path));
+        screenLines = null;
         PlayerLoop.RunFor(0.5f);
     }
 
@@ -154,5 +172,6 @@ static class GameScreen
     public static void TypeInto(string path, string text)
     {
         Assert.StartsWith("typed", TextScreen.Execute("type " + path + " " + text));
+        screenLines = null;
     }
 }

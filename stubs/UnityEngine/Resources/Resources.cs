@@ -11,19 +11,14 @@ namespace UnityEngine
         static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
         static readonly string[] textExtensions = { ".txt", ".csv", ".json" };
 
-        // Stand-in only: the folder read by Load. Default: "Resources" beside Stubs.dll, else src/Resources found
-        // walking up from the current directory.
-        public static string ResourcesRoot
+        // The folder read by Load: "Resources" beside Stubs.dll, else src/Resources found walking up from the current
+        // directory.
+        static string ResourcesRoot
         {
             get
             {
                 if (root == null) root = DefaultRoot();
                 return root;
-            }
-            set
-            {
-                root = value;
-                lock (loaded) loaded.Clear();
             }
         }
 
