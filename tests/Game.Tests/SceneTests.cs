@@ -182,8 +182,8 @@ public class SceneTests : IDisposable
         Click(FirstActionsSet);
     }
 
-    // Ends the turn, its actions skipped in the expected actions panel. The Builders, offered once the player has a good of each kind, are claimed
-    // and build a city at the start; whether they were.
+    // Ends the turn, its actions skipped in the expected actions panel. The Builders, offered once the player has a good
+    // of each kind, are claimed and build a city at the start; whether they were.
     static bool EndTheTurnClaimingTheBuilders()
     {
         GameState game = GameState.GameStateInstance;
