@@ -93,6 +93,32 @@ public class SceneTests : IDisposable
 
     #region game steps
 
+    // The steps of the tutorial and the bid, each confirmed as it comes.
+    static readonly string[] TutorialAndBidSteps = { Tutorial + "confirmButton", Bid + "Bid Control Panel/confirmButton",
+                                                     Bid + "bidResultControlPanel/confirmButton", Bid + "selectingFirstPlayerControlPanel/confirmButton" };
+
+    // Clicks the first of the buttons that is shown; whether one was.
+    static bool ClickTheFirstShown(params string[] buttons)
+    {
+        foreach (string button in buttons)
+        {
+            if (Shows(button))
+            {
+                Click(button);
+                return true;
+            }
+        }
+        return false;
+    }
+
+    // Alice's name, typed when the game first asks for it.
+    static void TypeTheNameWhenAsked()
+    {
+        RunUntil(() => Shows("Canvas/Input Pop Up Window/inputField"));
+        TypeInto("Canvas/Input Pop Up Window/inputField", "Alice");
+        PlayerLoop.RunFor(0.5f);
+    }
+
     // A new run of the game on the same data folder (PlayerPrefs read again from its file).
     void Restart()
     {
@@ -108,9 +134,7 @@ public class SceneTests : IDisposable
     {
         Click(MainMenu + "newGameButton");
         Click("Canvas/Maps Window/confirmButton");
-        RunUntil(() => Shows("Canvas/Input Pop Up Window/inputField"));
-        Assert.StartsWith("typed", TextScreen.Execute("type Canvas/Input Pop Up Window/inputField Alice"));
-        PlayerLoop.RunFor(0.5f);
+        TypeTheNameWhenAsked();
         Click("Canvas/Players Window/Players List/Add Player Button");
         Click("Canvas/Players Window/confirmButton");
         RunUntil(() => Shows(Bid + "Bid Control Panel/confirmButton"));
@@ -119,20 +143,8 @@ public class SceneTests : IDisposable
     // Through the tutorial messages, the bid (Alice bids nothing) and the AI turns up to Alice's choice of a card.
     void PlayUntilAlicesTurn()
     {
-        RunUntil(() =>
-        {
-            foreach (string button in new[] { Tutorial + "confirmButton", Bid + "Bid Control Panel/confirmButton",
-                                              Bid + "bidResultControlPanel/confirmButton", Bid + "selectingFirstPlayerControlPanel/confirmButton" })
-            {
-                if (Shows(button))
-                {
-                    Click(button);
-                    return false;
-                }
-            }
-            return TextAt("Canvas/Current Player Panel/playerNameLabel") == "Alice" && Shows(FirstCard)
-                && !Shows("Canvas/Pop Up Window Player Turn/bakcgroundClickDetector");
-        });
+        RunUntil(() => !ClickTheFirstShown(TutorialAndBidSteps) && TextAt("Canvas/Current Player Panel/playerNameLabel") == "Alice"
+                       && Shows(FirstCard) && !Shows("Canvas/Pop Up Window Player Turn/bakcgroundClickDetector"));
     }
 
     // The first card of the row with its first set of actions, the turn ended without using them.
@@ -146,19 +158,9 @@ public class SceneTests : IDisposable
     // Through the bid and the turn pop-ups of a game at one device up to a player's choice of a card.
     static void PlayUntilACardIsToBeTaken()
     {
-        RunUntil(() =>
-        {
-            foreach (string button in new[] { Bid + "Bid Control Panel/confirmButton", Bid + "bidResultControlPanel/confirmButton",
-                                              Bid + "selectingFirstPlayerControlPanel/confirmButton", "Canvas/Pop Up Window Player Turn/ConfirmButton" })
-            {
-                if (Shows(button))
-                {
-                    Click(button);
-                    return false;
-                }
-            }
-            return GameState.GameStateInstance.IsCardSelectionOperationExpected && Shows(SmallCard(0));
-        });
+        RunUntil(() => !ClickTheFirstShown(Bid + "Bid Control Panel/confirmButton", Bid + "bidResultControlPanel/confirmButton",
+                                           Bid + "selectingFirstPlayerControlPanel/confirmButton", "Canvas/Pop Up Window Player Turn/ConfirmButton")
+                       && GameState.GameStateInstance.IsCardSelectionOperationExpected && Shows(SmallCard(0)));
     }
 
     // The cheapest card of the row that the current player can pay and wants, or -1.
@@ -207,12 +209,7 @@ public class SceneTests : IDisposable
                 Click(Expected + "skipActionButton");
                 continue;
             }
-            Click("Canvas/End Turn/End Turn Button");
-            if (Shows(PopUp + "ConfirmButton"))
-            {
-                Assert.Equal("Do you want to skip the remaining actions?", TextAt(PopUp + "MessageLabel"));
-                Click(PopUp + "ConfirmButton");
-            }
+            EndTheTurn();
         }
         return claimed;
     }
@@ -333,15 +330,7 @@ public class SceneTests : IDisposable
             {
                 return true;
             }
-            foreach (string button in new[] { Tutorial + "confirmButton", Bid + "Bid Control Panel/confirmButton",
-                                              Bid + "bidResultControlPanel/confirmButton", Bid + "selectingFirstPlayerControlPanel/confirmButton" })
-            {
-                if (Shows(button))
-                {
-                    Click(button);
-                    break;
-                }
-            }
+            ClickTheFirstShown(TutorialAndBidSteps);
             return false;
         });
         Assert.Equal("Take one card from the row and pay its cost in coins. ", TextAt(Tutorial + "Image With Label(Clone)/label"));
@@ -490,9 +479,7 @@ public class SceneTests : IDisposable
         Click(MainMenu + "newGameButton");
         Click("Canvas/Maps Window/Game Settings Panel/goodsTokensToggle");
         Click("Canvas/Maps Window/confirmButton");
-        RunUntil(() => Shows("Canvas/Input Pop Up Window/inputField"));
-        TypeInto("Canvas/Input Pop Up Window/inputField", "Alice");
-        PlayerLoop.RunFor(0.5f);
+        TypeTheNameWhenAsked();
         Click("Canvas/Players Window/confirmButton");
         RunUntil(() => Shows(Bid + "Bid Control Panel/confirmButton"));
 
@@ -529,9 +516,7 @@ public class SceneTests : IDisposable
         Click(map4 + "mapButton");
         Click(Maps + "confirmButton");
         // Alice and a second player at the same device.
-        RunUntil(() => Shows("Canvas/Input Pop Up Window/inputField"));
-        TypeInto("Canvas/Input Pop Up Window/inputField", "Alice");
-        PlayerLoop.RunFor(0.5f);
+        TypeTheNameWhenAsked();
         Click("Canvas/Players Window/Players List/Player List Element(Clone)#2/playerTypeDecreaseButton");
         Click("Canvas/Players Window/confirmButton");
         PlayUntilACardIsToBeTaken();
