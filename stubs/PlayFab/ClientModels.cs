@@ -66,7 +66,6 @@ namespace PlayFab.ClientModels
         public string CustomId;
         public bool? CreateAccount;
         public string TitleId;
-        public GetPlayerCombinedInfoRequestParams InfoRequestParameters;
     }
 
     [Serializable]

@@ -38,7 +38,6 @@ public class iTween : MonoBehaviour
     static int nextId;
 
     Hashtable tweenArguments;
-    string id;
     string type;
     string method;
     string _name;
@@ -280,7 +279,6 @@ public class iTween : MonoBehaviour
     void RetrieveArgs(Hashtable args)
     {
         tweenArguments = args;
-        id = (string)args["id"];
         type = (string)args["type"];
         method = (string)args["method"];
         if (args.Contains("name"))

@@ -50,7 +50,6 @@ namespace ExitGames.Client.Photon.LoadBalancing
     public class Room : RoomInfo
     {
         internal int MasterClientId;
-        internal string[] PropertiesListedInLobby = new string[0];
 
         public LoadBalancingClient LoadBalancingClient { get; private set; }
         public Dictionary<int, Player> Players { get; private set; }
@@ -88,7 +87,6 @@ namespace ExitGames.Client.Photon.LoadBalancing
             Hashtable properties = new Hashtable();
             properties[GamePropertyKey.PropsListedInLobby] = propsListedInLobby;
             LoadBalancingClient.OpSetPropertiesOfRoom(properties);
-            PropertiesListedInLobby = propsListedInLobby;
         }
 
         protected internal override void InternalCacheProperties(Hashtable properties)
@@ -96,7 +94,6 @@ namespace ExitGames.Client.Photon.LoadBalancing
             base.InternalCacheProperties(properties);
             if (properties == null) return;
             if (properties.ContainsKey(GamePropertyKey.MasterClientId)) MasterClientId = (int)properties[GamePropertyKey.MasterClientId];
-            if (properties.ContainsKey(GamePropertyKey.PropsListedInLobby)) PropertiesListedInLobby = (string[])properties[GamePropertyKey.PropsListedInLobby];
         }
 
         internal void StorePlayer(Player player)

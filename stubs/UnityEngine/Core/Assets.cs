@@ -76,10 +76,6 @@ namespace UnityEngine
         public FilterMode filterMode { get; set; }
 
         public TextureWrapMode wrapMode { get; set; }
-
-        public virtual int width { get { return m_Width; } set { m_Width = value; } }
-
-        public virtual int height { get { return m_Height; } set { m_Height = value; } }
     }
 
     public sealed class Texture2D : Texture
@@ -163,7 +159,6 @@ namespace UnityEngine
     {
         Rect m_Rect = new Rect(0f, 0f, 0f, 0f);
         float m_PixelsPerUnit = 100f;
-        Texture2D m_Texture;
 
         internal Sprite() { }
 
@@ -174,7 +169,6 @@ namespace UnityEngine
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
         {
             Sprite s = new Sprite();
-            s.m_Texture = texture;
             s.m_Rect = rect;
             s.m_PixelsPerUnit = pixelsPerUnit;
             if (!ReferenceEquals(texture, null)) s.name = texture.name;

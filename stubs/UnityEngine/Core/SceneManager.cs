@@ -7,16 +7,13 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         readonly string m_name;
-        readonly int m_buildIndex;
 
-        internal Scene(string name, int buildIndex)
+        internal Scene(string name)
         {
             m_name = name;
-            m_buildIndex = buildIndex;
         }
 
         public string name { get { return m_name; } }
-        public int buildIndex { get { return m_buildIndex; } }
     }
 
     public static class SceneManager
@@ -35,7 +32,7 @@ namespace UnityEngine.SceneManagement
 
         static readonly List<Entry> s_build = new List<Entry>();
         static readonly List<PendingLoad> s_pending = new List<PendingLoad>();
-        static Scene s_active = new Scene("", -1);
+        static Scene s_active = new Scene("");
 
         // Stand-in only: appends a scene to the build list (index 0 first).
         public static void AddToBuild(string name, Action builder)
@@ -48,11 +45,6 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(int sceneBuildIndex)
         {
             Queue(sceneBuildIndex, "#" + sceneBuildIndex);
-        }
-
-        public static void LoadScene(string sceneName)
-        {
-            Queue(IndexOf(sceneName), sceneName);
         }
 
         public static AsyncOperation LoadSceneAsync(string sceneName)
@@ -107,7 +99,7 @@ namespace UnityEngine.SceneManagement
             PlayerLoop.ProcessDestroyQueue();
             foreach (GameObject root in GameObject.SceneRoots())
                 if (!root.m_dontDestroyOnLoad) PlayerLoop.DestroyNow(root);
-            s_active = new Scene(entry.name, index);
+            s_active = new Scene(entry.name);
             HashSet<GameObject> before = new HashSet<GameObject>(GameObject.SceneRoots());
             PlayerLoop.BeginDeferred();
             try
@@ -131,7 +123,7 @@ namespace UnityEngine.SceneManagement
 
         internal static void ResetActive()
         {
-            s_active = new Scene("", -1);
+            s_active = new Scene("");
         }
     }
 }

@@ -79,11 +79,6 @@ namespace UnityEngine.Events
             Calls.Add(call);
         }
 
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            Calls.RemoveAll(c => c == call);
-        }
-
         public void Invoke(T0 arg0)
         {
             InvokePersistent(arg0);

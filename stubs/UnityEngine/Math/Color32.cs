@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Color32 (RGBA bytes, Lerp, conversions to and from Color).
+// Stand-in for UnityEngine.Color32 (RGBA bytes and Lerp).
 using System.Globalization;
 
 namespace UnityEngine
@@ -26,20 +26,6 @@ namespace UnityEngine
                 (byte)(a.g + (b.g - a.g) * t),
                 (byte)(a.b + (b.b - a.b) * t),
                 (byte)(a.a + (b.a - a.a) * t));
-        }
-
-        public static implicit operator Color32(Color c)
-        {
-            return new Color32(
-                (byte)Mathf.Round(Mathf.Clamp01(c.r) * 255f),
-                (byte)Mathf.Round(Mathf.Clamp01(c.g) * 255f),
-                (byte)Mathf.Round(Mathf.Clamp01(c.b) * 255f),
-                (byte)Mathf.Round(Mathf.Clamp01(c.a) * 255f));
-        }
-
-        public static implicit operator Color(Color32 c)
-        {
-            return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
         }
 
         public override string ToString()

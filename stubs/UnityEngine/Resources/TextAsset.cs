@@ -6,7 +6,6 @@ namespace UnityEngine
 {
     public class TextAsset : Object
     {
-        byte[] data;
         string content;
 
         public TextAsset() : this("")
@@ -16,17 +15,11 @@ namespace UnityEngine
         public TextAsset(string text)
         {
             content = text;
-            data = Encoding.UTF8.GetBytes(text);
         }
 
         public string text
         {
             get { return content; }
-        }
-
-        public byte[] bytes
-        {
-            get { return data; }
         }
 
         public override string ToString()
@@ -38,7 +31,6 @@ namespace UnityEngine
         {
             byte[] raw = File.ReadAllBytes(file);
             TextAsset t = new TextAsset();
-            t.data = raw;
             using (StreamReader reader = new StreamReader(new MemoryStream(raw), Encoding.UTF8, true))
             {
                 t.content = reader.ReadToEnd();

@@ -94,11 +94,6 @@ namespace UnityEngine
             }
         }
 
-        public static int GetInt(string key)
-        {
-            return GetInt(key, 0);
-        }
-
         public static float GetFloat(string key, float defaultValue)
         {
             lock (sync)
@@ -108,11 +103,6 @@ namespace UnityEngine
             }
         }
 
-        public static float GetFloat(string key)
-        {
-            return GetFloat(key, 0f);
-        }
-
         public static string GetString(string key, string defaultValue)
         {
             lock (sync)
@@ -120,11 +110,6 @@ namespace UnityEngine
                 string value;
                 return Current.strings.TryGetValue(key, out value) ? value : defaultValue;
             }
-        }
-
-        public static string GetString(string key)
-        {
-            return GetString(key, string.Empty);
         }
 
         public static void DeleteAll()

@@ -3,8 +3,6 @@ namespace UnityEngine
 {
     public class TouchScreenKeyboard
     {
-        public static bool isSupported { get { return false; } }
-
         public bool active { get; set; }
         public bool done { get; internal set; }
         public bool wasCanceled { get; internal set; }

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.WWW: real HTTP through HttpClient (proxy from http_proxy), awaited by `yield return`.
 using System;
-using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -18,7 +17,6 @@ namespace UnityEngine
         volatile bool done;
         byte[] responseBytes = new byte[0];
         string responseError;
-        Dictionary<string, string> headers = new Dictionary<string, string>();
 
         public WWW(string url)
         {
@@ -37,19 +35,11 @@ namespace UnityEngine
 
         public string url { get; private set; }
 
-        public bool isDone { get { return done; } }
-
         public override bool keepWaiting { get { return !done; } }
-
-        public float progress { get { return done ? 1f : 0f; } }
 
         public string error { get { return done ? responseError : null; } }
 
-        public byte[] bytes { get { return done ? responseBytes : new byte[0]; } }
-
         public string text { get { return done ? Encoding.UTF8.GetString(responseBytes) : string.Empty; } }
-
-        public Dictionary<string, string> responseHeaders { get { return headers; } }
 
         public void Dispose()
         {
@@ -90,13 +80,6 @@ namespace UnityEngine
             {
                 using (HttpResponseMessage response = await Client.SendAsync(request, cancel.Token).ConfigureAwait(false))
                 {
-                    Dictionary<string, string> h = new Dictionary<string, string>();
-                    h["STATUS"] = "HTTP/" + response.Version + " " + (int)response.StatusCode + " " + response.ReasonPhrase;
-                    foreach (KeyValuePair<string, IEnumerable<string>> header in response.Headers)
-                        h[header.Key.ToUpperInvariant()] = string.Join(", ", header.Value);
-                    foreach (KeyValuePair<string, IEnumerable<string>> header in response.Content.Headers)
-                        h[header.Key.ToUpperInvariant()] = string.Join(", ", header.Value);
-                    headers = h;
                     responseBytes = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
                     if (!response.IsSuccessStatusCode)
                         responseError = (int)response.StatusCode + " " + response.ReasonPhrase;

@@ -18,21 +18,6 @@ namespace UnityEngine
             fields.Add(new KeyValuePair<string, string>(fieldName, value ?? string.Empty));
         }
 
-        public void AddField(string fieldName, int i)
-        {
-            AddField(fieldName, i.ToString());
-        }
-
-        public Dictionary<string, string> headers
-        {
-            get
-            {
-                Dictionary<string, string> h = new Dictionary<string, string>();
-                h["Content-Type"] = "application/x-www-form-urlencoded";
-                return h;
-            }
-        }
-
         public byte[] data
         {
             get

@@ -49,17 +49,6 @@ namespace UnityEngine.UI
             set { m_ContentType = value; UpdateLabel(); }
         }
 
-        public int characterLimit
-        {
-            get { return m_CharacterLimit; }
-            set
-            {
-                m_CharacterLimit = Math.Max(0, value);
-                if (m_CharacterLimit > 0 && m_Text.Length > m_CharacterLimit)
-                    text = m_Text.Substring(0, m_CharacterLimit);
-            }
-        }
-
         public SubmitEvent onEndEdit
         {
             get { return m_OnEndEdit; }

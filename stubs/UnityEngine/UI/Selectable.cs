@@ -32,12 +32,10 @@ namespace UnityEngine.UI
     {
         [SerializeField] private Selectable m_SelectOnUp;
         [SerializeField] private Selectable m_SelectOnDown;
-        [SerializeField] private Selectable m_SelectOnLeft;
         [SerializeField] private Selectable m_SelectOnRight;
 
         public Selectable selectOnUp { get { return m_SelectOnUp; } set { m_SelectOnUp = value; } }
         public Selectable selectOnDown { get { return m_SelectOnDown; } set { m_SelectOnDown = value; } }
-        public Selectable selectOnLeft { get { return m_SelectOnLeft; } set { m_SelectOnLeft = value; } }
         public Selectable selectOnRight { get { return m_SelectOnRight; } set { m_SelectOnRight = value; } }
     }
 
