@@ -29,9 +29,8 @@ namespace UnityEngine
 
         internal static Object Read(string file)
         {
-            byte[] raw = File.ReadAllBytes(file);
             TextAsset t = new TextAsset();
-            using (StreamReader reader = new StreamReader(new MemoryStream(raw), Encoding.UTF8, true))
+            using (StreamReader reader = new StreamReader(file, Encoding.UTF8, true))
             {
                 t.content = reader.ReadToEnd();
             }
