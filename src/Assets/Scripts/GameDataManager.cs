@@ -87,7 +87,7 @@ public static class GameDataManager
             // если файла с таким именем нету - загружать пока нечего
             if (File.Exists(pathToFile)) {
                 using (Stream stream = new FileStream(pathToFile, FileMode.Open)) {
-                    IFormatter formatter = new BinaryFormatter();
+                    IFormatter formatter = new BinaryFormatter { Binder = new GameTypesBinder() };
                     try{
                         co = (ComplexGameInfo)formatter.Deserialize(stream);
                     }catch{
@@ -108,7 +108,7 @@ public static class GameDataManager
             byte[] stringArray = Convert.FromBase64String(savedGame);
 
             using (MemoryStream stream = new MemoryStream(stringArray)) {
-                IFormatter formatter = new BinaryFormatter();
+                IFormatter formatter = new BinaryFormatter { Binder = new GameTypesBinder() };
                 try
                 {
                     co = (ComplexGameInfo)formatter.Deserialize(stream);
@@ -200,7 +200,7 @@ public static class GameDataManager
             byte[] stringArray = Convert.FromBase64String(savedTurnInfo);
 
             using (MemoryStream stream = new MemoryStream(stringArray)) {
-                IFormatter formatter = new BinaryFormatter();
+                IFormatter formatter = new BinaryFormatter { Binder = new GameTypesBinder() };
                 try
                 {
                     co = (ComplexPlayerTurnInfo)formatter.Deserialize(stream);
@@ -273,5 +273,29 @@ public static class GameDataManager
         }
  
         return returnString;
+    }
+
+    // Binder of the formatters that read saves and turns: only the game's own types, their arrays and generic collections,
+    // and plain values, so that a save or a turn sent by another player cannot make the formatter build anything else
+    public sealed class GameTypesBinder : SerializationBinder
+    {
+        public override Type BindToType(string assemblyName, string typeName) {
+            Type type = Type.GetType(typeName + ", " + assemblyName, true);
+            if (!isAllowed(type)) {
+                throw new SerializationException("Type not allowed in game data: " + type);
+            }
+            return type;
+        }
+
+        private static bool isAllowed(Type type) {
+            if (type.IsArray) {
+                return isAllowed(type.GetElementType());
+            }
+            if (type.IsGenericType && !Array.TrueForAll(type.GetGenericArguments(), isAllowed)) {
+                return false;
+            }
+            return type.Assembly == typeof(GameTypesBinder).Assembly || type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(object)
+                || (type.Assembly == typeof(object).Assembly && type.Namespace == "System.Collections.Generic");
+        }
     }
 }

@@ -1527,7 +1527,7 @@ public class GameState
     {
         using (MemoryStream stream = new MemoryStream(bytes))
         {
-            return new BinaryFormatter().Deserialize(stream);
+            return new BinaryFormatter { Binder = new GameDataManager.GameTypesBinder() }.Deserialize(stream);
         }
     }
 
