@@ -419,6 +419,11 @@ public class GameStateTests
         Assert.Equal(GamePhase.Bid, game.GamePhase);
         Assert.Equal(0, game.Players[0].FinishedGamesResultsCount);
         Assert.Equal(14, game.Players[0].Money);
+
+        // A result filed for the second game while the first has none leaves that one empty; the set's sum skips it.
+        game.Players[0].AddGameResult(1, 1, 7, 4, 3, 0, 2, 5);
+        game.GetPlayerInWinOrderInSet(out setResults);
+        Assert.Equal(7, setResults[0].TotalVPs);
     }
 
     [Fact]

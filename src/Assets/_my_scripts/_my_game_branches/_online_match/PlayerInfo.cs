@@ -363,6 +363,9 @@ public class PlayerInfo : ISerializable {
 		summedResults.Place = 0;
 
 		for (int i = 0; i < resultsFromFinishedGames.Count; i++) {
+			if (resultsFromFinishedGames[i] == null) {
+				continue;
+			}
 			GoodInfo.AddGoodsCollectionToGoodsCollection(summedResults.OwnedGoods, resultsFromFinishedGames[i].OwnedGoods);
 			GoodInfo.AddGoodsCollectionToGoodsCollection(summedResults.OwnedGoodsFromTokens, resultsFromFinishedGames[i].OwnedGoodsFromTokens);
 
