@@ -193,7 +193,7 @@ public class PhotonChatClient : MonoBehaviour, IChatClientListener
                         else
                         {
                             bool sameMessageInHistoryFound = false;
-                            int pushMessageBeforeOpponentsTime = 0;
+                            int pushMessageBeforeOpponentsTime = -1;
                             for (int j = 0; j < globalChatHistory.Count; ++j)
                             {
                                 string historyMessage = (string)globalChatHistory[j][PhotonChatClient.MessageKey];
@@ -208,7 +208,7 @@ public class PhotonChatClient : MonoBehaviour, IChatClientListener
                                 }
 
                                 //Jeżeli wiadomość nie jest duplikatem, to musimy ustalić miejsce, w którym zostanie wstawiona w historię
-                                if (chatInfo.Time <= historyTime)
+                                if (chatInfo.Time <= historyTime && pushMessageBeforeOpponentsTime < 0)
                                 {
                                     pushMessageBeforeOpponentsTime = j;
                                 }

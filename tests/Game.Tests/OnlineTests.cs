@@ -318,6 +318,14 @@ public class OnlineTests : IDisposable
         });
         Assert.Equal("Anna", bobGlobal[0].SenderName);
         Assert.Equal("Hello everyone", bobGlobal[0].Message);
+        // Messages older than the last one kept go into the history in time order.
+        long sent = bobGlobal[0].Time;
+        bobChat.OnGetMessages("GlobalChannel", new[] { "carl-id", "dora-id" }, new object[] {
+            new Hashtable { { PhotonChatClient.NicknameKey, "Carl" }, { PhotonChatClient.MessageKey, "Before" }, { PhotonChatClient.TimeKey, sent - 1000 } },
+            new Hashtable { { PhotonChatClient.NicknameKey, "Dora" }, { PhotonChatClient.MessageKey, "First" }, { PhotonChatClient.TimeKey, sent - 2000 } } });
+        ChatMessageInfo[] globalHistory;
+        bobChat.GetGlobalChatHisotry(out globalHistory);
+        Assert.Equal(new[] { "First", "Before", "Hello everyone" }, Array.ConvertAll(globalHistory, m => m.Message));
 
         // The room chat: sent to all in the room, kept in the room by the master client.
         CreateRoomInTheWindows("Anna's table", "pw");
