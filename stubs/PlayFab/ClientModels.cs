@@ -66,6 +66,7 @@ namespace PlayFab.ClientModels
         public string CustomId;
         public bool? CreateAccount;
         public string TitleId;
+        public GetPlayerCombinedInfoRequestParams InfoRequestParameters;
     }
 
     [Serializable]

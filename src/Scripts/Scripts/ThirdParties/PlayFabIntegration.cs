@@ -188,7 +188,8 @@ public class PlayFabIntegration : MonoBehaviour
     public void LoginToPlayFab()
     {
         Debug.Log("Using demo id");
-        var request = new LoginWithCustomIDRequest { CustomId = "a", CreateAccount = true, TitleId = playfabTitleId};
+        var request = new LoginWithCustomIDRequest { CustomId = "a", CreateAccount = true, TitleId = playfabTitleId,
+            InfoRequestParameters = new GetPlayerCombinedInfoRequestParams { GetUserAccountInfo = true, GetUserData = true, GetPlayerStatistics = true } };
         PlayFabClientAPI.LoginWithCustomID(request, OnLoginSuccess, OnPlayFabLoginError);
     }
 
