@@ -510,6 +510,7 @@ public class MultiplayerOpenAndSavedRoomsWindow : MultiplayerWindowTemplate
         bool isSavedGamesListFull = savedGamesList.Count >= 8;
 
         confirmButton.interactable = !isSavedGamesListFull;
+        createRoomButton.interactable = !isSavedGamesListFull;
 
 
         amountOfSavedGamesLabel.text = savedGamesList.Count.ToString();

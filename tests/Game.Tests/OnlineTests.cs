@@ -221,6 +221,27 @@ public class OnlineTests : IDisposable
     }
 
     [Fact]
+    public void EightSavedGamesLeaveNoWayToCreateARoom()
+    {
+        LogIn();
+        // Eight games that Anna made on another device and left for later.
+        PhotonGameClient annaElsewhere = Player(PlayFabIntegration.PlayFabIntegrationInstance.PlayfabId, "Anna");
+        for (int i = 0; i < 8; i++)
+        {
+            CreateRoom(annaElsewhere, "saved-" + i, "Game " + i, 1, false, null);
+            Assert.True(annaElsewhere.OpLeaveRoom(true));
+            RunUntil(() => annaElsewhere.State == ClientState.JoinedLobby);
+        }
+        Click(RoomsWindow + "backButton");
+        Click("Canvas/Main Menu/onlineGameButton");
+        RunUntil(() => TextAt(RoomsWindow + "amountOfSavedGamesLabel") == "8");
+        Click(RoomsWindow + "openRoomsTabButton");
+        RunUntil(() => Listed(RoomsWindow + "createRoomButton"));
+        Assert.False(Shows(RoomsWindow + "confirmButton"));
+        Assert.False(Shows(RoomsWindow + "createRoomButton"));
+    }
+
+    [Fact]
     public void OpenRoomsAreFilteredAndTheRightPasswordLetsIn()
     {
         PhotonGameClient bob = Player("bob-id", "Bob");
