@@ -44,6 +44,10 @@ public class MultiplayerLoginWindow : MultiplayerWindowTemplate
 
     protected void setButtonInteractible(Button button, bool interactible)
     {
+        if (button == null)
+        {
+            return;
+        }
         ColorBlock colors = button.colors;
         colors.normalColor = interactible ? enabledNormalColor : disabledNormalColor;
         colors.highlightedColor = interactible ? enabledHighlightedColor : disabledHighlightedColor;
@@ -256,9 +260,12 @@ public class MultiplayerLoginWindow : MultiplayerWindowTemplate
 
     private void saveAutoLoginData()
     {
-        GlobalPrefs.AutoLogin = autologinToggle.isOn;
+        if (autologinToggle != null)
+        {
+            GlobalPrefs.AutoLogin = autologinToggle.isOn;
+        }
         GlobalPrefs.FacebookLogin = logingViaFacebook;
-        if (autologinToggle.isOn)
+        if (GlobalPrefs.AutoLogin)
         {
             GlobalPrefs.UsernameForAutologin = usernameInput.text;
             GlobalPrefs.PasswordForAutologin = passwordInput.text;
