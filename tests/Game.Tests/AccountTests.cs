@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
@@ -112,6 +113,23 @@ public class AccountTests : IDisposable
         Assert.Equal("alice", TextAt(Account + "usernameLabel"));
         Assert.Equal("alice@example.com", TextAt(Account + "emailLabel"));
         Assert.Equal("Alice", MultiplayerHelper.Instance.DisplayName);
+
+        // With auto-login on, the password is not kept as plain text, and the next start logs in by itself.
+        Click(Account + "signOutButton");
+        Click("Canvas/Main Menu/onlineGameButton");
+        Click(Login + "autologinToggle");
+        TypeInto(Login + "usernameInput", "alice");
+        TypeInto(Login + "passwordInput", "secret1");
+        RunUntil(() => Shows(RoomsWindow + "createRoomButton"));
+        string folder = Application.persistentDataPath;
+        Assert.DoesNotContain("secret1", File.ReadAllText(Path.Combine(folder, "PlayerPrefs.json")));
+        Games.UseNewDataFolder();
+        PlayerLoop.Reset();
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", folder);
+        GameScreen.Start();
+        Click("Canvas/Main Menu/onlineGameButton");
+        RunUntil(() => Shows(RoomsWindow + "createRoomButton"));
+        Assert.True(MultiplayerHelper.Instance.IsConnected);
     }
 
     [Fact]

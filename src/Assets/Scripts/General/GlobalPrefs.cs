@@ -1,5 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Security.Cryptography;
+using System.Text;
 using UnityEngine;
 
 /// <summary>
@@ -326,8 +329,8 @@ public static class GlobalPrefs
 
     public static string PasswordForAutologin
     {
-        get { return PlayerPrefs.GetString("PasswordForAutologin", string.Empty); }
-        set { setString("PasswordForAutologin", value); }
+        get { return getProtectedString("PasswordForAutologin"); }
+        set { setString("PasswordForAutologin", protect(value)); }
     }
 
     public static bool PrivacyPolicy
@@ -374,6 +377,31 @@ public static class GlobalPrefs
     private static void increaseInt(string key, int by)
     {
         setInt(key, PlayerPrefs.GetInt(key, 0) + by);
+    }
+
+    // A secret is kept encrypted with the system's key of the user, not as plain text; one saved as plain text
+    // before is read as it is and kept encrypted from then on.
+    private static string getProtectedString(string key)
+    {
+        string value = PlayerPrefs.GetString(key, string.Empty);
+        try
+        {
+            return value.Length == 0 ? value : Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(value), null, DataProtectionScope.CurrentUser));
+        }
+        catch (Exception e) when (e is FormatException || e is CryptographicException)
+        {
+            setString(key, protect(value));
+            return value;
+        }
+    }
+
+    private static string protect(string value)
+    {
+        if (string.IsNullOrEmpty(value))
+        {
+            return string.Empty;
+        }
+        return Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(value), null, DataProtectionScope.CurrentUser));
     }
     #endregion
 }
