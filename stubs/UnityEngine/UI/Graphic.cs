@@ -68,6 +68,7 @@ namespace UnityEngine.UI
         [SerializeField] protected string m_Text = string.Empty;
         [SerializeField] private TextAnchor m_Alignment;
         [SerializeField] private FontStyle m_FontStyle;
+        [SerializeField] private int m_FontSize = FontSize;
         [SerializeField] private HorizontalWrapMode m_HorizontalOverflow;
         [SerializeField] private int m_MinSize = 10;
 
@@ -87,6 +88,12 @@ namespace UnityEngine.UI
         {
             get { return m_FontStyle; }
             set { m_FontStyle = value; }
+        }
+
+        public int fontSize
+        {
+            get { return m_FontSize; }
+            set { m_FontSize = value; }
         }
 
         public HorizontalWrapMode horizontalOverflow

@@ -102,6 +102,7 @@ public class SavedRoomListElement : RoomListElement
 
         turnNotificationLabel.text = turnMessage;
         turnNotificationLabel.fontStyle = turnNotificationLabelFontStyle;
+        turnNotificationLabel.fontSize = turnNotificationLabelFontSize;
 
         roundsCounterLabel.gameObject.SetActive(roundTimeRowsNeededHight);
         roundsCounterDescriptionLabel.gameObject.SetActive(roundTimeRowsNeededHight);
