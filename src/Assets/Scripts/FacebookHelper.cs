@@ -135,6 +135,7 @@ public class FacebookHelper : MonoBehaviour
 		if(IsFacebookFeatureAvailable)
 		{
 			Facebook.Unity.FB.FeedShare(string.Empty, new Uri(linkURL), linkName, linkCaption, linkDescription, new Uri(pictureURL), string.Empty, shareCallBack);
+			isLoginRequested = true;
 		}
 
 		return isLoginRequested;
