@@ -107,16 +107,17 @@ public class PhotonServicer : MonoBehaviour {
             int sleepTime = (int)(serviceTimeInterval * 1000);
             Thread.Sleep(sleepTime);
 
-            if (serviceTargetMethod != null)
+            ServiceMethod target = serviceTargetMethod;
+            if (target != null)
             {
-                serviceTargetMethod(true);
+                target(true);
             }
         }
     }
 
     private void OnDestroy()
     {
-        if (this.serviceThread != null && !this.serviceThread.IsAlive)
+        if (this.serviceThread != null && this.serviceThread.IsAlive)
         {
             this.serviceThread.Abort();
             this.serviceThread = null;
