@@ -25,10 +25,9 @@ public class WordPressNewsChecker : MonoBehaviour
         {
             uri += "?after=" + GlobalPrefs.LastNewsDate;
         }
-        WWW www = new WWW(uri);
-
         if (Application.internetReachability != NetworkReachability.NotReachable)
         {
+            WWW www = new WWW(uri);
             StartCoroutine(WaitForRequest(www));
             loadingStarted = true;
         }
@@ -96,5 +95,6 @@ public class WordPressNewsChecker : MonoBehaviour
         {
             Debug.LogError("Błąd pobrania danych z wordpress: " + www.error);
         }
+        www.Dispose();
     }
 }

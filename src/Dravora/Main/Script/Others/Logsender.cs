@@ -25,9 +25,9 @@ public class LogsSender : MonoBehaviour {
         form.AddField("log", logFile);
         form.AddField("game", "eight_minute_empire");
 
-        WWW www = new WWW(url, form);
-        if(Application.internetReachability != NetworkReachability.NotReachable && www != null)
+        if(Application.internetReachability != NetworkReachability.NotReachable)
         {
+            WWW www = new WWW(url, form);
             StartCoroutine(WaitForRequest(www));
             result = true;
         }
@@ -43,5 +43,6 @@ public class LogsSender : MonoBehaviour {
             bool success = string.IsNullOrEmpty(www.error);
             OnLogSendOperationEnd.Invoke(this, success, (success) ? www.text : www.error);
         }
+        www.Dispose();
     }
 }
