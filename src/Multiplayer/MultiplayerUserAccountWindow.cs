@@ -105,7 +105,7 @@ public class MultiplayerUserAccountWindow : MultiplayerWindowTemplate
         else
         {
             ShowLoadingOrInternetConnectionProblemPopUp(requestInProgress);
-            emailNotificationToggle.isOn = PlayFabIntegration.PlayFabIntegrationInstance.EmailNotifications;
+            emailNotificationToggle.SetIsOnWithoutNotify(PlayFabIntegration.PlayFabIntegrationInstance.EmailNotifications);
         }
     }
 
@@ -121,7 +121,7 @@ public class MultiplayerUserAccountWindow : MultiplayerWindowTemplate
         else
         {
             ShowLoadingOrInternetConnectionProblemPopUp(requestInProgress);
-            pushNotificationToggle.isOn = PlayFabIntegration.PlayFabIntegrationInstance.PushNotifications;
+            pushNotificationToggle.SetIsOnWithoutNotify(PlayFabIntegration.PlayFabIntegrationInstance.PushNotifications);
         }
     }
 

@@ -30,7 +30,7 @@ namespace UnityEngine.UI
             set { Set(value, true); }
         }
 
-        internal void SetIsOnWithoutNotify(bool value)
+        public void SetIsOnWithoutNotify(bool value)
         {
             Set(value, false);
         }
