@@ -631,7 +631,7 @@ public class MultiplayerHelper : MonoBehaviour
         {
             if(!HasGameBeenRestarted())
             {
-                Hashtable roomProperties = photonGameClient.CurrentRoom.CustomProperties;
+                Hashtable roomProperties = new Hashtable();
 
                 roomProperties[GamePhaseKey] = GamePhase.NoPhase;
                 roomProperties[RestartedGameKey] = true;
@@ -671,7 +671,7 @@ public class MultiplayerHelper : MonoBehaviour
         bool success = false;
         if(IsConnectedAndInRoom)
         {
-            Hashtable roomProperties = photonGameClient.CurrentRoom.CustomProperties;
+            Hashtable roomProperties = new Hashtable();
 
             roomProperties[ActorRequestedRestart + photonGameClient.LocalPlayer.ID] = true;
 
@@ -690,7 +690,7 @@ public class MultiplayerHelper : MonoBehaviour
         if(IsConnectedAndInRoom)
         {
             List<Player> players = getPlayersInRoomList();
-            Hashtable roomProperties = photonGameClient.CurrentRoom.CustomProperties;
+            Hashtable roomProperties = new Hashtable();
 
             for (int i = 0; i < players.Count; i++)
             {
@@ -708,7 +708,7 @@ public class MultiplayerHelper : MonoBehaviour
         bool success = false;
         if(IsConnectedAndInRoom)
         {
-            Hashtable roomProperties = photonGameClient.CurrentRoom.CustomProperties;
+            Hashtable roomProperties = new Hashtable();
             List<Player> players = getPlayersInRoomList();
 
             for (int i = 0; i < players.Count; i++)
