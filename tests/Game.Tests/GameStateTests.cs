@@ -380,6 +380,12 @@ public class GameStateTests
         PlayerInfo[] setOrder = game.GetPlayerInWinOrderInSet(out setResults);
         Assert.Equal(order, setOrder);
         Assert.Equal(first.TotalVPs, setResults[order[0].ID].TotalVPs);
+
+        // More universal goods than the goods' top tiers can take: the goods keep their points, one is a tree.
+        List<GoodInfo> topTiers = new List<GoodInfo> { new GoodInfo(GoodType.Tree, 5), new GoodInfo(GoodType.Carrot, 8), new GoodInfo(GoodType.Iron, 7),
+                                                        new GoodInfo(GoodType.Coal, 5), new GoodInfo(GoodType.Ruby, 4), new GoodInfo(GoodType.Universal, 2) };
+        Assert.Equal(5 * 6, GoodInfo.GetVictoryPointsForGoodsCollection(topTiers, true));
+        Assert.Equal(GoodType.Tree, Assert.Single(GoodInfo.GetOptimalTransformOfUniversalGoodsInGoodsCollection(topTiers)).GoodType);
     }
 
     [Fact]

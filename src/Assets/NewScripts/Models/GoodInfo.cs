@@ -462,6 +462,11 @@ public class GoodInfo
                 goods[i].Amount--;
             }
         }
+        if (victoryPoints == 0)
+        {
+            // no good could take another universal good: the goods score as they are
+            victoryPoints = getVictoryPointsForGoodsCollection(goods);
+        }
         return victoryPoints;
     }
 }
