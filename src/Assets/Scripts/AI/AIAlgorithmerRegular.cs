@@ -275,9 +275,9 @@ public class AIAlgorithmerRegular : AIAlgorithmer
         while ((wasChanged) && (cleanNum < 50))
         {
             wasChanged = false;
-            for (k1 = toInd - 1; k1 >= 0; k1--)
+            for (k1 = toInd - 1; k1 >= fromInd; k1--)
             {
-                for (int k2 = k1 - 1; k2 >= 0; k2--)
+                for (int k2 = k1 - 1; k2 >= fromInd; k2--)
                 {
                     if (!wasChanged)
                     {
@@ -608,7 +608,7 @@ MoveInfo afterMoveToChange = null;
         }
         else if (actionInfo.ActionType == ActionType.DestroyArmies)
         {
-            for (int j = 0; j < actionInfo.Amount; j++)
+            for (int j = 0; j < bestDestroy[actionInfo.Amount].Count; j++)
             {
                 ActionData newActionData = new ActionData(bestDestroy[actionInfo.Amount][j].TargetRegion,
                     bestDestroy[actionInfo.Amount][j].TargetRegion, playerToDestroy[actionInfo.Amount][j], false);
