@@ -243,10 +243,6 @@ public class TroopsView : PlayerElementOnBoardView {
             this.StartCoroutine(iTweenUI.ChangeSpriteColorToColor(this.amountTextBackgroundSprite, amountTextBackgroundTargetColor, fadeDuration, this, delay));
             yield return this.StartCoroutine(iTweenUI.ChangeTextMeshColorToColor(this.amountText, amountTextColor, fadeDuration, this, delay));
 
-            if (onFadeTroopAnimationEnded != null) {
-                onFadeTroopAnimationEnded(this);
-            }
-
         } else {
             this.elementMainSpriteMiniature.color = targetColor;
             this.elementMainSprite.color = targetColor;
@@ -254,6 +250,10 @@ public class TroopsView : PlayerElementOnBoardView {
             this.amountText.color = amountTextColor;
             this.unitLockedIcon.color = targetColor;
             this.colorblindMarker.color = targetColor;
+        }
+
+        if (onFadeTroopAnimationEnded != null) {
+            onFadeTroopAnimationEnded(this);
         }
     }
 
