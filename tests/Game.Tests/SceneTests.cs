@@ -306,6 +306,14 @@ public class SceneTests : IDisposable
         Assert.Equal(new[] { "Goal of the game", "Scoring", "The bid" }, titles.ToArray());
         Assert.False(Shows(Tutorial + "confirmButton"));
         Assert.True(Shows(Bid + "Bid Control Panel/confirmButton"));
+
+        // The camera put on the start region at the board's edge, as a game starts, shows only the board.
+        Board board = GameState.GameStateInstance.Board;
+        CameraScroll.CameraScrollInstance.SetPositionToRegion(board.GetStartRegion().RegionView);
+        Rect shown = UnityEngine.Object.FindObjectOfType<MainCanvasManager>().VisibleScreenSpace;
+        Vector2 low = Camera.main.ViewportToWorldPoint(shown.min), high = Camera.main.ViewportToWorldPoint(shown.max);
+        Assert.True(low.x >= -board.BoardSize.x / 2 - 0.01f && high.x <= board.BoardSize.x / 2 + 0.01f, low + " - " + high);
+        Assert.True(low.y >= -board.BoardSize.y / 2 - 0.01f && high.y <= board.BoardSize.y / 2 + 0.01f, low + " - " + high);
     }
 
     [Fact]

@@ -717,7 +717,7 @@ public class CameraScroll : MonoBehaviour
 		setCameraSize(minCameraSize);
 		Vector3 regionPosition = region.transform.position;
 		regionPosition.z = transform.position.z;
-		transform.position = snapCameraPositionToLevelFrame(regionPosition);
+		regionPosition = snapCameraPositionToLevelFrame(regionPosition);
 		transform.position = regionPosition;
 	}
 
