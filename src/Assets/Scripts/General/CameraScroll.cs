@@ -119,7 +119,8 @@ public class CameraScroll : MonoBehaviour
 			GameObject boardGameObject = GameObject.Find("Board");
 			if (boardGameObject != null) {
 				board = boardGameObject.GetComponent<Board>();
-			} else {
+			}
+			if (board == null) {
 				yield return new WaitForEndOfFrame();
 			}
 		}
@@ -149,7 +150,7 @@ public class CameraScroll : MonoBehaviour
 	private void joinCloseSnapedKeyFrames()
 	{
 		for (int i = 0; i < snapedKeyFrames.Count - 1; ) {
-			Vector2 delta = keyFrames[i] - keyFrames[i + 1];
+			Vector2 delta = snapedKeyFrames[i] - snapedKeyFrames[i + 1];
 			delta.x = Mathf.Abs(delta.x);
 			delta.y = Mathf.Abs(delta.y);
 			Vector2 worldArea = screenWorldSize / 4;
@@ -173,7 +174,7 @@ public class CameraScroll : MonoBehaviour
 		if (!ReferenceEquals(eventSystem, null)) {
 			for (int i = 0; i < Input.touchCount; i++) {
 				if (Input.touches [i].phase == TouchPhase.Began) {
-					touchesStartedOverGUI.Add(Input.touches[i].fingerId, eventSystem.IsPointerOverGameObject(Input.touches[i].fingerId));
+					touchesStartedOverGUI[Input.touches[i].fingerId] = eventSystem.IsPointerOverGameObject(Input.touches[i].fingerId);
 				}else if (Input.touches [i].phase == TouchPhase.Ended || Input.touches[i].phase == TouchPhase.Canceled) {
 					touchesStartedOverGUI.Remove(Input.touches[i].fingerId);
 				}
