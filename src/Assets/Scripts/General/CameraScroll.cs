@@ -344,7 +344,7 @@ public class CameraScroll : MonoBehaviour
 			(touch0PosInitial + touch1PosInitial - screenSize) *
 			Camera.main.orthographicSize / screenSize.y);
 		Camera.main.orthographicSize += zoomFactor * zoomSpeed;
-		Camera.main.orthographicSize = Mathf.Clamp(Camera.main.orthographicSize, minCameraSize, maxCameraSize) - 0.001f;
+		Camera.main.orthographicSize = Mathf.Clamp(Camera.main.orthographicSize, minCameraSize, maxCameraSize);
 		Camera.main.transform.position -= Camera.main.transform.TransformDirection(
 			(touch0.position + touch1.position - screenSize) *
 			Camera.main.orthographicSize / screenSize.y);
