@@ -20,6 +20,7 @@ public class GoodsGrid : MonoBehaviour
         {
             setGood(i, goodInfo.GoodType);
         }
+        goods[0].enabled = goodInfo.Amount > 0;
 
         removeGoodsWithGreaterIndexThan(goodInfo.Amount - 1);
 
@@ -56,7 +57,7 @@ public class GoodsGrid : MonoBehaviour
 
     private void removeGoodsWithGreaterIndexThan(int maxIndex)
     {
-        for(int i=goods.Count-1;i>maxIndex;i--)
+        for(int i=goods.Count-1;i>maxIndex && i>0;i--) // the first good and separator stay as templates
         {
             GameObject objectToDestroy = goods[i].gameObject;
             
