@@ -551,7 +551,7 @@ public class SceneTests : IDisposable
             Assert.False(game.IsCurrentGameEnded);
             PlayerInfo player = game.CurrentPlayer;
             int shipCard = CheapestCard(card => card.ActionsInfo[0].ActionType == ActionType.MoveArmies && card.ActionsInfo[0].Amount >= 2);
-            int settlersCard = CheapestCard(card => card.ActionsInfo[0].ActionType == ActionType.PlaceNewArmies);
+            int settlersCard = CheapestCard(card => card.ActionsInfo[0].ActionType == ActionType.PlaceNewArmies && card.ActionsInfo[0].Amount >= 2);
             if (player.ID == collector)
             {
                 bool first = player.OwnedGoods.Count == 0;
@@ -593,7 +593,10 @@ public class SceneTests : IDisposable
                 TakeCard(settlersCard);
                 string coins = TextAt("Canvas/Current Player Panel/moneyLabel");
                 int collectorCoins = game.Players[collector].Money;
+                // An army placed, then taken back while the Settlers card is shown: the card stays usable.
+                Click(PathOf(game.Board.GetStartRegion().RegionView));
                 Click(SettlersCard);
+                Click("Canvas/Undo Button");
                 Click(Cards + "Big Settlers Card(Clone)/Actions Set 1");
                 Click("Canvas/Choose Player Panel/" + collectorName);
                 Assert.Equal(int.Parse(coins) - 2, int.Parse(TextAt("Canvas/Current Player Panel/moneyLabel")));

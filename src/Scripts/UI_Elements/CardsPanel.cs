@@ -133,8 +133,8 @@ public class CardsPanel : MonoBehaviour
             smallExpansionCardsPanel.SetSelectableCardsState(expansionCardsSelectable);
         }
 
-        bigBuildersCardPrefab.GetComponent<BigCardView>().Selectable = expansionCardsSelectable;
-        bigSettlersCardPrefab.GetComponent<BigCardView>().Selectable = expansionCardsSelectable;
+        bigBuilldersCardView.Selectable = expansionCardsSelectable;
+        bigSettlersCardView.Selectable = expansionCardsSelectable;
     }
 
     public void ShowNewCardAnimation()
