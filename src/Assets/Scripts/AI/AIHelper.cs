@@ -8,7 +8,7 @@ public class AIHelper : MonoBehaviour {
     public delegate void OnAIPlayerTurnCalculationReadyHandler(object sender, int playerId, ComplexPlayerTurnInfo playerTurnInfo);
     public event OnAIPlayerTurnCalculationReadyHandler OnAIPlayerTurnCalculationReady;
 
-    private bool aiThreadRunning = false;
+    private volatile bool aiThreadRunning = false;
 
     private Board boardCopy;
 

@@ -27,7 +27,7 @@ public class PolygonParticleEmiter : MonoBehaviour {
 
         generateLegalCordsList();
 
-        if (prewarm)
+        if (prewarm && legalCordsList.Count > 0)
         {
             for (int i = 0; i < maxParticels; i++)
             {
