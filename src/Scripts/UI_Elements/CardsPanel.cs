@@ -133,8 +133,14 @@ public class CardsPanel : MonoBehaviour
             smallExpansionCardsPanel.SetSelectableCardsState(expansionCardsSelectable);
         }
 
-        bigBuilldersCardView.Selectable = expansionCardsSelectable;
-        bigSettlersCardView.Selectable = expansionCardsSelectable;
+        if (bigBuilldersCardView != null)
+        {
+            bigBuilldersCardView.Selectable = expansionCardsSelectable;
+        }
+        if (bigSettlersCardView != null)
+        {
+            bigSettlersCardView.Selectable = expansionCardsSelectable;
+        }
     }
 
     public void ShowNewCardAnimation()
