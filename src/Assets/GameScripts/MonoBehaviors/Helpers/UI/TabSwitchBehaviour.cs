@@ -23,7 +23,12 @@ public class TabSwitchBehaviour : MonoBehaviour {
 
                 if(nextSelectable == null)
                 {
-                    nextSelectable = system.lastSelectedGameObject.GetComponent<Selectable>();
+                    // wraps to the bottom selectable
+                    nextSelectable = system.currentSelectedGameObject.GetComponent<Selectable>();
+                    while (nextSelectable.FindSelectableOnDown() != null)
+                    {
+                        nextSelectable = nextSelectable.FindSelectableOnDown();
+                    }
                 }
             }
             else
