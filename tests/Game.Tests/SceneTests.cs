@@ -492,6 +492,8 @@ public class SceneTests : IDisposable
         RunUntil(() => Shows(Bid + "Bid Control Panel/confirmButton"));
 
         Restart();
+        // The language button is optional in the window.
+        GameObject.Find("Canvas").transform.Find("Settings Window").GetComponent<SettingsWindow>().Set("chooseLanguageButton", null);
         Click(MainMenu + "settingsButton");
         string screen = TextScreen.Render();
         Assert.Contains("[slider 0.30] Canvas/Settings Window/musicSlider", screen);

@@ -151,10 +151,9 @@ public class SettingsWindow : MainMenuWindowTemplate
         pushNotifiactionsAllowedToggle.gameObject.SetActive(isMobileVersion);
         force60FPSToggle.gameObject.SetActive(true);
 
-        Image chooseLangBtnImage = chooseLanguageButton.targetGraphic.GetComponent<Image>();
-
         if (chooseLanguageButton != null)
         {
+            Image chooseLangBtnImage = chooseLanguageButton.targetGraphic.GetComponent<Image>();
             chooseLangBtnImage.sprite = GlobalConsts.GetGraphicsSpriteOfLanguageIcon(GlobalPrefs.Language);
         }
 
