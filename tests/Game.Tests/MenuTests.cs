@@ -35,4 +35,15 @@ public class MenuTests
 
         Localization.language = "English";
     }
+
+    [Fact]
+    public void AnAvatarGivenItsColourInTheInspectorShowsThatPlayersFace()
+    {
+        PlayerLoop.Reset();
+        GameObject avatar = new GameObject("Avatar");
+        avatar.AddComponent<RectTransform>();
+        avatar.AddComponent<PlayerAvatar>().Set("playerColor", PlayerColor.Red);
+        PlayerLoop.Frame();
+        Assert.NotNull(avatar.transform.Find("PlayerFace2(Clone)"));
+    }
 }

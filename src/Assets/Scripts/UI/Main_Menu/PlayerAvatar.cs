@@ -51,7 +51,7 @@ public class PlayerAvatar : MonoBehaviour
 	
 	public void SetPlayerColor(PlayerColor newPlayerColor)
 	{
-		if(playerColor != newPlayerColor)
+		if(playerColor != newPlayerColor || currentAvatarAniamtor == null)
 		{
 			if(currentAvatarAniamtor != null)
 			{
