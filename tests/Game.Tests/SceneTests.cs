@@ -325,6 +325,11 @@ public class SceneTests : IDisposable
             GlobalPrefs.SetTutorialMessageAsShowed(message);
         }
         Click(MainMenu + "helpButton");
+        // The feedback asked for while a help page was left open goes to the feedback pane without showing the title.
+        Click("Canvas/Help Window/Tab 2");
+        Click("Canvas/Help Window/backButton");
+        UnityEngine.Object.FindObjectOfType<MainMenuNavigator>().SwitchToFeedback();
+        RunUntil(() => Shows("Canvas/Help Window/Feedback/sendButton"), between: () => Assert.False(Listed("Canvas/Help Window/Title/Label")));
         Click("Canvas/Help Window/playeTutorialButton");
         RunUntil(() => Shows(Tutorial + "confirmButton"));
         Assert.Equal("Goal of the game", TextAt(Tutorial + "titleLabel"));

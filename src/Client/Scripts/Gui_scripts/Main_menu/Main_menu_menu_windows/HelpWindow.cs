@@ -94,7 +94,10 @@ public class HelpWindow : MainMenuWindowTemplate {
 		setMainContentWindowWidthAnchorBasedOnScreenRatio();
 
 		selectTab(-1);
-		StartCoroutine(switchToContent(-1, false));
+		if (!switchToFeedback)
+		{
+			StartCoroutine(switchToContent(-1, false));
+		}
 
 		Purchaser.Instance.OnAnyPurchaseSucces += OnAnyPurchaseSucces;
 
