@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class MenuTests
@@ -45,5 +47,22 @@ public class MenuTests
         avatar.AddComponent<PlayerAvatar>().Set("playerColor", PlayerColor.Red);
         PlayerLoop.Frame();
         Assert.NotNull(avatar.transform.Find("PlayerFace2(Clone)"));
+    }
+
+    [Fact]
+    public void ThePlayerSettingsWindowOffersTheFreeColoursAndKeepsThePlayersOwn()
+    {
+        PlayerLoop.Reset();
+        Games.UseNewDataFolder();
+        GameScreen.StartToMainMenu();
+        PlayerColorSelectionPanel panel = UnityEngine.Object.FindObjectOfType<PlayerColorSelectionPanel>();
+        PlayerSettingsWindow window = new GameObject("Player Settings Window").AddComponent<PlayerSettingsWindow>();
+        window.Set("playerColorSelectionPanel", panel).Set("playerTypeLabel", new GameObject("Label").AddComponent<Text>());
+        PlayerColor confirmed = PlayerColor.NoColor;
+        window.OnPlayerSettingsConfirmed += (sender, color, type) => confirmed = color;
+        window.Setup(PlayerType.Human, PlayerColor.Red, new List<bool> { true, false, true, true, true });
+        Assert.False(panel.GetComponentsInChildren<PlayerColorButton>()[1].Interactable);
+        window.OnConfirmButtonClicked();
+        Assert.Equal(PlayerColor.Red, confirmed);
     }
 }

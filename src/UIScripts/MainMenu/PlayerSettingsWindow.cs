@@ -12,6 +12,8 @@ public class PlayerSettingsWindow : MainMenuWindowTemplate
 
     private PlayerType currentPlayerType;
 
+    private PlayerColor currentPlayerColor;
+
     public delegate void OnPlayerSettingsConfirmedHandler(PlayerSettingsWindow sender, PlayerColor color, PlayerType type);
     public event OnPlayerSettingsConfirmedHandler OnPlayerSettingsConfirmed;
 
@@ -44,6 +46,8 @@ public class PlayerSettingsWindow : MainMenuWindowTemplate
     public void Setup(PlayerType playerType, PlayerColor playerColor, List<bool> avaiableColors)
     {
         currentPlayerType = playerType;
+        currentPlayerColor = playerColor;
+        playerColorSelectionPanel.Setup(avaiableColors);
 
         playerTypeLabel.text = GlobalConsts.GetPlayerTypeName(currentPlayerType);
     }
@@ -65,7 +69,9 @@ public class PlayerSettingsWindow : MainMenuWindowTemplate
     {
         if (OnPlayerSettingsConfirmed != null)
         {
-            OnPlayerSettingsConfirmed.Invoke(this, playerColorSelectionPanel.SelectedPlayerColor, currentPlayerType);
+            // with no colour picked the player keeps his own
+            PlayerColor selectedColor = playerColorSelectionPanel.SelectedPlayerColor;
+            OnPlayerSettingsConfirmed.Invoke(this, selectedColor != PlayerColor.NoColor ? selectedColor : currentPlayerColor, currentPlayerType);
         }
 
         BackToPreviousWindow();
