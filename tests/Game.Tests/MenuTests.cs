@@ -65,4 +65,22 @@ public class MenuTests
         window.OnConfirmButtonClicked();
         Assert.Equal(PlayerColor.Red, confirmed);
     }
+
+    [Fact]
+    public void RemovingThePickedLastElementOfAPickerPicksTheOneBeforeIt()
+    {
+        PlayerLoop.Reset();
+        List<RectTransform> rects = new List<RectTransform>();
+        foreach (string name in new[] { "Container", "Element 1", "Element 2", "Element 3" })
+        {
+            GameObject rect = new GameObject(name);
+            rect.AddComponent<RectTransform>();
+            rects.Add(rect.GetComponent<RectTransform>());
+        }
+        HorizontalPicker picker = new GameObject("Picker").AddComponent<HorizontalPicker>().Set("elementsContainer", rects[0]);
+        rects.GetRange(1, 3).ForEach(element => picker.AddElement(element));
+        picker.SwitchPickerToElement(2, false);
+        picker.RemoveElement(2);
+        Assert.Same(rects[2], picker.CurrentElement);
+    }
 }

@@ -78,6 +78,9 @@ public class HorizontalPicker : MonoBehaviour, IDragHandler, IEndDragHandler {
             RectTransform removingElement = elements [elementToRemoveId];
             removingElement.parent = null;
             elements.RemoveAt (elementToRemoveId);
+            if (currentElementId >= elements.Count) {
+                SwitchPickerToElement (elements.Count - 1);
+            }
 
             RearrangePositions ();
 
