@@ -686,4 +686,15 @@ public class SceneTests : IDisposable
         PlayUntilACardIsToBeTaken();
         Assert.Equal("Player 1", TextAt("Canvas/Current Player Panel/playerNameLabel"));
     }
+
+    [Fact]
+    public void ClosingTheWebViewTellsItsCaller()
+    {
+        StartToMainMenu();
+        bool? confirmed = null;
+        WebViewPopUpWindow.Instance.Show("http://127.0.0.1:9/", userConfirmed => confirmed = userConfirmed);
+        PlayerLoop.RunFor(1f);
+        Assert.Equal("pressed Escape", TextScreen.Execute("key Escape"));
+        Assert.Equal(false, confirmed);
+    }
 }

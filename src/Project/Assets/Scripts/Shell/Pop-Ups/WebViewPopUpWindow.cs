@@ -65,7 +65,7 @@ public class WebViewPopUpWindow : PopUpWindow
         {
             GameObject.Destroy(uniWebView);
             uniWebView = null;
-            Close();
+            base.OnCancelButtonClicked();
         }
 
         return true;
@@ -80,6 +80,6 @@ public class WebViewPopUpWindow : PopUpWindow
             uniWebView = null;
         }
 
-        Close();
+        base.OnCancelButtonClicked();
     }
 }
