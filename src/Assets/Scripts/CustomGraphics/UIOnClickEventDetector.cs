@@ -27,7 +27,7 @@ public class UIOnClickEventDetector : MonoBehaviour
         else
         {
             eventTriger = GetComponent<EventTrigger>();
-            if (ReferenceEquals(eventTriger, null))
+            if (eventTriger == null)
             {
                 eventTriger = gameObject.AddComponent<EventTrigger>();
             }

@@ -16,7 +16,7 @@ public class PerspectiveImage : MonoBehaviour {
         effectsList.Clear();
         for (int i = 0; i < imagesInChilds.Length; i++) {
             PerspectiveImageEffect cmp = imagesInChilds[i].GetComponent<PerspectiveImageEffect>();
-            if (object.ReferenceEquals(cmp, null)) {
+            if (cmp == null) {
                 cmp = imagesInChilds[i].gameObject.AddComponent<PerspectiveImageEffect>();
             }
             effectsList.Add(cmp);
