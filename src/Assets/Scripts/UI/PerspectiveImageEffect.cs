@@ -68,6 +68,9 @@ public class PerspectiveImageEffect : BaseMeshEffect {
     }
 
     void ModifyVertices(List<UIVertex> verts) {
+        if (verts.Count == 0)
+            return;
+
         UIVertex centerBottomLeft, centerTopRight;
         getBottomLeftAndTopRightVerts(verts, out centerBottomLeft, out centerTopRight);
 
