@@ -30,6 +30,7 @@ public class PopUpWindow : MonoBehaviour
 
     private bool proceedingHideAnimation = false;
     private bool proceedingShowAnimation = false;
+    private IEnumerator showAnimation;
     private Vector3 initialScale = Vector3.one * 0.1f;
 
     protected virtual void Start() 
@@ -99,7 +100,8 @@ public class PopUpWindow : MonoBehaviour
     {
         if (!IsVisbile)
         {
-            StartCoroutine(showWindowAnimation());
+            showAnimation = showWindowAnimation();
+            StartCoroutine(showAnimation);
         }
     }
 
@@ -190,6 +192,6 @@ public class PopUpWindow : MonoBehaviour
     {
         // Awaryjne zakończenia procesu pokazywania okna
         proceedingShowAnimation = false;
-        StopCoroutine("showWindowAnimation");
+        StopCoroutine(showAnimation);
     }
 }
