@@ -70,7 +70,7 @@ public class UIOnClickEventDetector : MonoBehaviour
             }
         }
 	}
-	void Destroy()
+	void OnDestroy()
 	{
 		if(button != null)
 		{
