@@ -132,7 +132,7 @@ public class MenuButton : MonoBehaviour
 		button = GetComponent<Button>();
 		if(button != null)
 		{
-			button.onClick.AddListener(() => { OnClicked(); } );
+			button.onClick.AddListener(OnClicked);
 		}
 	}
 
@@ -152,11 +152,11 @@ public class MenuButton : MonoBehaviour
 
 	#region Callbacks
 
-	void Destroy()
+	void OnDestroy()
 	{
 		if(button != null)
 		{
-			button.onClick.RemoveListener(() => { OnClicked(); } );
+			button.onClick.RemoveListener(OnClicked);
 		}
 	}
 
