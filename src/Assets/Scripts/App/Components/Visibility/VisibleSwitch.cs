@@ -37,21 +37,15 @@ public class VisibleSwitch : MonoBehaviour {
         }
 
         if (this.switchButton != null) {
-            this.switchButton.onClick.AddListener(() =>
-            {
-                this.OnVisibleSwitchButtonClicked();
-            });
+            this.switchButton.onClick.AddListener(this.OnVisibleSwitchButtonClicked);
         }
 
         this.updateArrowRotation();
     }
 
-    private void OnDestory() {
+    private void OnDestroy() {
         if (this.switchButton != null) {
-            this.switchButton.onClick.RemoveListener(() =>
-            {
-                this.OnVisibleSwitchButtonClicked();
-            });
+            this.switchButton.onClick.RemoveListener(this.OnVisibleSwitchButtonClicked);
         }
     }
 
