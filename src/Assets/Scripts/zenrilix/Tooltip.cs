@@ -155,7 +155,7 @@ public class Tooltip : MonoBehaviour
         }
     }
 
-    private void OnDestory()
+    private void OnDestroy()
     {
         if (Instance == this)
         {
