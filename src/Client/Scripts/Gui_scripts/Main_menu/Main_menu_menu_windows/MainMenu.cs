@@ -154,6 +154,13 @@ public class MainMenu : MainMenuWindowTemplate {
 		OnCrossPromotionInfoDownloaded(CrosspromotionManager.Instance.GetCurrentPromotionInfo());
 	}
 
+	protected void OnDisable()
+	{
+		base.OnDisable();
+
+		CrosspromotionManager.Instance.OnCrosspromotionInfoDownloaded -= OnCrossPromotionInfoDownloaded;
+	}
+
 	private void OnCrossPromotionInfoDownloaded(PromotionInfoList promotionInfo)
 	{
 		Debug.Log("Set image!");
