@@ -39,5 +39,6 @@ public class MusicOnOff : MonoBehaviour
 	private void OnDestroy()
 	{
 		GlobalPrefs.OnMusicOnPrefsChanged -= OnMusicOnPrefsChanged;
+		GlobalPrefs.OnForce60FPSPrefsChanged -= OnForce60FPSChanged;
 	}
 }
