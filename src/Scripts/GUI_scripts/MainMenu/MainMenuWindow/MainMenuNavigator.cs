@@ -66,7 +66,7 @@ public class MainMenuNavigator : MonoBehaviour {
 
     public void SwitchToLastOpenedRoom(MainMenuWindowTemplate sourceWindow = null)
     {
-        SwitchFromWindowToWindow(mainMenu, roomWindow);
+        SwitchFromWindowToWindow(object.ReferenceEquals(sourceWindow, null) ? mainMenu : sourceWindow, roomWindow);
     }
 
     public void SetChatVisible(bool visible)
