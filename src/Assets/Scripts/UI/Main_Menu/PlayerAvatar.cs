@@ -116,8 +116,11 @@ public class PlayerAvatar : MonoBehaviour
 			int randomAnimationNumber = getRandomAnimationNumberForPlayer(playerColor);
 			string triggerName = string.Format(triggerNameTemplate, (int)playerColor, randomAnimationNumber);
 
-			float animationLenght = 1f;
-			inclusionAnimationsDict.TryGetValue(triggerName, out animationLenght);
+			float animationLenght;
+			if(!inclusionAnimationsDict.TryGetValue(triggerName, out animationLenght))
+			{
+				animationLenght = 1f;
+			}
 			animator.SetTrigger(triggerName);
 
 			StartCoroutine(playInclusionAnimationWithDelay(currentAvatarAniamtor
