@@ -130,6 +130,12 @@ public class AccountTests : IDisposable
         Click("Canvas/Main Menu/onlineGameButton");
         RunUntil(() => Shows(RoomsWindow + "createRoomButton"));
         Assert.True(MultiplayerHelper.Instance.IsConnected);
+
+        // A login window without the optional auto-login toggle logs in too.
+        SignOut();
+        GameObject.Find("Canvas").transform.Find("Multiplayer Login Window").GetComponent<MultiplayerLoginWindow>().Set("autologinToggle", null);
+        LogIn("alice", "secret1");
+        RunUntil(() => Shows(RoomsWindow + "createRoomButton"));
     }
 
     [Fact]
