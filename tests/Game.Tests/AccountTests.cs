@@ -121,12 +121,8 @@ public class AccountTests : IDisposable
         TypeInto(Login + "usernameInput", "alice");
         TypeInto(Login + "passwordInput", "secret1");
         RunUntil(() => Shows(RoomsWindow + "createRoomButton"));
-        string folder = Application.persistentDataPath;
-        Assert.DoesNotContain("secret1", File.ReadAllText(Path.Combine(folder, "PlayerPrefs.json")));
-        Games.UseNewDataFolder();
-        PlayerLoop.Reset();
-        Environment.SetEnvironmentVariable("GAME_DATA_PATH", folder);
-        GameScreen.Start();
+        Assert.DoesNotContain("secret1", File.ReadAllText(Path.Combine(Application.persistentDataPath, "PlayerPrefs.json")));
+        GameScreen.Restart(Application.persistentDataPath);
         Click("Canvas/Main Menu/onlineGameButton");
         RunUntil(() => Shows(RoomsWindow + "createRoomButton"));
         Assert.True(MultiplayerHelper.Instance.IsConnected);

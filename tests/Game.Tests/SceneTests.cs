@@ -122,11 +122,7 @@ public class SceneTests : IDisposable
     // A new run of the game on the same data folder (PlayerPrefs read again from its file).
     void Restart()
     {
-        string folder = dataFolder;
-        Games.UseNewDataFolder();
-        PlayerLoop.Reset();
-        Environment.SetEnvironmentVariable("GAME_DATA_PATH", folder);
-        StartToMainMenu();
+        GameScreen.Restart(dataFolder);
     }
 
     // Map 1, Alice (asked for her name on the first game) and two AI players added in the players window.

@@ -69,6 +69,15 @@ static class GameScreen
         RunUntil(() => Shows("Canvas/Main Menu/newGameButton"));
     }
 
+    // A new run up to the main menu on the same data folder (its files are read anew).
+    public static void Restart(string folder)
+    {
+        Games.UseNewDataFolder();
+        PlayerLoop.Reset();
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", folder);
+        StartToMainMenu();
+    }
+
     // Frames until the condition holds, `between` run after each frame; the AI and the network answer in real time.
     public static void RunUntil(Func<bool> condition, double seconds = 30, Action between = null)
     {
