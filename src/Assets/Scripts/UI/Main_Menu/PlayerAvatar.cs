@@ -7,7 +7,7 @@ public class PlayerAvatar : MonoBehaviour
 	[SerializeField]
 	private PlayerColor playerColor;
 
-	private Animator currentAvatarAniamtor;
+	private Animator currentAvatarAnimator;
 	private RectTransform rectTransform;
 
 	private Dictionary<string, float> inclusionAnimationsDict = new Dictionary<string, float>();
@@ -37,10 +37,10 @@ public class PlayerAvatar : MonoBehaviour
 
 	private void OnEnable()
 	{
-		if(currentAvatarAniamtor != null)
+		if(currentAvatarAnimator != null)
 		{
 
-			StartCoroutine(playInclusionAnimationWithDelay(currentAvatarAniamtor
+			StartCoroutine(playInclusionAnimationWithDelay(currentAvatarAnimator
 			                                               , Random.Range(minTimeBetweenInclusionAnimation
 			                                                              , maxTimeBetweenInclusionAnimation)));
 		}
@@ -51,12 +51,12 @@ public class PlayerAvatar : MonoBehaviour
 	
 	public void SetPlayerColor(PlayerColor newPlayerColor)
 	{
-		if(playerColor != newPlayerColor || currentAvatarAniamtor == null)
+		if(playerColor != newPlayerColor || currentAvatarAnimator == null)
 		{
-			if(currentAvatarAniamtor != null)
+			if(currentAvatarAnimator != null)
 			{
-				Destroy(currentAvatarAniamtor.gameObject);
-				currentAvatarAniamtor = null;
+				Destroy(currentAvatarAnimator.gameObject);
+				currentAvatarAnimator = null;
 			}
 			
 			GameObject playerAvatarPrefab = GetPlayerAvatarPrefab(newPlayerColor);
@@ -72,12 +72,12 @@ public class PlayerAvatar : MonoBehaviour
 				newScale.y = rectTransform.rect.size.y / avatarRectTransform.rect.height;
 				avatarRectTransform.localScale = newScale;
 				
-				currentAvatarAniamtor = avatarGameObject.GetComponent<Animator>();
-				if(currentAvatarAniamtor != null)
+				currentAvatarAnimator = avatarGameObject.GetComponent<Animator>();
+				if(currentAvatarAnimator != null)
 				{
 					refreshInclusionAnimationsDict();
 
-					StartCoroutine(playInclusionAnimationWithDelay(currentAvatarAniamtor
+					StartCoroutine(playInclusionAnimationWithDelay(currentAvatarAnimator
 				                                               , Random.Range(minTimeBetweenInclusionAnimation
 				                                                              , maxTimeBetweenInclusionAnimation)));
 				}
@@ -95,7 +95,7 @@ public class PlayerAvatar : MonoBehaviour
 	private void refreshInclusionAnimationsDict()
 	{
 		inclusionAnimationsDict.Clear();
-		RuntimeAnimatorController runtimeAnimatorController = currentAvatarAniamtor.runtimeAnimatorController;
+		RuntimeAnimatorController runtimeAnimatorController = currentAvatarAnimator.runtimeAnimatorController;
 
 		if(runtimeAnimatorController != null)
 		{
@@ -111,7 +111,7 @@ public class PlayerAvatar : MonoBehaviour
 	{
 		yield return new WaitForSeconds(delay);
 
-		if(ReferenceEquals(animator, currentAvatarAniamtor))
+		if(ReferenceEquals(animator, currentAvatarAnimator))
 		{
 			int randomAnimationNumber = getRandomAnimationNumberForPlayer(playerColor);
 			string triggerName = string.Format(triggerNameTemplate, (int)playerColor, randomAnimationNumber);
@@ -123,7 +123,7 @@ public class PlayerAvatar : MonoBehaviour
 			}
 			animator.SetTrigger(triggerName);
 
-			StartCoroutine(playInclusionAnimationWithDelay(currentAvatarAniamtor
+			StartCoroutine(playInclusionAnimationWithDelay(currentAvatarAnimator
 				, animationLenght + Random.Range(minTimeBetweenInclusionAnimation, maxTimeBetweenInclusionAnimation)));
 		}
 	}
@@ -134,7 +134,7 @@ public class PlayerAvatar : MonoBehaviour
 
 	protected void OnDestroy()
 	{
-		currentAvatarAniamtor = null;
+		currentAvatarAnimator = null;
 	}
 	
 	#endregion
