@@ -95,8 +95,7 @@ public class MenuButton : MonoBehaviour
 
 	private void setAmountText()
 	{
-		string amountStr = getStringOfCurrentRoundNumber();
-		roundNumberLabel.text = amountStr;
+		roundNumberLabel.text = getStringOfCurrentRoundNumber();
 	}
 
 	private void fillTimer(float fillValue)
@@ -110,8 +109,7 @@ public class MenuButton : MonoBehaviour
 		int roundsAmount = gameState.RoundsAmount;
 		int actualRoundNumber = gameState.RoundNumber;
 
-		float fillValue = ((float)actualRoundNumber) / roundsAmount;
-		return fillValue;
+		return ((float)actualRoundNumber) / roundsAmount;
 	}
 
 	private string getStringOfCurrentRoundNumber()
