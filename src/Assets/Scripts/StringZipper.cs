@@ -27,12 +27,8 @@ public static class StringZipper
 					CopyTo(gs, mso);
 				}
 
-                string str = string.Empty;
-
                 byte[] bytesOut = mso.ToArray();
-                str = System.Text.Encoding.UTF8.GetString(bytesOut);
-                
-                return str;
+                return System.Text.Encoding.UTF8.GetString(bytesOut);
 			}
 		}
 	}
