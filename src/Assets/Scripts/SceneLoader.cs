@@ -28,7 +28,7 @@ public class SceneLoader : MonoBehaviour
 		if(singletonInstance == null)
 		{
 			GameObject sceneLoaderPrefab = Resources.Load<GameObject>(prefabPath);
-			GameObject sceneLoaderGameObject = Instantiate(sceneLoaderPrefab);
+			Instantiate(sceneLoaderPrefab);
 		}
 
 		return singletonInstance;
@@ -140,19 +140,19 @@ public class SceneLoader : MonoBehaviour
 	{
 		MultiplayerHelper.Instance.SetBackgroundService(true);
 
-		ComplexGameInfo gameInfoScriptable = GameDataManager.LoadGameFromFormatedString(MultiplayerHelper.Instance.GetRemoteLog());
+		ComplexGameInfo remoteGameInfo = GameDataManager.LoadGameFromFormatedString(MultiplayerHelper.Instance.GetRemoteLog());
 
-		yield return StartCoroutine(loadGameplaySceneWithComplexGameInfo(gameInfoScriptable));
+		yield return StartCoroutine(loadGameplaySceneWithComplexGameInfo(remoteGameInfo));
 
 		MultiplayerHelper.Instance.SetBackgroundService(false);
 
 		if(firstLoad)
 		{
-			AnalyticsHelper.LogStartGameEvent(gameInfoScriptable.StartDataCopy);
+			AnalyticsHelper.LogStartGameEvent(remoteGameInfo.StartDataCopy);
 		}
 		else
 		{
-			AnalyticsHelper.LogLoadGameEvent(gameInfoScriptable.StartDataCopy);
+			AnalyticsHelper.LogLoadGameEvent(remoteGameInfo.StartDataCopy);
 		}
 	}
 
