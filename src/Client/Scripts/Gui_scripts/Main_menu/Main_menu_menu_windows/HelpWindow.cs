@@ -39,7 +39,7 @@ public class HelpWindow : MainMenuWindowTemplate {
 	[SerializeField]
 	private Button buyMountainsButton;
 
-	private int currentContetIndex = -1;
+	private int currentContentIndex = -1;
 
 	private bool switchToFeedback;
 
@@ -137,7 +137,7 @@ public class HelpWindow : MainMenuWindowTemplate {
 	private void setMainContentWindowWidthAnchorBasedOnScreenRatio()
 	{
 
-		float screenRatio = (float)Screen.width / (float)Screen.height;
+		float screenRatio = (float)Screen.width / Screen.height;
 
 		Vector2 anchorMax = mainContentWindowRectTransform.anchorMax;
 
@@ -165,8 +165,6 @@ public class HelpWindow : MainMenuWindowTemplate {
 			Sprite activeTabSprite = QuanovoAtlasesCollector.Instance.UIAtlas.GetSpriteByName("slider_01");
 			Sprite inactiveTabSprite = QuanovoAtlasesCollector.Instance.UIAtlas.GetSpriteByName("texbox_02");
 
-			Color activeTabColor = Color.white;
-
 			for (int i = 0; i < tabs.Count; ++i)
 			{
 				if (i == index)
@@ -192,11 +190,11 @@ public class HelpWindow : MainMenuWindowTemplate {
 			index = -1;
 		}
 
-		if (currentContetIndex != index)
+		if (currentContentIndex != index)
 		{
 			bool mainContentWindowVisible = !(index == helpContent.Count);
 
-			CanvasGroup canvasGroupToHide = getCanvasGroupForIndex(currentContetIndex);
+			CanvasGroup canvasGroupToHide = getCanvasGroupForIndex(currentContentIndex);
 			CanvasGroup canvasGroupToShow = getCanvasGroupForIndex(index);
 
 			if (!mainContentWindowVisible)
@@ -204,7 +202,7 @@ public class HelpWindow : MainMenuWindowTemplate {
 				StartCoroutine(hideCanvasGroup(mainContentWindowCanvasGroup, animated));
 			}
 
-			currentContetIndex = index;
+			currentContentIndex = index;
 			yield return StartCoroutine(hideCanvasGroup(canvasGroupToHide, animated));
 
 			if (mainContentWindowVisible)
