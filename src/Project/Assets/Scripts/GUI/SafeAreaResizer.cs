@@ -64,8 +64,6 @@ public class SafeAreaResizer : MonoBehaviour
             newSafeAreaSize.y = referenceResolutionSize.y; // Konwersja rozmiaru z pikseli dla osi y
             float emptyArea = referenceResolutionSize.x - newSafeAreaSize.x; // szerokość safearea w jednostach referencyjnych równa sie referencyjnej szerokości rozmiarów wyświetlacza minus referencyjna szerokośc safearea
 
-            ScreenOrientation tmpOrientation = Screen.orientation;
-
             safeAreaTransform.anchorMin = new Vector2(0.5f, 0.5f);
             safeAreaTransform.anchorMax = new Vector2(0.5f, 0.5f);
             safeAreaTransform.pivot = new Vector2(0.5f, 0.5f);
