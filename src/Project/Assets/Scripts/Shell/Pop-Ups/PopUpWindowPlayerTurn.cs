@@ -24,8 +24,8 @@ public class PopUpWindowPlayerTurn : PopUpWindow
         playerIconImage.sprite = GlobalConsts.GetActivePlayerSptiteFromPlayerColor(playerInfo.PlayerColor);
 
         playerAvatar.SetPlayerColor(playerInfo.PlayerColor);
-        var enableIconImage = playerAvatar.PlayerColor != PlayerColor.NoColor;
-        playerIconImage.enabled = !enableIconImage;
+        var hasAvatar = playerAvatar.PlayerColor != PlayerColor.NoColor;
+        playerIconImage.enabled = !hasAvatar;
 
         if (closeWindowWithConfirmOptionHandler != null)
         {
