@@ -191,7 +191,7 @@ public class MainMenuWindowTemplate : MonoBehaviour
 	{
 		if (mainMenuNavigator != null)
 		{
-			mainMenuNavigator.BakToMainMenuFromWindow(this);
+			mainMenuNavigator.BackToMainMenuFromWindow(this);
 		}
 	}
 

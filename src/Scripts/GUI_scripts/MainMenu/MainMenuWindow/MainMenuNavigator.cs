@@ -21,7 +21,7 @@ public class MainMenuNavigator : MonoBehaviour {
     private MainMenuWindowTemplate roomWindow;
 
     #region PUBLIC_METHODS
-    public void BakToMainMenuFromWindow(MainMenuWindowTemplate window)
+    public void BackToMainMenuFromWindow(MainMenuWindowTemplate window)
     {
         StartCoroutine(makeTransitionBetweenWindows(window, mainMenu));
     }
@@ -46,22 +46,22 @@ public class MainMenuNavigator : MonoBehaviour {
 
     public void SwitchToSettings(MainMenuWindowTemplate sourceWindow = null)
     {
-        swtichToWindow(settingsWindow, sourceWindow);
+        switchToWindow(settingsWindow, sourceWindow);
     }
 
     public void SwitchToHelp(MainMenuWindowTemplate sourceWindow = null)
     {
-        swtichToWindow(helpWindow, sourceWindow);
+        switchToWindow(helpWindow, sourceWindow);
     }
 
     public void SwitchToFeedback(MainMenuWindowTemplate sourceWindow = null)
     {
-        swtichToWindow(helpWindow, sourceWindow, true);
+        switchToWindow(helpWindow, sourceWindow, true);
     }
 
     public void SwitchToMultiplayerRooms(MainMenuWindowTemplate sourceWindow = null)
     {
-        swtichToWindow(multiplayerRoomsWindow, sourceWindow);
+        switchToWindow(multiplayerRoomsWindow, sourceWindow);
     }
 
     public void SwitchToLastOpenedRoom(MainMenuWindowTemplate sourceWindow = null)
@@ -81,7 +81,7 @@ public class MainMenuNavigator : MonoBehaviour {
     #endregion
 
     #region PRIVATE_METHODS
-    protected void swtichToWindow(MainMenuWindowTemplate targetWindow, MainMenuWindowTemplate sourceWindow = null, bool helpWithFeedback = false)
+    protected void switchToWindow(MainMenuWindowTemplate targetWindow, MainMenuWindowTemplate sourceWindow = null, bool helpWithFeedback = false)
     {
         if (object.ReferenceEquals(sourceWindow, null))
         {
