@@ -65,8 +65,7 @@ public class FxSingleton: MonoBehaviour
 
     public void PlayFx(SoundType soundType)
     {
-        var audioClip = getAudioClipForSoundType(soundType);
-        playClip(audioClip);
+        playClip(getAudioClipForSoundType(soundType));
     }
 
     private void Awake()
