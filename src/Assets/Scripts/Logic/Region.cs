@@ -350,11 +350,11 @@ public class Region : MonoBehaviour
         return neighbours;
     }
 
-    public void AddNewConncection(Region targetRegion, bool overWaterConncetion)
+    public void AddNewConnection(Region targetRegion, bool overWaterConnection)
     {
-        Connection newConection = new Connection(targetRegion, overWaterConncetion);
+        Connection newConnection = new Connection(targetRegion, overWaterConnection);
 
-        connections.Add(newConection);
+        connections.Add(newConnection);
     }
 
     public bool CanPlayerRecruitInRegion(int playerId,int settlersTargetPlayerId = -1)
@@ -425,7 +425,7 @@ public class Region : MonoBehaviour
 
         for (int i = 0; i < ownedCities.Length; i++)
         {
-            if (GetNumberOfNomralCitiesOfPlayerInRegion(i) > 0)
+            if (GetNumberOfNormalCitiesOfPlayerInRegion(i) > 0)
             {
                 result = true;
                 break;
@@ -525,7 +525,7 @@ public class Region : MonoBehaviour
         return result;
     }
 
-    public int GetNumberOfNomralCitiesOfPlayerInRegion(int playerId)
+    public int GetNumberOfNormalCitiesOfPlayerInRegion(int playerId)
     {
         int result = GetNumberOfCitiesOfPlayerInRegion(playerId);
 
@@ -557,9 +557,9 @@ public class Region : MonoBehaviour
         return result;
     }
 
-    public int AddCitiesOfPlayerToRegion(int playerId, int numberOfNewTroops)
+    public int AddCitiesOfPlayerToRegion(int playerId, int numberOfNewCities)
     {
-        ownedCities[playerId] += numberOfNewTroops;
+        ownedCities[playerId] += numberOfNewCities;
 
         checkForNewOwner();
 
@@ -606,9 +606,7 @@ public class Region : MonoBehaviour
 
     public bool CanPlayerBuildCityInRegion(int playerId)
     {
-        bool result = ownedTroops[playerId] > 0;
-
-        return result;
+        return ownedTroops[playerId] > 0;
     }
 
     public int AddCityOfPlayerToRegion(int playerId,int numberOfNewCities = 1)
@@ -639,11 +637,11 @@ public class Region : MonoBehaviour
         return ownedCities[playerId];
     }
 
-    public int RemoveCityOfPlayerFromRegion(int playerId,int numberOfNewCities = 1)
+    public int RemoveCityOfPlayerFromRegion(int playerId,int numberOfRemovedCities = 1)
     {
-        if(numberOfNewCities >= 0)
+        if(numberOfRemovedCities >= 0)
         {
-            ownedCities[playerId] -= numberOfNewCities;
+            ownedCities[playerId] -= numberOfRemovedCities;
 
             if(ownedCities[playerId] < 0)
             {
