@@ -60,7 +60,7 @@ public class GoodsPanel : MonoBehaviour
         }
 
         //sort images in tiers to ovveride look from editor
-        for(int i=0;i<5;i++)
+        for(int i=0;i<GoodInfo.NumberOfBasicGoodsTypes;i++)
         {
             for(int j=0;j<detailedGoodsImages[i].Images.Count;j++)
             {
@@ -80,10 +80,10 @@ public class GoodsPanel : MonoBehaviour
     {
         victoryPointsNumberText.text = player.GetVictoryPointFromOwnedGoods(true).ToString();
 
-        int[] victoryPoints = new int[5];
-        int[] amountsOfGoods = new int[5];
+        int[] victoryPoints = new int[GoodInfo.NumberOfBasicGoodsTypes];
+        int[] amountsOfGoods = new int[GoodInfo.NumberOfBasicGoodsTypes];
 
-        for(int i=0;i<5;i++)
+        for(int i=0;i<GoodInfo.NumberOfBasicGoodsTypes;i++)
         {
             GoodType goodType = GoodInfo.GetGoodTypeFromIndex(i, false);
             victoryPoints[i] = player.GetVictoryPointsFromGood(goodType);
