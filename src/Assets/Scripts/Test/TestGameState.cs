@@ -7,15 +7,15 @@ public class TestGameState : MonoBehaviour
 {
     private void Start() 
     {
-        AIPlayground playignGround = new AIPlayground();
+        AIPlayground playground = new AIPlayground();
 
-        playignGround.initGlobalParameters();
+        playground.initGlobalParameters();
 
-        playignGround.numberOfPlayers = 2;
+        playground.numberOfPlayers = 2;
 
-        playignGround.addGoods = true;
-        playignGround.mountainsBuildersSettlersGame = false;
-        playignGround.mapNumbers = new int[] { 1 };
+        playground.addGoods = true;
+        playground.mountainsBuildersSettlersGame = false;
+        playground.mapNumbers = new int[] { 1 };
 
 
         int numberOfDrawCardManagersForTest = 3;
@@ -51,7 +51,7 @@ public class TestGameState : MonoBehaviour
             randomSeeds[j] = Random.Range(0, int.MaxValue);    
         }
 
-        string parameters = "numberOfPlayers - " + playignGround.numberOfPlayers + ";addGoods - " + (playignGround.addGoods ? "true":"false") + ";mountains - " + (playignGround.mountainsBuildersSettlersGame ? "true":"false") + ";mapNumbers - " + playignGround.mapNumbers[0] + System.Environment.NewLine;
+        string parameters = "numberOfPlayers - " + playground.numberOfPlayers + ";addGoods - " + (playground.addGoods ? "true":"false") + ";mountains - " + (playground.mountainsBuildersSettlersGame ? "true":"false") + ";mapNumbers - " + playground.mapNumbers[0] + System.Environment.NewLine;
 
         System.IO.File.AppendAllText(fileName, parameters);
 
@@ -62,11 +62,11 @@ public class TestGameState : MonoBehaviour
             int[] seedTable = new int[numberOfDrawCardManagersForTest];
             System.Array.Copy(randomSeeds, i * numberOfDrawCardManagersForTest, seedTable, 0, numberOfDrawCardManagersForTest);
 
-            result[i] = playignGround.initGame(parameter, seedTable);
+            result[i] = playground.initGame(parameter, seedTable);
             
-            string stringResoltToLog = angerParam[i].ToString() + ";" + result[i].ToString() + ";" + System.Environment.NewLine;
+            string stringResultToLog = angerParam[i].ToString() + ";" + result[i].ToString() + ";" + System.Environment.NewLine;
 
-            System.IO.File.AppendAllText(fileName, stringResoltToLog);
+            System.IO.File.AppendAllText(fileName, stringResultToLog);
         }
     }
 
