@@ -139,8 +139,7 @@ public class TutorialController : MonoBehaviour
 
 	public bool AreAllTutorialMessagesShowed()
 	{
-		bool areAllMessagesWasShowed = GlobalPrefs.WasTutorialMessageShowed(maxMessageIdZoomInTurnBegining);
-		return areAllMessagesWasShowed;
+		return GlobalPrefs.WasTutorialMessageShowed(maxMessageIdZoomInTurnBegining);
 	}
 
 	public void HideCurrentMessage()
