@@ -12,8 +12,7 @@ public class MapView : MonoBehaviour
 	{
 		if(GlobalPrefs.CloudsAndWavesOn)
 		{
-			GameObject dustsGameObject = Instantiate(Resources.Load<GameObject>(dustContainerPrefabPath))
-										as GameObject;
+			GameObject dustsGameObject = Instantiate(Resources.Load<GameObject>(dustContainerPrefabPath));
 			dustsGameObject.transform.parent = transform;
 			dustsGameObject.transform.localPosition = dustContainerPosition;
 		}
