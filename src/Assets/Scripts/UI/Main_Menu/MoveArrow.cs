@@ -94,15 +94,13 @@ public class MoveArrow : MonoBehaviour
 		// calculate suitable amount of arrows
 		float pathLenght = iTween.PathLength(path);
 		int arrowsToSpawn = Mathf.FloorToInt(pathLenght / startMinLength);
-		float startPercent = startMinLength / pathLenght;
 
 		//preset the amount of calculated arrows
-		startPercent = pathLenght / arrowsToSpawn / pathLenght;
+		float startPercent = pathLenght / arrowsToSpawn / pathLenght;
 
 		for (int i = 0; i < arrowsToSpawn; i++)
 		{
-			GameObject moveArrowGameObject = Instantiate(Resources.Load("Troops/Move Arrow") as GameObject, startPosition, Quaternion.identity)
-										as GameObject;
+			GameObject moveArrowGameObject = Instantiate(Resources.Load("Troops/Move Arrow") as GameObject, startPosition, Quaternion.identity);
 			MoveArrow moveArrow = moveArrowGameObject.GetComponent<MoveArrow>();
 			moveArrow.PlayerColor = playerColor;
 
@@ -253,8 +251,6 @@ public class MoveArrow : MonoBehaviour
 		transform.rotation = spriteQuaternion;
 		transform.position = position;
 		
-		Vector3 correctionShadowFactor = new Vector3(0.05f, -0.05f);
-
 		Vector3 shadowPosition = path[0] + startToTargetDeltaPosition * PercentOfMove;
 
 		shadowIcon.transform.position = shadowPosition;
