@@ -37,12 +37,12 @@ public class CityView : PlayerElementOnBoardView
 	/// </summary>
 	public void ShowBuildCityAnimation()
 	{
-		SetAsVsible();
+		SetAsVisible();
 		buildCityAnimation = growCity();
 		StartCoroutine(buildCityAnimation);
 	}
 
-	public void SetAsVsible()
+	public void SetAsVisible()
 	{
 		if (buildCityAnimation != null)
 		{

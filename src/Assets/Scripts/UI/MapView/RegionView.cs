@@ -489,7 +489,7 @@ public class RegionView : MonoBehaviour
 
             if (forceVisible)
             {
-                startCityView.SetAsVsible();
+                startCityView.SetAsVisible();
             }
         }
         else if (startCityView != null)
@@ -517,7 +517,7 @@ public class RegionView : MonoBehaviour
 
                 if (forceVisible)
                 {
-                    citiesViews[i].SetAsVsible();
+                    citiesViews[i].SetAsVisible();
                 }
             }
             else if (citiesViews[i] != null)
