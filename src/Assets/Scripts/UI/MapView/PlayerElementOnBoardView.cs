@@ -105,8 +105,7 @@ public class PlayerElementOnBoardView : MonoBehaviour
 
 	private void SetAmountText()
 	{
-		string amountStr = amount.ToString();
-		amountText.text = amountStr;
+		amountText.text = amount.ToString();
 	}
 
 	public virtual void SetOwnerPlayerColor(PlayerColor playerColor)
