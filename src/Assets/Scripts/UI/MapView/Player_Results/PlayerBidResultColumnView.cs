@@ -20,8 +20,6 @@ public class PlayerBidResultColumnView : MonoBehaviour {
 
 		public void Setup(PlayerInfo playerInfo, int place, int moneyBid, int costValue)
 		{
-			GameState state = GameState.GameStateInstance;
-
 			PlayerNameLabel.text = playerInfo.Name;
 
 			Color labelColor = GlobalConsts.GetColorFromPlayerColor(playerInfo.PlayerColor);
