@@ -74,7 +74,7 @@ public class BigCardView : CardView
 
 	public void DismisCardAnimation()
 	{
-		StartCoroutine(proceedDismisCardAniamtion());
+		StartCoroutine(proceedDismisCardAnimation());
 	}
 
 	public void SelectCardAnimation(Vector3 goodsTargetPositon)
@@ -128,7 +128,7 @@ public class BigCardView : CardView
 		Destroy(this.gameObject);
 	}
 
-	protected IEnumerator proceedDismisCardAniamtion()
+	protected IEnumerator proceedDismisCardAnimation()
 	{
 		RectTransform rectTransform = this.transform as RectTransform;
 		StartCoroutine(iTweenUI.MoveRectTransformToAnchoredPosition(rectTransform, startCardPosition, 0.3f, this, iTween.EaseType.easeInQuad));
