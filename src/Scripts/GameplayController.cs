@@ -126,7 +126,7 @@ public class GameplayController : MonoBehaviour {
 
 		bidAndOrderPanel.OnBidLevelConfirmed += OnBidAction;
 		bidAndOrderPanel.OnBidResultsConfirmed += OnCloseEndBidWindow;
-		bidAndOrderPanel.OnSelectFirtPlayerConfirmed += OnSelectFirstPlayerConfirmed;
+		bidAndOrderPanel.OnSelectFirstPlayerConfirmed += OnSelectFirstPlayerConfirmed;
 
 		endGamePanel.OnNextGameClicked += OnNextGameClicked;
 		endGamePanel.OnRestartGameClicked += OnStartAgainClicked;

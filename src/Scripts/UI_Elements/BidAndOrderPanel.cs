@@ -40,12 +40,12 @@ public class BidAndOrderPanel : EdgePinedPanel
     /// <summary>
     /// Delegate do evaent-a informującego, że gracz wybrał, gracza, który ma wejść zaczynać rozgrywkę.
     /// </summary>
-    public delegate void OnSelectFirtPlayerConfirmedHandler(object sender, int selectedPlayerID);
+    public delegate void OnSelectFirstPlayerConfirmedHandler(object sender, int selectedPlayerID);
 
     /// <summary>
     /// Event informujący, że gracz wybrał, gracza, który ma wejść zaczynać rozgrywkę.
     /// </summary>
-    public event OnSelectFirtPlayerConfirmedHandler OnSelectFirtPlayerConfirmed;
+    public event OnSelectFirstPlayerConfirmedHandler OnSelectFirstPlayerConfirmed;
     #endregion
 
     #region serializable fields
@@ -268,9 +268,9 @@ public class BidAndOrderPanel : EdgePinedPanel
 
     private void OnConfirmButtonInSelectFirstPlayerControlPanelClicked(object sender)
     {
-        if (OnSelectFirtPlayerConfirmed != null)
+        if (OnSelectFirstPlayerConfirmed != null)
         {
-            OnSelectFirtPlayerConfirmed.Invoke(this, orderView.StartPlayerID);
+            OnSelectFirstPlayerConfirmed.Invoke(this, orderView.StartPlayerID);
         }
     }
 
