@@ -187,7 +187,7 @@ public class BidOrderView : MonoBehaviour
         //zanzacz na jakim indeksie jest ten gracz
         startPlayerIndexInPlayerDataList = getPlayerIndexOnList(playersData, playerID);
 
-        bool rightSideRotationIsShorter = true;
+        bool rightSideRotationIsShorter;
 
         if (previousStartPlayerIndex < startPlayerIndexInPlayerDataList)
         {
@@ -294,7 +294,7 @@ public class BidOrderView : MonoBehaviour
 	{
 		if(playersData != null)
 		{
-			PlayerInfo player = null;
+			PlayerInfo player;
 			//create needed players views
             for (int i = 0; i < playersData.Count; i++)
 			{
