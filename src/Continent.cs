@@ -60,17 +60,17 @@ public class Continent : MonoBehaviour
     /// <returns></returns>
     public static Continent GetLogicCopyOfContinent(Continent continentToCopy, Map parentMap = null)
     {
-        GameObject gameObject = new GameObject(continentToCopy.gameObject.name);
-        Continent newContinent = gameObject.AddComponent<Continent>();
+        GameObject continentObject = new GameObject(continentToCopy.gameObject.name);
+        Continent newContinent = continentObject.AddComponent<Continent>();
         if (object.ReferenceEquals(parentMap, null))
         {
             newContinent.map = continentToCopy.map;
-            gameObject.transform.parent = continentToCopy.transform.parent;
+            continentObject.transform.parent = continentToCopy.transform.parent;
         }
         else
         {
             newContinent.map = parentMap;
-            gameObject.transform.parent = parentMap.transform;
+            continentObject.transform.parent = parentMap.transform;
         }
         newContinent.regions = new List<Region>();
         for (int i = 0; i < continentToCopy.regions.Count; i++)
