@@ -92,7 +92,6 @@ public class ShipView : MonoBehaviour {
 
 		Vector3 maxScale = Vector3.one;
 		Vector3 minScale = Vector3.forward;
-		Vector3 targetPostion = endPosition;
 
 		if (deltaX < 0) {
 			maxScale.x = -maxScale.x;
@@ -101,16 +100,14 @@ public class ShipView : MonoBehaviour {
 		this.transform.position = startPosition;
 
 		if(this.transform.localScale != minScale) {
-			Vector3 dbgVec = this.transform.localScale;
-			dbgVec.x *= Mathf.Sign(maxScale.x);
-			this.transform.localScale  = dbgVec;
+			Vector3 scale = this.transform.localScale;
+			scale.x *= Mathf.Sign(maxScale.x);
+			this.transform.localScale  = scale;
 		}
-
-		Hashtable iTweenHash = iTween.Hash("scale", maxScale, "time", shipFadeAnimaitonDuration, "easetype", iTween.EaseType.easeInExpo);
 
 		iTween.ScaleTo(this.gameObject, maxScale, shipFadeAnimaitonDuration);
 
-		iTweenHash = iTween.Hash("alpha", 1, "time", shipFadeAnimaitonDuration, "easetype", iTween.EaseType.easeInExpo);
+		Hashtable iTweenHash = iTween.Hash("alpha", 1, "time", shipFadeAnimaitonDuration, "easetype", iTween.EaseType.easeInExpo);
 		iTween.FadeTo (this.gameObject, iTweenHash);
 
 		iTweenHash = iTween.Hash("scale", minScale, "time", shipFadeAnimaitonDuration, "delay", animationDuration - shipFadeAnimaitonDuration, "easetype", iTween.EaseType.easeInExpo);
@@ -119,7 +116,7 @@ public class ShipView : MonoBehaviour {
 		iTweenHash = iTween.Hash("alpha", 0, "time", shipFadeAnimaitonDuration, "delay", animationDuration - shipFadeAnimaitonDuration, "easetype", iTween.EaseType.easeInExpo);
 		iTween.FadeTo (this.gameObject, iTweenHash);
 
-		iTweenHash = iTween.Hash("position", targetPostion, "time", animationDuration, "oncomplete", "OnAnimationCompleted", "oncompletetarget",
+		iTweenHash = iTween.Hash("position", endPosition, "time", animationDuration, "oncomplete", "OnAnimationCompleted", "oncompletetarget",
 			this.gameObject, "easetype", iTween.EaseType.easeInExpo);
 		iTween.MoveTo(this.gameObject, iTweenHash);
 	}
