@@ -32,11 +32,11 @@ public class CardView : MonoBehaviour
         redGlowImage.gameObject.SetActive(true);
         if (unaffordable)
         {
-            StartCoroutine(iTweenUI.FadeImageToAlpha(redGlowImage, 0.8509804f, 0.4f, iTween.EaseType.linear));
+            StartCoroutine(iTweenUI.FadeImageToAlpha(redGlowImage, 0.8509804f, AnimationsConsts.QuickFadeAnimationDuration, iTween.EaseType.linear));
         }
         else
         {
-            StartCoroutine(iTweenUI.FadeOutImage(redGlowImage, 0.4f, iTween.EaseType.linear));
+            StartCoroutine(iTweenUI.FadeOutImage(redGlowImage, AnimationsConsts.QuickFadeAnimationDuration, iTween.EaseType.linear));
         }
 
         if (card != null)
