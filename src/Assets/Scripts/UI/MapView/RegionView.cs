@@ -81,7 +81,7 @@ public class RegionView : MonoBehaviour
     private List<Troops> upcomingTroops = new List<Troops>();
 	private CityView[] citiesViews = new CityView[5];
 
-	private const int unmarkedPoisitionIndex = -1;
+	private const int unmarkedPositionIndex = -1;
 
 	private int[] markerPositionIndexes = new int[5];
 
@@ -135,7 +135,7 @@ public class RegionView : MonoBehaviour
 	{
         for (int i = 0; i < markerPositionIndexes.Length; i++)
         {
-            markerPositionIndexes[i] = unmarkedPoisitionIndex;
+            markerPositionIndexes[i] = unmarkedPositionIndex;
         }
     }
 
@@ -245,7 +245,7 @@ public class RegionView : MonoBehaviour
                 }
 
                 int upcomingTroopsId = getUpcomingTroopsIdForPlayerId(playerID);
-                bool isOutherRegionTroops = (upcomingTroopsId != -1);
+                bool isOtherRegionTroops = (upcomingTroopsId != -1);
                 Troops newTroops;
                 if (upcomingTroopsId != -1)
                 {
@@ -272,7 +272,7 @@ public class RegionView : MonoBehaviour
                 else
                 {
                     refreshTroops();
-                    moveToProceed.ActionData.TargetRegion.RegionView.moveNewTroopToRegion(newTroops, isOutherRegionTroops);
+                    moveToProceed.ActionData.TargetRegion.RegionView.moveNewTroopToRegion(newTroops, isOtherRegionTroops);
 
                     if (moveToProceed.ActionData.TargetRegion.IsRegionWaterNeighbourOfRegion(moveToProceed.ActionData.SourceRegion))
                     {
@@ -322,8 +322,8 @@ public class RegionView : MonoBehaviour
                         troopsToMove.ShipView.MakeAnimationBetweenPosition(startCordWorldSpace,
                                                                            endCordWorldSpace,
                                                                            Mathf.Min((afterBreakMovementDifference/basicDifference) * 
-                                                                                     1.2f, 
-                                                                                     1.2f));
+                                                                                     ShipView.ShipAnimationDuration, 
+                                                                                     ShipView.ShipAnimationDuration));
                     }
                     else 
                     {
@@ -401,14 +401,14 @@ public class RegionView : MonoBehaviour
 			}
 			if (settlersTargetPlayerId != -1)
 			{
-				CityView tmp = getCityViewForPlayer(settlersTargetPlayerId);
-				if(tmp!= null)
+				CityView settlersTargetCityView = getCityViewForPlayer(settlersTargetPlayerId);
+				if(settlersTargetCityView!= null)
 					startPosition = getCityViewForPlayer(settlersTargetPlayerId).transform.position;
 			}
-			CityView deleteMeInTheFuture = getCityViewForPlayer(playerId);
-			if (deleteMeInTheFuture != null)
+			CityView playerCityView = getCityViewForPlayer(playerId);
+			if (playerCityView != null)
             {
-                startPosition = deleteMeInTheFuture.transform.position;
+                startPosition = playerCityView.transform.position;
             }
             
 			Troops troopsBlink = createNewTroopsObject(playerId, gameState.Players[playerId].PlayerColor, moveToProceed.ActionInfo.Amount, 
@@ -526,7 +526,7 @@ public class RegionView : MonoBehaviour
                 citiesViews[i] = null;
                 if (troops[i].View == null)
                 {
-                    markerPositionIndexes[i] = unmarkedPoisitionIndex;
+                    markerPositionIndexes[i] = unmarkedPositionIndex;
                 }
             }
         }
@@ -572,10 +572,10 @@ public class RegionView : MonoBehaviour
             {
                 if (additionalRegionPointView == null)
                 {
-                    GameObject aditPoint = Instantiate(Resources.Load(additionalPointPrefabPath) as GameObject);                    
-                    aditPoint.transform.parent = gameObject.transform;
-                    aditPoint.transform.position = additionalPointPositionMarker.transform.position;
-                    additionalRegionPointView = aditPoint.GetComponent<AdditionalRegionPointView>();
+                    GameObject additionalPointObject = Instantiate(Resources.Load(additionalPointPrefabPath) as GameObject);                    
+                    additionalPointObject.transform.parent = gameObject.transform;
+                    additionalPointObject.transform.position = additionalPointPositionMarker.transform.position;
+                    additionalRegionPointView = additionalPointObject.GetComponent<AdditionalRegionPointView>();
                 }
                 else if (regionModel.RegionOwnerId == -1)
                 {
@@ -659,7 +659,7 @@ public class RegionView : MonoBehaviour
                 troops[i].Destroy();
                 if (citiesViews[troops[i].PlayerId] == null)
                 {
-                    markerPositionIndexes[troops[i].PlayerId] = unmarkedPoisitionIndex;
+                    markerPositionIndexes[troops[i].PlayerId] = unmarkedPositionIndex;
                 }
             }
         }
@@ -703,12 +703,12 @@ public class RegionView : MonoBehaviour
     {
         Vector3 position = Vector3.zero;
         int freePositionIndex = markerPositionIndexes[playerId];
-        if (freePositionIndex == unmarkedPoisitionIndex)
+        if (freePositionIndex == unmarkedPositionIndex)
         {
             freePositionIndex = getFirstUntakenPositionMarkerIndex();
         }
 
-        if (freePositionIndex != unmarkedPoisitionIndex)
+        if (freePositionIndex != unmarkedPositionIndex)
         {
             position = markerPositionObjects[freePositionIndex].transform.position;
             markerPositionIndexes[playerId] = freePositionIndex;
@@ -728,7 +728,7 @@ public class RegionView : MonoBehaviour
 
     private int getFirstUntakenPositionMarkerIndex() 
     {
-        int freePositionIndex = unmarkedPoisitionIndex;
+        int freePositionIndex = unmarkedPositionIndex;
 
         int moveIndex = 0;
         if (startCityView != null)
@@ -743,7 +743,7 @@ public class RegionView : MonoBehaviour
             {
                 if (markerPositionIndexes[k] == i)
                 {
-                    freePositionIndex = unmarkedPoisitionIndex;
+                    freePositionIndex = unmarkedPositionIndex;
                     break;
                 }
             }
@@ -790,10 +790,10 @@ public class RegionView : MonoBehaviour
         newTroops.PlayerId = playerID;
         newTroops.animating = false;
 
-        GameObject newOneTroopsForPlayerInStartRegion = Instantiate(Resources.Load(troopsPrefabPath) as GameObject, 
+        GameObject troopsObject = Instantiate(Resources.Load(troopsPrefabPath) as GameObject, 
                                                                     position, Quaternion.identity);
 
-        newTroops.View = newOneTroopsForPlayerInStartRegion.GetComponent<TroopsView>();
+        newTroops.View = troopsObject.GetComponent<TroopsView>();
         newTroops.View.SetAmount(amount, animated: false);
         newTroops.View.SetOwnerPlayerColor(playerColor);
 
@@ -893,9 +893,9 @@ public class RegionView : MonoBehaviour
     private MoveArrow createArrowObject(PlayerColor playerColor, Vector3 position)
     {
         GameObject moveArrowObject = Instantiate(Resources.Load(moveArrowIconPrefabPath) as GameObject, position, Quaternion.identity);
-        MoveArrow newOneTroopsForPlayerInStartRegion = moveArrowObject.GetComponent<MoveArrow>();
-        newOneTroopsForPlayerInStartRegion.PlayerColor = playerColor;
-        return newOneTroopsForPlayerInStartRegion;
+        MoveArrow moveArrow = moveArrowObject.GetComponent<MoveArrow>();
+        moveArrow.PlayerColor = playerColor;
+        return moveArrow;
     }
     
     private void moveArrowAnimationOnPostion(GameObject arrow, Vector3 targetPostion)
@@ -915,8 +915,8 @@ public class RegionView : MonoBehaviour
 
     private void OnTroopsAnimationEnded(object vals)
     {
-        Hashtable valsH = (Hashtable)vals;
-        TroopsView troopsAnimated = (TroopsView)valsH["troopsAnimated"];
+        Hashtable parameters = (Hashtable)vals;
+        TroopsView troopsAnimated = (TroopsView)parameters["troopsAnimated"];
 
         OnTroopsAnimationEnded(troopsAnimated);
     }
