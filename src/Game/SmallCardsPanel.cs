@@ -65,7 +65,7 @@ public class SmallCardsPanel : EdgePinedPanel {
 		//Create cost icons and cards background
 		for(int i = 0; i < 6; ++i) {
 			//create cost icon
-			GameObject costSlot = GameObject.Instantiate(this.cardCostSlotPrefab) as GameObject;
+			GameObject costSlot = GameObject.Instantiate(this.cardCostSlotPrefab);
 			costSlot.transform.SetParent(this.costIconsContainer.transform, false);
 			this.costIcons.Add(costSlot.GetComponentInChildren<CardCostIcon>());
 
@@ -74,7 +74,7 @@ public class SmallCardsPanel : EdgePinedPanel {
 			}
 
 			//create background
-			GameObject cardBackground = GameObject.Instantiate(this.smallCardBackgroundPrefab) as GameObject;
+			GameObject cardBackground = GameObject.Instantiate(this.smallCardBackgroundPrefab);
 			cardBackground.transform.SetParent(this.cardBackgroundsContainer.transform, false);
 		}
 	}
@@ -246,7 +246,7 @@ public class SmallCardsPanel : EdgePinedPanel {
 		SmallCardView newSmallCardView = null;
 
 		if (cardSlot != null) {
-			GameObject newSmallCardViewObject = GameObject.Instantiate (this.smallCardViewPrefab) as GameObject;
+			GameObject newSmallCardViewObject = GameObject.Instantiate (this.smallCardViewPrefab);
 
 			newSmallCardViewObject.transform.SetParent (cardSlot.transform, false);
 			newSmallCardView = newSmallCardViewObject.GetComponent<SmallCardView> ();
