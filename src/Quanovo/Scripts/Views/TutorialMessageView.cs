@@ -70,7 +70,7 @@ public class TutorialMessageView : EdgePinedPanel {
         for (int i = 0; i < content.Count; i++) {
             if (this.paragrafs.Count == i) {
 
-                GameObject paragraf = UnityEngine.Object.Instantiate(this.imageWithLabelPrefab, this.titleLabel.transform.parent, false) as GameObject;
+                GameObject paragraf = UnityEngine.Object.Instantiate(this.imageWithLabelPrefab, this.titleLabel.transform.parent, false);
                 this.paragrafs.Add(paragraf.GetComponent<ImageWithLabel>());
 
 
