@@ -26,7 +26,7 @@ public class CardsPanel : MonoBehaviour
 
     private BigCardView presentedCardView;
 
-    private int selectedCardIndex = -1;
+    private int selectedCardIndex = nonCardIndex;
 
     private bool isCardSelectionOperationExpected;
 
