@@ -216,7 +216,7 @@ public class GameplayController : MonoBehaviour {
 				OnCloseEndBidWindow (this);
 				break;
 			case GamePhase.Action:
-				requestAIComplexTurnInfoIfCurrenPlayerIsAI ();
+				requestAIComplexTurnInfoIfCurrentPlayerIsAI ();
 				break;
 			}
 
@@ -333,7 +333,7 @@ public class GameplayController : MonoBehaviour {
 		((RectTransform)undoMoveButton.transform).gameObject.SetActive (gameState.GamePhase == GamePhase.Action);
 		((RectTransform)endTurnButton.transform.parent).gameObject.SetActive (gameState.GamePhase == GamePhase.Action);
 
-		bool buttonMoveButtonInteractiveStateBefore = undoMoveButton.interactable;
+		bool undoMoveButtonInteractiveStateBefore = undoMoveButton.interactable;
 		bool endTurnButtonInteractiveStateBefore = endTurnButton.interactable;
 
 		undoMoveButton.interactable = actionPhaseControlsInteractable && ( gameState.IsAnyMoveToUdno || !gameState.IsCardSelectionOperationExpected) && !gameState.IsCurrentGameEnded;
@@ -344,7 +344,7 @@ public class GameplayController : MonoBehaviour {
 
 		endTurnButtonGlowAnimator.SetBool ("Glow On", endTurnButton.interactable && !gameState.IsAnyActionExpected);
 
-		if (!buttonMoveButtonInteractiveStateBefore && undoMoveButton.interactable) {
+		if (!undoMoveButtonInteractiveStateBefore && undoMoveButton.interactable) {
 			undoMoveButton.enabled = false;
 			undoMoveButton.enabled = true;
 		}
@@ -492,7 +492,7 @@ public class GameplayController : MonoBehaviour {
 
 		if (proceedingOperation != ProceedingOperation.ReplayMoves && gameState.SelectPlayerToStartGameAfterBid (gameState.BidWinner.ID, selectedPlayerID)) {
 			setupUIForCurrentPlayer ();
-			requestAIComplexTurnInfoIfCurrenPlayerIsAI ();
+			requestAIComplexTurnInfoIfCurrentPlayerIsAI ();
 
 			if (!showPlayerTurnPopUpIfPlayerIsHumanAndLocal ()) {
 				showHintIfNeeded ();
@@ -543,17 +543,17 @@ public class GameplayController : MonoBehaviour {
 			if (gameState.GetPlayersAmountThatNotBid () == 0) { //wszyscy zalicytowali, bid zakończony
 				if (gameState.MultiplayerGame) {
                     if (MultiplayerHelper.Instance.IsLocalPlayerTemporaryOrNormalMasterClient()) {
-						int winBidPlayerBinIndex = gameState.EndBid (-1);
-						if (winBidPlayerBinIndex != -1) {
+						int winBidPlayerIndex = gameState.EndBid (-1);
+						if (winBidPlayerIndex != -1) {
 							showBidResults ();
-							if (MultiplayerHelper.Instance.EndBid (winBidPlayerBinIndex)) {
+							if (MultiplayerHelper.Instance.EndBid (winBidPlayerIndex)) {
 								startMultiplayerTurnTimerIfNeeded ();
 							}
 						}
 					} 
 				} else {
-					int winBidPlayerBinIndex = gameState.EndBid (-1);
-					if (winBidPlayerBinIndex != -1) {
+					int winBidPlayerIndex = gameState.EndBid (-1);
+					if (winBidPlayerIndex != -1) {
 						showBidResults ();
 					}
 				}
@@ -1015,8 +1015,8 @@ public class GameplayController : MonoBehaviour {
 	}
 
 	void OnBuildersCardSelected(){
-		MoveInfo firstVaderMove = gameState.FirstMoveToUndo;
-		if (firstVaderMove != null && firstVaderMove.ActionInfo.ActionType == ActionType.DecideIfClaimBuilders) {
+		MoveInfo firstMoveToUndo = gameState.FirstMoveToUndo;
+		if (firstMoveToUndo != null && firstMoveToUndo.ActionInfo.ActionType == ActionType.DecideIfClaimBuilders) {
 			gameState.UndoLastMove ();
 		}
 
@@ -1401,7 +1401,7 @@ public class GameplayController : MonoBehaviour {
 
 		proceedingOperation = ProceedingOperation.None;
 		setupUIForCurrentPlayer ();
-		requestAIComplexTurnInfoIfCurrenPlayerIsAI ();
+		requestAIComplexTurnInfoIfCurrentPlayerIsAI ();
 		showHintIfNeeded (HintMessageType.NoMessage, false);
 	}
 
@@ -1432,7 +1432,7 @@ public class GameplayController : MonoBehaviour {
 					startMultiplayerTurnTimerIfNeeded ();
 				}
 			} else {
-				requestAIComplexTurnInfoIfCurrenPlayerIsAI ();
+				requestAIComplexTurnInfoIfCurrentPlayerIsAI ();
 			}
 				
 			if (isPlayerHumanAndLocal (gameState.LastCompletedTurn.PlayerId)) {
@@ -1459,7 +1459,7 @@ public class GameplayController : MonoBehaviour {
 
 	bool proceedSurrender(int playerId, bool sendToOtherPlayersInOnlineGame){
 		bool result = false;
-		bool isAborderSurrendered = gameState.CurrentPlayer.ID == playerId;
+		bool isCurrentPlayerSurrendered = gameState.CurrentPlayer.ID == playerId;
 
 		if (gameState.MarkPlayerAsSurrendered (playerId)) {
 			result = true;
@@ -1482,9 +1482,9 @@ public class GameplayController : MonoBehaviour {
 					}
 				} else {
 					PopUpWindowPlayerSurrender.Instance.Show (gameState.Players [playerId], OnUserCloseSurrenderPopUp);
-					if (isAborderSurrendered) {
+					if (isCurrentPlayerSurrendered) {
 						startMultiplayerTurnTimerIfNeeded ();
-						requestAIComplexTurnInfoIfCurrenPlayerIsAI ();
+						requestAIComplexTurnInfoIfCurrentPlayerIsAI ();
 					}
 				}
 			}
@@ -1499,7 +1499,7 @@ public class GameplayController : MonoBehaviour {
 		}
 	}
 
-	void requestAIComplexTurnInfoIfCurrenPlayerIsAI(){
+	void requestAIComplexTurnInfoIfCurrentPlayerIsAI(){
 		if (gameState.CurrentPlayer.PlayerType != PlayerType.Human && !gameState.IsCurrentGameEnded && gameState.GamePhase == GamePhase.Action) {
 			aiHelper.RequestComplexPlayerTurnInfoForPlayer (gameState.CurrentPlayer.ID);
 		}
@@ -1705,8 +1705,7 @@ public class GameplayController : MonoBehaviour {
 	}
 
 	bool onlyHumanPlayerWonBid(PlayerInfo bidWinner){
-		bool result = false;
-		result = !moreThanOneLocalHumanPlayer () && isPlayerHumanAndLocal (bidWinner.ID);
+		bool result = !moreThanOneLocalHumanPlayer () && isPlayerHumanAndLocal (bidWinner.ID);
 
 		return result;
 	}
