@@ -336,7 +336,7 @@ public class GameplayController : MonoBehaviour {
 		bool undoMoveButtonInteractiveStateBefore = undoMoveButton.interactable;
 		bool endTurnButtonInteractiveStateBefore = endTurnButton.interactable;
 
-		undoMoveButton.interactable = actionPhaseControlsInteractable && ( gameState.IsAnyMoveToUdno || !gameState.IsCardSelectionOperationExpected) && !gameState.IsCurrentGameEnded;
+		undoMoveButton.interactable = actionPhaseControlsInteractable && ( gameState.IsAnyMoveToUndo || !gameState.IsCardSelectionOperationExpected) && !gameState.IsCurrentGameEnded;
 		endTurnButton.interactable = actionPhaseControlsInteractable && !gameState.IsCardSelectionOperationExpected && !gameState.IsCurrentGameEnded;
 
 		endTurnButton.image.sprite = gameState.IsAnyActionExpected && gameState.NumberOfExpectedActions>1 ? QuanovoAtlasesCollector.Instance.UIAtlas.GetSpriteByName("btn_skip")
@@ -1116,7 +1116,7 @@ public class GameplayController : MonoBehaviour {
 		if (gameState != null) {
 			if (proceedingOperation != ProceedingOperation.None) {
 				abandonProceedingAction ();
-			} else if (gameState.IsAnyMoveToUdno) {
+			} else if (gameState.IsAnyMoveToUndo) {
 				if (gameState.UndoLastMove ()) {
 					showLastCancelledActionMove ();
 

@@ -131,7 +131,7 @@ public class GameStateTests
             Assert.Equal(1, coins.NumberOfCoinsInRegion);
             Assert.Equal(money, game.Players[0].Money);
             Assert.Equal(3, start.GetNumberOfTroopsOfPlayerInRegion(0));
-            Assert.False(game.IsAnyMoveToUdno);
+            Assert.False(game.IsAnyMoveToUndo);
             return true;
         });
 

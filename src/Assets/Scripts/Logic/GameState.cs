@@ -176,7 +176,7 @@ public class GameState
     public bool SettlersCardUsed { get { return state.SettlersCardUsed || !state.MountainsBuildersSettlersGame; } }
     public bool SettlersCardUsedInCurrentTurn { get { return state.Turn.SettlersUsed; } }
 
-    public bool IsAnyMoveToUdno { get { return state.Turn.Moves.Count > 0; } }
+    public bool IsAnyMoveToUndo { get { return state.Turn.Moves.Count > 0; } }
     public bool CanPlayerUndoActionsSetSelection
     {
         get
