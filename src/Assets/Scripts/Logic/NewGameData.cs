@@ -65,7 +65,7 @@ public class NewGameData
         NewGameData newGameData = new NewGameData();
         if (dictionary != null)
         {
-            object dictionaryValue = null;
+            object dictionaryValue;
             if (dictionary.TryGetValue("MapNumber", out dictionaryValue))
             {
                 newGameData.MapNumber = (int)dictionaryValue;
@@ -145,8 +145,7 @@ public class NewGameData
         {
             PlayerColor playersColor = getUntakenColorByAnyPlayerFromList(playersData);
             bool isMale = GlobalConsts.GetGenderForPlayerColor(playersColor);
-            PlayerData pd = new PlayerData(GlobalConsts.GetAIPlayerName(i, isMale), playersColor, PlayerType.AIEasy);
-            playersData.Add(pd);
+            playersData.Add(new PlayerData(GlobalConsts.GetAIPlayerName(i, isMale), playersColor, PlayerType.AIEasy));
         }
 
         this.PlayersData = playersData;
