@@ -1527,11 +1527,11 @@ public class GameplayController : MonoBehaviour {
 		List<int> bidValues;
 		getPlayersInBidWithBidsLevels (out playersInBid, out bidValues);
 
-		bool playerInfoNotNull = false;
+		bool interactable = false;
 		if (playerInfo != null) {
-			playerInfoNotNull = isPlayerHumanAndLocal (playerInfo.ID);
+			interactable = isPlayerHumanAndLocal (playerInfo.ID);
 		}
-		bidAndOrderPanel.PresentBidControl (playersInBid, bidValues, playerInfo, playerInfoNotNull, moreThanOneLocalHumanPlayer ());
+		bidAndOrderPanel.PresentBidControl (playersInBid, bidValues, playerInfo, interactable, moreThanOneLocalHumanPlayer ());
 		currentPlayerPanel.SwitchToPlayer (playerInfo);
 	}
 
