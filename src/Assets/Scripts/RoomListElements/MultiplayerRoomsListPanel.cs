@@ -11,7 +11,7 @@ public class MultiplayerRoomsListPanel : MonoBehaviour
 
 	protected List<RoomListElement> rooms = new List<RoomListElement>();
 
-	public delegate void OnRoomSelectedHandler(RoomListElement slectedRoom);
+	public delegate void OnRoomSelectedHandler(RoomListElement selectedRoom);
 	public event OnRoomSelectedHandler OnRoomSelected;
 	public event OnRoomSelectedHandler OnRoomAbandonSelected;
 	public delegate void OnBuyMapClickedHandler(int mapNumber);
