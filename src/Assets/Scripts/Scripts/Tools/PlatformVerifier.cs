@@ -81,7 +81,6 @@ public static class PlatformVerifier {
 	}
 
 	public static bool IsCurrentPlatformAnyAndroidPlatform() {
-		bool isAndroid = true;
-		return isAndroid;
+		return true;
 	}
 }
