@@ -130,15 +130,15 @@ public class FacebookHelper : MonoBehaviour
 
 	public bool Share(string linkName, string linkCaption, string linkDescription, string linkURL, string pictureURL)
 	{
-		bool isLoginRequested = false;
+		bool isShareRequested = false;
 
 		if(IsFacebookFeatureAvailable)
 		{
 			Facebook.Unity.FB.FeedShare(string.Empty, new Uri(linkURL), linkName, linkCaption, linkDescription, new Uri(pictureURL), string.Empty, shareCallBack);
-			isLoginRequested = true;
+			isShareRequested = true;
 		}
 
-		return isLoginRequested;
+		return isShareRequested;
 	}
 
 	private void authCallBack(Facebook.Unity.IResult result)
