@@ -44,10 +44,10 @@ public class MultiplayerRoomWindow : MultiplayerWindowTemplate
 
 	private const string confirmLeaveRoomLocalizationKey = "ConfirmLeaveRoomKey";
 	private const string abandonLocalizationKey = "AbandonKey";
-	private const string notStartedGameLocaliztaionKey = "NotStartedGameKey";
-	private const string minimumNumberOfPlayersIsNeededLocaliztaionKey = "MinimumNumberOfPlayersIsNeeded";
-	private const string allPlayersMustBeReadyLocaliztaionKey = "AllPlayersMustBeReady";
-	private const string startGameWhenYouAreReadyLocaliztaionKey = "StartGameWhenYouAreReady";
+	private const string notStartedGameLocalizationKey = "NotStartedGameKey";
+	private const string minimumNumberOfPlayersIsNeededLocalizationKey = "MinimumNumberOfPlayersIsNeeded";
+	private const string allPlayersMustBeReadyLocalizationKey = "AllPlayersMustBeReady";
+	private const string startGameWhenYouAreReadyLocalizationKey = "StartGameWhenYouAreReady";
 	private const string allYourFriendsHaveLeftYouKey = "allYourFriendsHaveLeftYou";
 
 	private List<MultiplayerPlayerListElement> players = new List<MultiplayerPlayerListElement>();
@@ -299,7 +299,7 @@ public class MultiplayerRoomWindow : MultiplayerWindowTemplate
 
 	protected void updateButtonsAndGameStatus()
 	{
-		string gameStatusLabelKey = notStartedGameLocaliztaionKey;
+		string gameStatusLabelKey = notStartedGameLocalizationKey;
 		bool canGameBeStarted = MultiplayerHelper.Instance.CanGameBeStarted();
 		if(MultiplayerHelper.Instance.IsGameStarted())
 		{
@@ -313,11 +313,11 @@ public class MultiplayerRoomWindow : MultiplayerWindowTemplate
 			}
 			else if(amountOfPlayersInRoom < 2)
 			{
-				gameStatusLabelKey = minimumNumberOfPlayersIsNeededLocaliztaionKey;
+				gameStatusLabelKey = minimumNumberOfPlayersIsNeededLocalizationKey;
 			}
 			else if(!MultiplayerHelper.Instance.AreAllPlayersReadyToPlay())
 			{
-				gameStatusLabelKey = allPlayersMustBeReadyLocaliztaionKey;
+				gameStatusLabelKey = allPlayersMustBeReadyLocalizationKey;
 			}
 			else
 			{
@@ -334,7 +334,7 @@ public class MultiplayerRoomWindow : MultiplayerWindowTemplate
 
 			if (canGameBeStarted)
 			{
-				gameStatusLabelKey = startGameWhenYouAreReadyLocaliztaionKey;
+				gameStatusLabelKey = startGameWhenYouAreReadyLocalizationKey;
 			}
 		}
 		else
