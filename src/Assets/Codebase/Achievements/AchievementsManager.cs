@@ -105,17 +105,17 @@ public class AchievementsManager : MonoBehaviour
 
                 GlobalPrefs.IncreaseBuiltCitiesCounterBy(citiesBuildNumberInTurn);
 
-                int amountOfTimesRecruitActionsWereUsed = GlobalPrefs.AmountOfRecruitedTroops;
+                int amountOfRecruitedTroops = GlobalPrefs.AmountOfRecruitedTroops;
 
-                if (amountOfTimesRecruitActionsWereUsed >= 50)
+                if (amountOfRecruitedTroops >= 50)
                 {
                     unlockAchievement("A_005");
 
-                    if (amountOfTimesRecruitActionsWereUsed >= 200)
+                    if (amountOfRecruitedTroops >= 200)
                     {
                         unlockAchievement("A_006");
 
-                        if (amountOfTimesRecruitActionsWereUsed >= 1000)
+                        if (amountOfRecruitedTroops >= 1000)
                         {
                             unlockAchievement("A_007");
                         }
@@ -124,17 +124,17 @@ public class AchievementsManager : MonoBehaviour
                 }
 
                 //Oraz gdy zbudujemy 10/50/120 miast
-                int amountOfTimesBuildCityActionsWereUsed = GlobalPrefs.AmountOfBuiltCities;
+                int amountOfBuiltCities = GlobalPrefs.AmountOfBuiltCities;
 
-                if (amountOfTimesBuildCityActionsWereUsed >= 10)
+                if (amountOfBuiltCities >= 10)
                 {
                     unlockAchievement("A_014");
 
-                    if (amountOfTimesBuildCityActionsWereUsed >= 50)
+                    if (amountOfBuiltCities >= 50)
                     {
                         unlockAchievement("A_015");
 
-                        if (amountOfTimesBuildCityActionsWereUsed >= 120)
+                        if (amountOfBuiltCities >= 120)
                         {
                             unlockAchievement("A_016");
                         }
@@ -353,7 +353,7 @@ public class AchievementsManager : MonoBehaviour
                         }
                     }
 
-                    if (humanPlayer.CitiesOnBoardNumber == 3 && humanPlayer.TroopsOnBoardNumber == 18)
+                    if (humanPlayer.CitiesOnBoardNumber == PlayerInfo.StartNumberOfCities && humanPlayer.TroopsOnBoardNumber == PlayerInfo.StartNumberOfTroops)
                     {
                         unlockAchievement("A_009");
                     }
@@ -615,14 +615,14 @@ public class AchievementsManager : MonoBehaviour
                     if(middleMap != null)
                     {
                         Continent continentOne = middleMap.GetContinent(1);
-                        Continent continentSix = middleMap.GetContinent(3);
+                        Continent continentThree = middleMap.GetContinent(3);
 
                         if(continentOne != null && continentOne.GetWinningPlayerOnContinent() == humanPlayer.ID)
                         {
                             unlockAchievement("A_063");
                         }
 
-                        if(continentSix != null && continentSix.GetWinningPlayerOnContinent() == humanPlayer.ID)
+                        if(continentThree != null && continentThree.GetWinningPlayerOnContinent() == humanPlayer.ID)
                         {
                             unlockAchievement("A_064");
                         }
@@ -711,7 +711,7 @@ public class AchievementsManager : MonoBehaviour
 
                 //Sprawdzanie wymaganych ilości dóbr
                 int amountOfGoodsWithRequiredAmounts = 0;
-                bool appleCardPurchased = false;
+                bool carrotSetCompleted = false;
 
                 for (int i = 0 ;i < goodsAfterOptimalTransformlUniversalGoods.Count; i++)
                 {
@@ -721,7 +721,7 @@ public class AchievementsManager : MonoBehaviour
 
                         if(goodsAfterOptimalTransformlUniversalGoods[i].GoodType == GoodType.Carrot)
                         {
-                            appleCardPurchased = true;
+                            carrotSetCompleted = true;
                         }
                     }
                 }
@@ -737,7 +737,7 @@ public class AchievementsManager : MonoBehaviour
                     }
                 }
 
-                if(appleCardPurchased)
+                if(carrotSetCompleted)
                 {
                     unlockAchievement("A_027");
                 }
@@ -749,7 +749,7 @@ public class AchievementsManager : MonoBehaviour
                 }
 
                 //Używane do sprawdzania trudnych osiągnięć
-                bool playerGoodsMoreMinesThanOpponentsMines = false;
+                bool opponentHasFullGoodSet = false;
                 bool oneOpponetHasUniversalGoods = false;
 
                 for(int i = 0; i < playersInWinOrder.Length; i++)
@@ -761,7 +761,7 @@ public class AchievementsManager : MonoBehaviour
                             oneOpponetHasUniversalGoods = GoodInfo.GetAmountOfGoodInCollection(playersInWinOrder[i].OwnedGoods, GoodType.Universal) > 0;
                         }
 
-                        if(!playerGoodsMoreMinesThanOpponentsMines)
+                        if(!opponentHasFullGoodSet)
                         {
                             List<GoodInfo> opponentGoodsAfterOptimalTransform = GoodInfo.GetGoodsCollectionAfterOptimalTransfromOfUniversalGoods(playersInWinOrder[i].OwnedGoods);
 
@@ -769,7 +769,7 @@ public class AchievementsManager : MonoBehaviour
                             {
                                 if (GoodInfo.GetMaxAmountOfGoodInSetForGoodType(opponentGoodsAfterOptimalTransform[j].GoodType) <= opponentGoodsAfterOptimalTransform[j].Amount)
                                 {
-                                    playerGoodsMoreMinesThanOpponentsMines = true;
+                                    opponentHasFullGoodSet = true;
                                     break;
                                 }
                             }
@@ -777,7 +777,7 @@ public class AchievementsManager : MonoBehaviour
                     }
                 }
 
-                if(!playerGoodsMoreMinesThanOpponentsMines)
+                if(!opponentHasFullGoodSet)
                 {
                     unlockAchievement("A_033");
                 }
