@@ -18,16 +18,16 @@ public static class GameDataManager
     // возвращает ComplexGameInfo или null
     public static ComplexGameInfo GetAutosaveGameData(bool formatedStringFile = false, bool multiplayerGame = false) {
         string pathToFile = GetPathForAutoSaveFile(false, formatedStringFile, multiplayerGame);
-        ComplexGameInfo co = null;
+        ComplexGameInfo gameInfo;
 
         if (formatedStringFile) {
-            co = LoadGameFromFileWithFormatedString(pathToFile);
+            gameInfo = LoadGameFromFileWithFormatedString(pathToFile);
         }
         else {
-            co = LoadGameFromFile(pathToFile);
+            gameInfo = LoadGameFromFile(pathToFile);
         }
 
-        return co;
+        return gameInfo;
     }
 
     // метод для проверки, есть ли начальный сейв для продолжения игры
@@ -47,8 +47,8 @@ public static class GameDataManager
     public static void MakeAutoSave(bool backLogSave = false) {
         if (GameState.GameStateInstance != null)
         {
-            ComplexGameInfo co = new ComplexGameInfo(GameState.GameStateInstance);
-            SaveGameToFile(co, GetPathForAutoSaveFile(backLogSave, false, GameState.GameStateInstance.MultiplayerGame));
+            ComplexGameInfo gameInfo = new ComplexGameInfo(GameState.GameStateInstance);
+            SaveGameToFile(gameInfo, GetPathForAutoSaveFile(backLogSave, false, GameState.GameStateInstance.MultiplayerGame));
         }
     }
 
@@ -81,7 +81,7 @@ public static class GameDataManager
     // метод для загрузки сохранения из файла
     // метод возвращает null, если создать ComplexGameInfo не удалось
     public static ComplexGameInfo LoadGameFromFile(string pathToFile) {
-        ComplexGameInfo co = null;
+        ComplexGameInfo gameInfo = null;
 
         if (!String.IsNullOrEmpty(pathToFile)) {
             // если файла с таким именем нету - загружать пока нечего
@@ -89,44 +89,44 @@ public static class GameDataManager
                 using (Stream stream = new FileStream(pathToFile, FileMode.Open)) {
                     IFormatter formatter = new BinaryFormatter { Binder = new GameTypesBinder() };
                     try{
-                        co = (ComplexGameInfo)formatter.Deserialize(stream);
+                        gameInfo = (ComplexGameInfo)formatter.Deserialize(stream);
                     }catch{
-                        co = null;
+                        gameInfo = null;
                     }
                     stream.Dispose();
                 }
             }
         }
 
-        return co;
+        return gameInfo;
     }
 
     public static ComplexGameInfo LoadGameFromFormatedString(string savedGame) {
-        ComplexGameInfo co = null;
+        ComplexGameInfo gameInfo = null;
 
         if (!String.IsNullOrEmpty(savedGame)) {
-            byte[] stringArray = Convert.FromBase64String(savedGame);
+            byte[] savedGameBytes = Convert.FromBase64String(savedGame);
 
-            using (MemoryStream stream = new MemoryStream(stringArray)) {
+            using (MemoryStream stream = new MemoryStream(savedGameBytes)) {
                 IFormatter formatter = new BinaryFormatter { Binder = new GameTypesBinder() };
                 try
                 {
-                    co = (ComplexGameInfo)formatter.Deserialize(stream);
+                    gameInfo = (ComplexGameInfo)formatter.Deserialize(stream);
                 }
                 catch
                 {
-                    co = null;
+                    gameInfo = null;
                 }
                 stream.Dispose();
             }
         }
 
-        return co;
+        return gameInfo;
     }
 
     // метод для загрузки объекта информации о промоушенах из файла
     public static PromotionInfoList LoadPromotionInfoListFromFile(string pathToFile) {
-        PromotionInfoList pl = null;
+        PromotionInfoList promotionInfoList = null;
 
         if (!String.IsNullOrEmpty(pathToFile)) {
             // если файла с таким именем нету - загружать пока нечего
@@ -134,16 +134,16 @@ public static class GameDataManager
                 using (Stream stream = new FileStream(pathToFile, FileMode.Open)) {
                     IFormatter formatter = new BinaryFormatter();
                     try {
-                        pl = (PromotionInfoList)formatter.Deserialize(stream);
+                        promotionInfoList = (PromotionInfoList)formatter.Deserialize(stream);
                     }catch {
-                        pl = null;
+                        promotionInfoList = null;
                     }
                     stream.Dispose();
                 }
             }
         }
 
-        return pl;
+        return promotionInfoList;
     }
 
     // метод для загрузки текстуры из файла
@@ -167,7 +167,7 @@ public static class GameDataManager
 
     // метод для получения игрового сейва с помощью закодированной строки
     public static ComplexGameInfo LoadGameFromFileWithFormatedString(string pathToFile) {
-        ComplexGameInfo co = null;
+        ComplexGameInfo gameInfo = null;
 
         if (!String.IsNullOrEmpty(pathToFile)) {
             // если файла с таким именем нету - загружать пока нечего
@@ -181,39 +181,39 @@ public static class GameDataManager
                             sr.Dispose();
                         }
                         // уже в Load делается проверка на строку null или empty, поэтому дополнительная здесь не нужна
-                        co = LoadGameFromFormatedString(savedGame);
+                        gameInfo = LoadGameFromFormatedString(savedGame);
                     }catch {
-                        co = null;
+                        gameInfo = null;
                     }
                     stream.Dispose();
                 }
             }
         }
-        return co;
+        return gameInfo;
     }
 
     // метод для получения объекта информации о полученном результате хода из закодированной строки
     public static ComplexPlayerTurnInfo GetPlayerTurnInfoFromFormatedString(string savedTurnInfo) {
-        ComplexPlayerTurnInfo co = null;
+        ComplexPlayerTurnInfo turnInfo = null;
 
         if (!String.IsNullOrEmpty(savedTurnInfo)) {
-            byte[] stringArray = Convert.FromBase64String(savedTurnInfo);
+            byte[] turnInfoBytes = Convert.FromBase64String(savedTurnInfo);
 
-            using (MemoryStream stream = new MemoryStream(stringArray)) {
+            using (MemoryStream stream = new MemoryStream(turnInfoBytes)) {
                 IFormatter formatter = new BinaryFormatter { Binder = new GameTypesBinder() };
                 try
                 {
-                    co = (ComplexPlayerTurnInfo)formatter.Deserialize(stream);
+                    turnInfo = (ComplexPlayerTurnInfo)formatter.Deserialize(stream);
                 }
                 catch
                 {
-                    co = null;
+                    turnInfo = null;
                 }
                 stream.Dispose();
             }
         }
 
-        return co;
+        return turnInfo;
     }
  
     // метод для сохранения сохранения в файл
