@@ -64,7 +64,7 @@ public class MultiplayerHelper : MonoBehaviour
     public event OnBidEndHandler OnBidEnd;
     public event OnOtherPlayerCompletedTurnHandler OnOtherPlayerCompletedTurn;
     public event OnOtherPlayerSelectFirstPlayerHandler OnOtherPlayerSelectFirstPlayer;
-    public event OnOtherPlayerSurrendertHandler OnOtherPlayerSurrender;
+    public event OnOtherPlayerSurrenderHandler OnOtherPlayerSurrender;
 
     public event OnTurnTimeLimitReachedHandler OnTurnTimeLimitReached;
 
@@ -308,15 +308,15 @@ public class MultiplayerHelper : MonoBehaviour
         bool loginRequestStarted = false;
         if (!IsConnected)
         {
-            FacebookHelper fbh = FacebookHelper.FacebookHelperInstance;
-            if (fbh.IsLoggedIn)
+            FacebookHelper facebookHelper = FacebookHelper.FacebookHelperInstance;
+            if (facebookHelper.IsLoggedIn)
             {
-                PlayFabIntegration.PlayFabIntegrationInstance.LoginViaFacebook(fbh.AccesToken);
+                PlayFabIntegration.PlayFabIntegrationInstance.LoginViaFacebook(facebookHelper.AccesToken);
                 loginRequestStarted = true;
             }
             else
             {
-                loginRequestStarted = fbh.LogIn();
+                loginRequestStarted = facebookHelper.LogIn();
             }
         }
         return loginRequestStarted;
@@ -335,12 +335,12 @@ public class MultiplayerHelper : MonoBehaviour
     }
     public bool SendAccountRecoveryEmail(string email)
     {
-        bool internetAvaiable = Application.internetReachability != NetworkReachability.NotReachable;
-        if(internetAvaiable)
+        bool internetAvailable = Application.internetReachability != NetworkReachability.NotReachable;
+        if(internetAvailable)
         {
             PlayFabIntegration.PlayFabIntegrationInstance.SendAccountRecoveryEmail(email);
         }
-        return internetAvaiable;
+        return internetAvailable;
     }
     public bool SendChangeDisplayNameRequest(string newDisplayName)
     {
@@ -389,12 +389,12 @@ public class MultiplayerHelper : MonoBehaviour
 
     public bool SignUpNewUser ( string username, string email, string password, string displayName )
     {
-        bool internetAvaiable = Application.internetReachability != NetworkReachability.NotReachable;
-        if (internetAvaiable)
+        bool internetAvailable = Application.internetReachability != NetworkReachability.NotReachable;
+        if (internetAvailable)
         {
             PlayFabIntegration.PlayFabIntegrationInstance.RegisterEmailPlayFabAccount ( username, email, password, displayName );
         }
-        return internetAvaiable;
+        return internetAvailable;
     }
 
     public bool SetupAccountDetails(string username, string email, string password )
@@ -468,7 +468,7 @@ public class MultiplayerHelper : MonoBehaviour
     
     public List<RoomGameInfo> GetSavedGamesInfo()
     {
-        List<RoomGameInfo> roomInfo = null;
+        List<RoomGameInfo> roomInfo;
 
         if (IsConnected)
         {
@@ -488,28 +488,28 @@ public class MultiplayerHelper : MonoBehaviour
 
         if (IsConnectedAndInRoom)
         {
-            GameState gs = GameState.GameStateInstance;
-            string logString = GameDataManager.SaveGameToFormatedString(new ComplexGameInfo(gs));
+            GameState gameState = GameState.GameStateInstance;
+            string logString = GameDataManager.SaveGameToFormatedString(new ComplexGameInfo(gameState));
             byte[] logZip = StringZipper.Zip(logString);
 
-            int actorNumber = GetActorNumberFromPlayerInGameId (gs.CurrentPlayer.ID);
+            int actorNumber = GetActorNumberFromPlayerInGameId (gameState.CurrentPlayer.ID);
             if (actorNumber > -1)
             {
                 Hashtable changeTable = new Hashtable();
                 changeTable[logSaveKey] = logZip;
                 changeTable[ActorNumberTurnKey] = actorNumber;
-                changeTable[GameEndedKey] = gs.IsSetOfGamesEnded;
-                changeTable[ActorNickTurnKey] = gs.CurrentPlayer.Name;
-                changeTable[GamePhaseKey] = gs.GamePhase;
-                changeTable[GameCurrentRoundNumberKey] = gs.RoundNumber;
-                changeTable[GameAmountOfRoundsKey] = gs.RoundsAmount;
-                changeTable[GameLastMoveTimestampKey] = gs.LastMoveTimeInMiliseconds;
+                changeTable[GameEndedKey] = gameState.IsSetOfGamesEnded;
+                changeTable[ActorNickTurnKey] = gameState.CurrentPlayer.Name;
+                changeTable[GamePhaseKey] = gameState.GamePhase;
+                changeTable[GameCurrentRoundNumberKey] = gameState.RoundNumber;
+                changeTable[GameAmountOfRoundsKey] = gameState.RoundsAmount;
+                changeTable[GameLastMoveTimestampKey] = gameState.LastMoveTimeInMiliseconds;
 
                 saved = photonGameClient.OpSetPropertiesOfRoom (changeTable, null, sendToWebhookFlag);
 
                 if (saved)
                 {
-                    if (gs.IsSetOfGamesEnded)
+                    if (gameState.IsSetOfGamesEnded)
                     {
                         List<MultiplayerPlayerInfo> playersInfo = GetMultiplayerPlayersInfoList();
                         for (int i = 0; i < playersInfo.Count; i++)
@@ -520,7 +520,7 @@ public class MultiplayerHelper : MonoBehaviour
                             }
                         }
                     }
-                    else if (gs.GamePhase == GamePhase.Action)
+                    else if (gameState.GamePhase == GamePhase.Action)
                     {
                         MultiplayerPlayerInfo playerInfo = getMultiplayerPlayerInfoFromActorNumber(actorNumber);
                         if (!playerInfo.IsActive)
@@ -587,12 +587,12 @@ public class MultiplayerHelper : MonoBehaviour
         bool success = false;
         if(IsConnectedAndInRoom)
         {
-            Hashtable roomProperites = photonGameClient.CurrentRoom.CustomProperties;
-            if(roomProperites.ContainsKey(RestartedGameKey))
+            Hashtable roomProperties = photonGameClient.CurrentRoom.CustomProperties;
+            if(roomProperties.ContainsKey(RestartedGameKey))
             {
-                roomProperites[RestartedGameKey] = false;
+                roomProperties[RestartedGameKey] = false;
             }
-            success = photonGameClient.OpSetCustomPropertiesOfRoom(roomProperites, null, null);
+            success = photonGameClient.OpSetCustomPropertiesOfRoom(roomProperties, null, null);
         }
         return success;
     }
@@ -649,10 +649,10 @@ public class MultiplayerHelper : MonoBehaviour
         bool restarted = false;
         if(IsConnectedAndInRoom)
         {
-            Hashtable roomProperites = photonGameClient.CurrentRoom.CustomProperties;
-            if(roomProperites.ContainsKey(RestartedGameKey))
+            Hashtable roomProperties = photonGameClient.CurrentRoom.CustomProperties;
+            if(roomProperties.ContainsKey(RestartedGameKey))
             {
-                restarted = (bool)roomProperites[RestartedGameKey];
+                restarted = (bool)roomProperties[RestartedGameKey];
             }
         }
         return restarted;
@@ -796,8 +796,7 @@ public class MultiplayerHelper : MonoBehaviour
     /// <returns></returns>
     public bool SetLocalPlayerNotReadyToPlay()
     {
-        bool status = setLocalPlayerReadyToPlayStatus(false);
-        return status;
+        return setLocalPlayerReadyToPlayStatus(false);
     }
 
     /// <summary>
@@ -837,8 +836,7 @@ public class MultiplayerHelper : MonoBehaviour
 
     public bool IsPlayerWithGivenGameIdLocal(int inGameId)
     {
-        bool isLocalActor = GetLocalPlayerInGameId() == inGameId;
-        return isLocalActor;
+        return GetLocalPlayerInGameId() == inGameId;
     }
     public bool IsPlayerWithGivenGameIdOnLine(int inGameId)
     {
@@ -1049,28 +1047,28 @@ public class MultiplayerHelper : MonoBehaviour
                 roomProperties[ActorRequestedRestart + players[i].ActorNumber] = false;
             }
 
-            NewGameData ngd = NewGameData.Instance;
+            NewGameData newGameData = NewGameData.Instance;
 
-            ngd.PlayersData = playersData;
+            newGameData.PlayersData = playersData;
 
             if (randomOrder)
-                ngd.ShufflePlayersData();
+                newGameData.ShufflePlayersData();
 
             for (int i = 0; i < players.Count; i++)
             {
-                for (int j = 0; j < ngd.PlayersData.Count; j++)
+                for (int j = 0; j < newGameData.PlayersData.Count; j++)
                 {
-                    if (players[i].PlayerColor == ngd.PlayersData[j].PlayerColor)
+                    if (players[i].PlayerColor == newGameData.PlayersData[j].PlayerColor)
                     {
                         roomProperties[playerInGameIdKey + players[i].ActorNumber] = j;
                     }
                 }
             }
 
-            ngd.MapNumber = GetMapsNumbersOfCurrentGame()[0];
-            ngd.GoodTokens = HasCurrentRoomGoodTokensOn();
-            ngd.ThreeGamesSet = HasCurrentRoomThreeGamesSetOn();
-            ngd.MountainsExpansionRules = HasCurrentRoomMountainsOn();
+            newGameData.MapNumber = GetMapsNumbersOfCurrentGame()[0];
+            newGameData.GoodTokens = HasCurrentRoomGoodTokensOn();
+            newGameData.ThreeGamesSet = HasCurrentRoomThreeGamesSetOn();
+            newGameData.MountainsExpansionRules = HasCurrentRoomMountainsOn();
             started = photonGameClient.OpSetCustomPropertiesOfRoom(roomProperties, null, sendToWebhookFlag);
             if (started)
             {
@@ -1105,7 +1103,7 @@ public class MultiplayerHelper : MonoBehaviour
                     }
                 };
 
-                SceneLoader.Instance.LoadNewGame(ngd, playerHasLoadedNewGameAction);
+                SceneLoader.Instance.LoadNewGame(newGameData, playerHasLoadedNewGameAction);
             }
         }
         if (started)
@@ -1181,10 +1179,10 @@ public class MultiplayerHelper : MonoBehaviour
                     expectedRoomProperties[playerColorKey + pawnColorIndex] = photonGameClient.LocalPlayer.ID;
                     expectedRoomProperties[playerColorKey + PlayerInfo.GetIndexFromPlayerColor(localPlayerInfo.PlayerColor)] = 0;
 
-                    Hashtable newRoomProperites = new Hashtable();
-                    newRoomProperites[playerColorKey + pawnColorIndex] = 0;
+                    Hashtable newRoomProperties = new Hashtable();
+                    newRoomProperties[playerColorKey + pawnColorIndex] = 0;
 
-                    taken = photonGameClient.OpSetCustomPropertiesOfRoom(expectedRoomProperties, newRoomProperites, sendToWebhookFlag);
+                    taken = photonGameClient.OpSetCustomPropertiesOfRoom(expectedRoomProperties, newRoomProperties, sendToWebhookFlag);
                 }
             }
         }
@@ -1274,15 +1272,15 @@ public class MultiplayerHelper : MonoBehaviour
         bool went = false;
         if (IsConnected && photonGameClient.CurrentRoom == null)
         {
-            RoomOptions ro = new RoomOptions();
+            RoomOptions roomOptions = new RoomOptions();
 
-            ro.CheckUserOnJoin = true;
-            ro.PublishUserId = true;
+            roomOptions.CheckUserOnJoin = true;
+            roomOptions.PublishUserId = true;
 
-            ro.EmptyRoomTtl = 60 * 1000;
-            ro.PlayerTtl = int.MaxValue;
+            roomOptions.EmptyRoomTtl = 60 * 1000;
+            roomOptions.PlayerTtl = int.MaxValue;
 
-            ro.MaxPlayers = 5;
+            roomOptions.MaxPlayers = 5;
             
             Hashtable roomOptionProperties = new Hashtable();
 
@@ -1301,7 +1299,7 @@ public class MultiplayerHelper : MonoBehaviour
             if (!string.IsNullOrEmpty(password))
             {
                 roomOptionProperties[RoomOptionsPasswordKey] = password;
-                ro.CustomRoomPropertiesForLobby = new string[] { RoomOptionsPasswordKey,
+                roomOptions.CustomRoomPropertiesForLobby = new string[] { RoomOptionsPasswordKey,
                                                                  RoomOptionsDisplayNameKey,
                                                                  RoomOptionsMapNumberKey,
                                                                  RoomOptionsGoodTokensKey,
@@ -1311,7 +1309,7 @@ public class MultiplayerHelper : MonoBehaviour
             }
             else
             {
-                ro.CustomRoomPropertiesForLobby = new string[] { RoomOptionsDisplayNameKey,
+                roomOptions.CustomRoomPropertiesForLobby = new string[] { RoomOptionsDisplayNameKey,
                                                                  RoomOptionsMapNumberKey,
                                                                  RoomOptionsGoodTokensKey,
                                                                  RoomOptionsThreeGamesSetKey,
@@ -1320,10 +1318,10 @@ public class MultiplayerHelper : MonoBehaviour
                                                                  };
             }
 
-            ro.CustomRoomProperties = roomOptionProperties;
+            roomOptions.CustomRoomProperties = roomOptionProperties;
 
             string roomId = string.Format ("{0}_{1}", photonGameClient.AuthValues.UserId,  DateTime.Now.ToString("yyyyMMddHHmmss"));
-            went = photonGameClient.OpCreateRoom (roomId, ro, null);
+            went = photonGameClient.OpCreateRoom (roomId, roomOptions, null);
 
         }
         return went;
@@ -1498,7 +1496,7 @@ public class MultiplayerHelper : MonoBehaviour
     {
         bool getted = false;
         messagesInfo = new List<ChatMessageInfo>();
-        ChatMessageInfo[] infos = new ChatMessageInfo[0];
+        ChatMessageInfo[] infos;
         if (photonChatClient != null)
         {
             getted = true;
@@ -1550,9 +1548,7 @@ public class MultiplayerHelper : MonoBehaviour
     }
     public bool Bid(int bidValue)
     {
-        bool sended = false;
-        sended = saveGameAndSendMessageToOtherPlayersAboutMove(CustomGameEventCode.MoveBid, bidValue);
-        return sended;
+        return saveGameAndSendMessageToOtherPlayersAboutMove(CustomGameEventCode.MoveBid, bidValue);
     }
 
     public bool EndBid(int winBidPlayerIndex)
@@ -1633,11 +1629,11 @@ public class MultiplayerHelper : MonoBehaviour
         bool statusSet = false;
         if (IsConnectedAndInRoom)
         {
-            Hashtable expectedRoomProperitesHashtable = new Hashtable();
+            Hashtable expectedRoomPropertiesHashtable = new Hashtable();
 
-            expectedRoomProperitesHashtable[playerReadyKey + photonGameClient.LocalPlayer.ID] = status;
+            expectedRoomPropertiesHashtable[playerReadyKey + photonGameClient.LocalPlayer.ID] = status;
 
-            statusSet = photonGameClient.OpSetCustomPropertiesOfRoom(expectedRoomProperitesHashtable, null, sendToWebhookFlag);
+            statusSet = photonGameClient.OpSetCustomPropertiesOfRoom(expectedRoomPropertiesHashtable, null, sendToWebhookFlag);
         }
         return statusSet;
     }
@@ -1661,9 +1657,7 @@ public class MultiplayerHelper : MonoBehaviour
     }
     public int getPlayersCount()
     {
-        int playersCount = 0;
-        playersCount = getPlayersInRoomList().Count;
-        return playersCount;
+        return getPlayersInRoomList().Count;
     }
 
     private MultiplayerPlayerInfo getMultiplayerPlayerInfoFromActorNumber(int actorNr)
@@ -1936,11 +1930,11 @@ public class MultiplayerHelper : MonoBehaviour
 
         if (!photonGameClient.IsConnected)
         {
-            AuthenticationValues av = new AuthenticationValues(userID);
-            av.AuthType = CustomAuthenticationType.Custom;
-            av.AddAuthParameter("username", userID);
-            av.AddAuthParameter("token", token);
-            photonGameClient.AuthValues = av;
+            AuthenticationValues authValues = new AuthenticationValues(userID);
+            authValues.AuthType = CustomAuthenticationType.Custom;
+            authValues.AddAuthParameter("username", userID);
+            authValues.AddAuthParameter("token", token);
+            photonGameClient.AuthValues = authValues;
 
             photonGameClient.NickName = nickName;
             photonGameClient.ConnectToRegionMaster("us");
@@ -1987,7 +1981,7 @@ public class MultiplayerHelper : MonoBehaviour
         if (IsConnectedAndInRoom)
         {
             Hashtable expectedNickname = new Hashtable();
-            expectedNickname[(byte)0xFF] = PlayFabIntegration.PlayFabIntegrationInstance.DisplayName;
+            expectedNickname[ActorProperties.PlayerName] = PlayFabIntegration.PlayFabIntegrationInstance.DisplayName;
             photonGameClient.OpSetPropertiesOfActor(photonGameClient.LocalPlayer.ID, expectedNickname);
         }
     }
@@ -2021,10 +2015,10 @@ public class MultiplayerHelper : MonoBehaviour
         refreshNicknameOfLocalPlayerInRoom();
         if (!IsGameStarted())
         {
-            string[] customRoomProperticePublishedInLobby;
+            string[] customRoomPropertiesPublishedInLobby;
             if (photonGameClient.CurrentRoom.CustomProperties.ContainsKey(RoomOptionsPasswordKey))
             {
-                customRoomProperticePublishedInLobby = new string[] { RoomOptionsPasswordKey,
+                customRoomPropertiesPublishedInLobby = new string[] { RoomOptionsPasswordKey,
                                                                  RoomOptionsDisplayNameKey,
                                                                  RoomOptionsMapNumberKey,
                                                                  RoomOptionsGoodTokensKey,
@@ -2034,14 +2028,14 @@ public class MultiplayerHelper : MonoBehaviour
             }
             else
             {
-                customRoomProperticePublishedInLobby = new string[] { RoomOptionsDisplayNameKey,
+                customRoomPropertiesPublishedInLobby = new string[] { RoomOptionsDisplayNameKey,
                                                                  RoomOptionsMapNumberKey,
                                                                  RoomOptionsGoodTokensKey,
                                                                  RoomOptionsThreeGamesSetKey,
                                                                  RoomOptionsMountainsExpansionKey,
                                                                  RoomOptionsSyncTurnTime};
             }
-            photonGameClient.CurrentRoom.SetPropertiesListedInLobby(customRoomProperticePublishedInLobby);
+            photonGameClient.CurrentRoom.SetPropertiesListedInLobby(customRoomPropertiesPublishedInLobby);
         }
         else
         {
@@ -2117,7 +2111,7 @@ public class MultiplayerHelper : MonoBehaviour
                 otherPlayerHasCompleteTurn(photonEvent);
                 break;
             case CustomGameEventCode.Surrender:
-                otherPlayerSurrendereded(photonEvent);
+                otherPlayerSurrendered(photonEvent);
                 break;
             case CustomGameEventCode.ChatMsg:
                 roomChatMessageArrived(photonEvent);
@@ -2136,8 +2130,8 @@ public class MultiplayerHelper : MonoBehaviour
     }
     private void otherPlayerHasBid (EventData photonEvent)
     {
-        int bidValue = (int)photonEvent[(byte)245];
-        int playerID = GetPlayerInGameIdFromActorNumber((int)photonEvent[(byte)254]);
+        int bidValue = (int)photonEvent[ParameterCode.Data];
+        int playerID = GetPlayerInGameIdFromActorNumber((int)photonEvent[ParameterCode.ActorNr]);
         Debug.Log("The player number: " + playerID + " has bid: " + bidValue);
         if (OnOtherPlayerBid != null)
             OnOtherPlayerBid(this, playerID, bidValue);
@@ -2145,7 +2139,7 @@ public class MultiplayerHelper : MonoBehaviour
 
     private void masterClientHasEndedBid(EventData photonEvent)
     {
-        int winPlayerIndex = (int)photonEvent[(byte)245];
+        int winPlayerIndex = (int)photonEvent[ParameterCode.Data];
         Debug.Log("The player number: " + winPlayerIndex + " has won the bid.");
         if (OnBidEnd != null)
         {
@@ -2154,8 +2148,8 @@ public class MultiplayerHelper : MonoBehaviour
     }
     private void otherPlayerHasSelectedFirstPlayer(EventData photonEvent)
     {
-        int selectedPlayerId = (int) photonEvent[(byte)245];
-        int playerID = GetPlayerInGameIdFromActorNumber((int)photonEvent[(byte)254]);
+        int selectedPlayerId = (int) photonEvent[ParameterCode.Data];
+        int playerID = GetPlayerInGameIdFromActorNumber((int)photonEvent[ParameterCode.ActorNr]);
         Debug.Log("The player number: " + playerID + " has selected the player number: " + selectedPlayerId + " to start the game.");
         if (OnOtherPlayerSelectFirstPlayer != null)
             OnOtherPlayerSelectFirstPlayer(this, playerID, selectedPlayerId);
@@ -2163,19 +2157,19 @@ public class MultiplayerHelper : MonoBehaviour
 
     private void otherPlayerHasCompleteTurn(EventData photonEvent)
     {
-        int playerWhichCompletedActionID = GetPlayerInGameIdFromActorNumber ((int)photonEvent[(byte)254]);
+        int playerWhichCompletedActionID = GetPlayerInGameIdFromActorNumber ((int)photonEvent[ParameterCode.ActorNr]);
 
-        string playerMove = (string)photonEvent[(byte)245];
+        string playerMove = (string)photonEvent[ParameterCode.Data];
 
-        ComplexPlayerTurnInfo ptString = GameDataManager.GetPlayerTurnInfoFromFormatedString(playerMove);
+        ComplexPlayerTurnInfo playerTurnInfo = GameDataManager.GetPlayerTurnInfoFromFormatedString(playerMove);
 
         Debug.Log("The player number: " + playerWhichCompletedActionID + " has completed turn.");
         if (OnOtherPlayerCompletedTurn != null)
-            OnOtherPlayerCompletedTurn(this, playerWhichCompletedActionID, ptString);
+            OnOtherPlayerCompletedTurn(this, playerWhichCompletedActionID, playerTurnInfo);
     }
-    private void otherPlayerSurrendereded(EventData photonEvent)
+    private void otherPlayerSurrendered(EventData photonEvent)
     {
-        int playerThatSurrendered = (int)photonEvent[(byte)245];
+        int playerThatSurrendered = (int)photonEvent[ParameterCode.Data];
         Debug.Log("The player number: " + playerThatSurrendered + " surrendered!");
         if (OnOtherPlayerSurrender != null)
         {
@@ -2185,14 +2179,14 @@ public class MultiplayerHelper : MonoBehaviour
     private void roomChatMessageArrived(EventData photonEvent)
     {
         Player p;
-        int actorNumber = (int)photonEvent[(byte)254];
+        int actorNumber = (int)photonEvent[ParameterCode.ActorNr];
         if (photonGameClient.CurrentRoom.Players.TryGetValue( actorNumber, out p))
         {
-            Debug.Log("Chat Message from " + p.NickName + ": " + photonEvent[(byte)245]);
+            Debug.Log("Chat Message from " + p.NickName + ": " + photonEvent[ParameterCode.Data]);
 
             MultiplayerPlayerInfo senderInfo = getMultiplayerPlayerInfoFromPlayer(p, photonGameClient.CurrentRoom);
 
-            string message = (string)photonEvent[(byte)245];
+            string message = (string)photonEvent[ParameterCode.Data];
 
             ChatMessageInfo messageInfo = new ChatMessageInfo();
 
@@ -2435,12 +2429,12 @@ public class MultiplayerHelper : MonoBehaviour
     public delegate void OnOtherPlayerJoinedHanlder(object sender, string roomName, int amountOfPlayersInRoom);
     public delegate void OnOtherPlayerLeftHanlder(object sender, string roomName, int amountOfPlayersInRoom);
     public delegate void OnOtherPlayerSelectFirstPlayerHandler(object sender, int playerInGameId, int selectedPlayerID);
-    public delegate void OnOtherPlayerSurrendertHandler(object sender, int playerInGameId);
+    public delegate void OnOtherPlayerSurrenderHandler(object sender, int playerInGameId);
     public delegate void OnRoomChatMessageArrivedHandler(object sender, ChatMessageInfo messageInfo);
     public delegate void OnSendAccountRecoveryEmailResultRecivedHandler(object sender, bool success, string errorMessage);
     public delegate void OnSetupAccountDetailsResultRecivedHandler(object sender, bool succes, string message);
     public delegate void OnSignUpNewUserFailedHandler(object sender, string message);
-    public delegate void OnTimeElapsedHandler(object sender, float remianingTime);
+    public delegate void OnTimeElapsedHandler(object sender, float remainingTime);
     public delegate void OnTurnTimeLimitReachedHandler(object sender);
     public delegate void OnUserDisconnectedHandler(object sender);
     public delegate void OnUserLoginOperationResultRecivedHandler(object sender, bool success, string errorMessage);
