@@ -206,7 +206,7 @@ public class AIAlgorithmerRegular : AIAlgorithmer
             {
                 heuristic = heuristicOfSelectedCard;
                 bestMove = avalibleMoves[k];
-                double tmp = calculateHeuristicOfSelectedCard_full(avalibleMoves[k], true, 0);
+                calculateHeuristicOfSelectedCard_full(avalibleMoves[k], true, 0);
             }
         }
         bestMove.PlayerId = this.playerID;
@@ -457,7 +457,7 @@ MoveInfo afterMoveToChange = null;
         bestSeaMoves = new List<Connection>[howDeepLand0 + 1];
 
         Stopwatch sw1 = Stopwatch.StartNew();
-        generateMooveTree(howDeepLand0, howDeepWater0, exposedCards[move.SelectedActionCardId].GoodInfo);
+        generateMoveTree(howDeepLand0, howDeepWater0, exposedCards[move.SelectedActionCardId].GoodInfo);
         sw1.Stop(); long tt1 = sw1.ElapsedMilliseconds;
 
         
@@ -718,8 +718,8 @@ MoveInfo afterMoveToChange = null;
                         }
                     }
                 }
-                bool owenedCityOfEnemy = move.SettlersUsed;
-                if (owenedCityOfEnemy)
+                bool ownedCityOfEnemy = move.SettlersUsed;
+                if (ownedCityOfEnemy)
                 {
                     int numOfCitiesOfEnemy = 0;
                     for (int j = 0; j < regions[k].OwnedCitiesCopy.Length; j++)
@@ -734,9 +734,9 @@ MoveInfo afterMoveToChange = null;
 
                         }
                     }
-                    owenedCityOfEnemy = numOfCitiesOfEnemy > 0;
+                    ownedCityOfEnemy = numOfCitiesOfEnemy > 0;
                 }
-                if (ownedCity || owenedCityOfEnemy)
+                if (ownedCity || ownedCityOfEnemy)
                 {
                     ActionData createTroopAction = new ActionData(regions[k]);
                     createTroopAction.TargetId = ownedCity ? playerID : targetId;
@@ -754,7 +754,7 @@ MoveInfo afterMoveToChange = null;
         }
     }
 
-    private void generateMooveTree(int howDeepLand, int howDeepWater, GoodInfo goodInfo)
+    private void generateMoveTree(int howDeepLand, int howDeepWater, GoodInfo goodInfo)
     {
         double boardHeuristic = getBoardAndGoodsHeuristic(goodsYouControl, goodInfo);
 
@@ -779,7 +779,7 @@ MoveInfo afterMoveToChange = null;
                 if (regions[k].OwnedTroopsCopy[playerInfo.ID] > ((regions[k].MountainToken) ? 1 : 0))
                 {
                     List<Connection> conns = regions[k].GetRegionConnections();
-                    putRadomElemOn1stpositionIfEasy(conns);
+                    putRandomElemOn1stpositionIfEasy(conns);
                     foreach (Connection conn in conns)
                     {
                         conn.TargetRegion.OwnedTroopsCopy[playerInfo.ID]++;
@@ -810,7 +810,7 @@ MoveInfo afterMoveToChange = null;
         }
     }
 
-    private void putRadomElemOn1stpositionIfEasy(List<Connection> conns)
+    private void putRandomElemOn1stpositionIfEasy(List<Connection> conns)
     {
         if ((playerType == PlayerType.AIEasy) && (avalibleMoves.Count > 0))
         {
@@ -831,7 +831,7 @@ MoveInfo afterMoveToChange = null;
             sumOfAmounts += card.ActionsInfo[0].Amount;
         }
 
-        int ind = (int) ((playerID + sumOfAmounts + gameState.RoundNumber) % range);
+        int ind = (playerID + sumOfAmounts + gameState.RoundNumber) % range;
         return ind;
     }
 
@@ -943,11 +943,11 @@ MoveInfo afterMoveToChange = null;
     {
         //calculate heuristic for me // if not done - others try, if not - to all
         double rez = universalWeight * calculateHeuristicOfSelectedCard_FarAnyPlayer_goods(exposedCards[move.SelectedActionCardId].GoodInfo, ownedGoods, playerID, out isBuilderAllowedForPlayer);
-        bool isBuilderAllowedForEemy;
+        bool isBuilderAllowedForEnemy;
         double enemyRez = 0;
         for (int k = 0; k < observerEnemies.Count; k++)
         {
-            enemyRez += enemyWeight * calculateHeuristicOfSelectedCard_FarAnyPlayer_goods(exposedCards[move.SelectedActionCardId].GoodInfo, ownedGoods, observerEnemies[k], out isBuilderAllowedForEemy);
+            enemyRez += enemyWeight * calculateHeuristicOfSelectedCard_FarAnyPlayer_goods(exposedCards[move.SelectedActionCardId].GoodInfo, ownedGoods, observerEnemies[k], out isBuilderAllowedForEnemy);
         }
         double enemyRezAvg = (observerEnemies.Count > 0) ? (enemyRez / observerEnemies.Count) : 0;
         return (1000 + rez) - enemyRezAvg;
