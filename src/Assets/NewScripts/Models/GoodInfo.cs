@@ -105,23 +105,23 @@ public class GoodInfo
         int victoryPoints = 0;
         if (calculateUniversalGoods)
         {
-            GoodInfo univerasalGood = null;
+            GoodInfo universalGood = null;
             for (int i = 0; i < goods.Count; i++)
             {
                 if (goods[i].GoodType == GoodType.Universal)
                 {
-                    univerasalGood = goods[i];
+                    universalGood = goods[i];
                     break;
                 }
             }
-            if (univerasalGood == null)
+            if (universalGood == null)
             {
                 victoryPoints = getVictoryPointsForGoodsCollection(goods);
             }
             else
             {
                 List<GoodInfo> transformedUniversalGoods;
-                victoryPoints = GetVicotryPointsForGoodsAfterAddUniversalGoods(goods, univerasalGood.Amount, out transformedUniversalGoods);
+                victoryPoints = GetVictoryPointsForGoodsAfterAddUniversalGoods(goods, universalGood.Amount, out transformedUniversalGoods);
             }
         }
         else
@@ -130,16 +130,16 @@ public class GoodInfo
         }
         return victoryPoints;
     }
-    public static int GetVicotryPointsForGoodsAfterAddUniversalGoods(List<GoodInfo> goods, int universalGoodsAmount, out List<GoodInfo> transformedUniversalGoods)
+    public static int GetVictoryPointsForGoodsAfterAddUniversalGoods(List<GoodInfo> goods, int universalGoodsAmount, out List<GoodInfo> transformedUniversalGoods)
     {
         int victoryPoints = 0;
         if (universalGoodsAmount > 0)
         {
             goods = goods.GetRange(0, goods.Count);
-            AddMissingGoodsToBeZer0Amount(goods, true);
+            AddMissingGoodsToBeZeroAmount(goods, true);
             if (goods.Count == GoodInfo.NumberOfBasicGoodsTypes)
             {
-                victoryPoints = getVicotryPointsForGoodsAfterAddUniversalGoods(goods, universalGoodsAmount, out transformedUniversalGoods);
+                victoryPoints = getVictoryPointsForGoodsAfterAddUniversalGoods(goods, universalGoodsAmount, out transformedUniversalGoods);
             }
             else
             {
@@ -154,7 +154,7 @@ public class GoodInfo
         }
         return victoryPoints;
     }
-    public static void AddMissingGoodsToBeZer0Amount(List<GoodInfo> goods, bool removeOthers)
+    public static void AddMissingGoodsToBeZeroAmount(List<GoodInfo> goods, bool removeOthers)
     {
         bool[] existingGoods = new bool[GoodInfo.NumberOfBasicGoodsTypes];
         for (int i = goods.Count - 1; i >= 0; i--)
@@ -212,7 +212,7 @@ public class GoodInfo
         if (goods != null)
         {
             int universalAmount = GetAmountOfGoodInCollection(goods, GoodType.Universal);
-            GetVicotryPointsForGoodsAfterAddUniversalGoods(goods, universalAmount, out transformedGoodsCollection);
+            GetVictoryPointsForGoodsAfterAddUniversalGoods(goods, universalAmount, out transformedGoodsCollection);
             for (int i = 0; i < goods.Count; i++)
             {
                 if (IsGoodTypeBasic(goods[i].GoodType))
@@ -230,7 +230,7 @@ public class GoodInfo
     public static List<GoodInfo> GetOptimalTransformOfUniversalGoodsForGoodsCollection(List<GoodInfo> goods, int universalGoodsAmount)
     {
         List<GoodInfo> transformedUniversalGoods;
-        GetVicotryPointsForGoodsAfterAddUniversalGoods(goods, universalGoodsAmount, out transformedUniversalGoods);
+        GetVictoryPointsForGoodsAfterAddUniversalGoods(goods, universalGoodsAmount, out transformedUniversalGoods);
         return transformedUniversalGoods;
     }
     public static List<GoodInfo> GetOptimalTransformOfUniversalGoodsInGoodsCollection(List<GoodInfo> goods)
@@ -433,7 +433,7 @@ public class GoodInfo
         }
         return victoryPoints;
     }
-    private static int getVicotryPointsForGoodsAfterAddUniversalGoods(List<GoodInfo> goods, int additionalUniversalGoodsAmount, out List<GoodInfo> transformedUniversalGoods)
+    private static int getVictoryPointsForGoodsAfterAddUniversalGoods(List<GoodInfo> goods, int additionalUniversalGoodsAmount, out List<GoodInfo> transformedUniversalGoods)
     {
         int victoryPoints = 0;
         int victoryPointsFromChecked;
@@ -446,7 +446,7 @@ public class GoodInfo
                 goods[i].Amount++;
                 if (additionalUniversalGoodsAmount > 1)
                 {
-                    victoryPointsFromChecked = getVicotryPointsForGoodsAfterAddUniversalGoods(goods, additionalUniversalGoodsAmount - 1, out possibleTransformationsOfUniversalGoods);
+                    victoryPointsFromChecked = getVictoryPointsForGoodsAfterAddUniversalGoods(goods, additionalUniversalGoodsAmount - 1, out possibleTransformationsOfUniversalGoods);
                 }
                 else
                 {

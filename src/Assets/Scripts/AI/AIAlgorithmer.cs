@@ -166,7 +166,7 @@ public class AIAlgorithmer
     {
         PlayerInfo player = gameState.Players[playerID];
         List<GoodInfo> goodsCurrent = player.GetOwnedGoodsHardCopy();
-        GoodInfo.AddMissingGoodsToBeZer0Amount(goodsCurrent, false);
+        GoodInfo.AddMissingGoodsToBeZeroAmount(goodsCurrent, false);
         double heuristicPlayer = this.GetHeuristicVictoryPointsForGoodsCollection(goodsCurrent, true, null);
         for (int i = 0; i < continents.Count; i++)
         {
@@ -206,7 +206,7 @@ public class AIAlgorithmer
 
     public double GetHeuristicVictoryPointsForGoodsCollection(List<GoodInfo> goods, bool calculateUniversalGoods, GoodInfo goodsInfoFromCard = null)
     {
-        GoodInfo.AddMissingGoodsToBeZer0Amount(goods, false);
+        GoodInfo.AddMissingGoodsToBeZeroAmount(goods, false);
         double weightMagnifier = 1;
         if (playerType == PlayerType.AIEasy)
         {
