@@ -50,9 +50,9 @@ public class PlayerVictoryPointsAndGoodsView : MonoBehaviour
 
  void createGoodCollectionViews()
  {
-  goodCollectionViews = new GoodTiersCollectionView[5];
-  goodIcons = new Image[5];
-  goodIconsLayoutElements = new LayoutElement[5];
+  goodCollectionViews = new GoodTiersCollectionView[GoodInfo.NumberOfBasicGoodsTypes];
+  goodIcons = new Image[GoodInfo.NumberOfBasicGoodsTypes];
+  goodIconsLayoutElements = new LayoutElement[GoodInfo.NumberOfBasicGoodsTypes];
   for (int goodIndex = 0; goodIndex < goodCollectionViews.Length; goodIndex++)
   {
    GameObject goodCollectionGameObj = Instantiate(goodTiersCollectionViewPrefab, goodsPanelTransform, false);
