@@ -128,11 +128,11 @@ public class AIPlayground {
         }
         List<List<int>> result = new List<List<int>>();
         foreach (IEnumerable<int> per in PermuteUtils.Permute(input, numberOfPlayers)) {
-            List<int> test=new List<int>();
+            List<int> permutation=new List<int>();
             foreach (int i in per) {
-                test.Add(i);
+                permutation.Add(i);
             }
-            result.Add(test);
+            result.Add(permutation);
         }
         return result;
     }
