@@ -54,7 +54,7 @@ public class VisibleSwitch : MonoBehaviour {
         if (this.arrowImage != null) {
 
             Vector3 rotationAngles = this.arrowImage.transform.localRotation.eulerAngles;
-            rotationAngles.z = this.visibleState ? 0.0f : VisibleSwitch.degreesValueWhenHide;
+            rotationAngles.z = this.visibleState ? VisibleSwitch.degreesValueWhenVisible : VisibleSwitch.degreesValueWhenHide;
 
             Quaternion rotation = this.arrowImage.transform.localRotation;
             rotation.eulerAngles = rotationAngles;
@@ -75,7 +75,7 @@ public class VisibleSwitch : MonoBehaviour {
 
         if (this.arrowImage != null) {
 
-            Hashtable param = iTween.Hash("z", this.visibleState ? 0.0f : VisibleSwitch.degreesValueWhenHide, "easetype", "linear", "time", 0.4f, "islocal", true);
+            Hashtable param = iTween.Hash("z", this.visibleState ? VisibleSwitch.degreesValueWhenVisible : VisibleSwitch.degreesValueWhenHide, "easetype", "linear", "time", 0.4f, "islocal", true);
             iTween.RotateTo(this.arrowImage.gameObject, param);
         }
     }
