@@ -19,22 +19,22 @@ public class Factory {
         return result;
     }
 
-    public static List<Connection> getFreeObjectCopyOf(List<Connection> orginal) {
+    public static List<Connection> getFreeObjectCopyOf(List<Connection> original) {
         List<Connection> result;
         if (freeObjects.Count == 0) {
-            result = new List<Connection>(orginal);
+            result = new List<Connection>(original);
         } else {
             result = freeObjects[0];
             result.Clear();
-            result.AddRange(orginal);
+            result.AddRange(original);
             freeObjects.RemoveAt(0);
         }
         updateCounter();
         return result;
     }
 
-    public static void releaseObject(List<Connection> orginal) {
-        freeObjects.Add(orginal);
+    public static void releaseObject(List<Connection> objectToRelease) {
+        freeObjects.Add(objectToRelease);
         counter--;
     }
 
