@@ -64,8 +64,7 @@ public class Board : MonoBehaviour {
         return boardCopy;
     }
     public Board GetLogicCopyOfBoard() {
-        Board boardCopy = Board.GetLogicCopyOfBoard(this);
-        return boardCopy;
+        return Board.GetLogicCopyOfBoard(this);
     }
 
     public List<Region> GetRegions() {
