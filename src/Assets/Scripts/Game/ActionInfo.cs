@@ -36,10 +36,10 @@ public class ActionInfo {
         info.AddValue("OriginActionType", OriginActionType, typeof(ActionType));
     }
 
-    public bool Equals(ActionInfo actionIfo) {
+    public bool Equals(ActionInfo actionInfo) {
         bool result = false;
-        if (actionIfo != null && GetType() == actionIfo.GetType()) {
-            result = actionIfo.ActionType == ActionType && actionIfo.Amount == Amount && actionIfo.OriginActionType==OriginActionType;
+        if (actionInfo != null && GetType() == actionInfo.GetType()) {
+            result = actionInfo.ActionType == ActionType && actionInfo.Amount == Amount && actionInfo.OriginActionType==OriginActionType;
         }
         return result;
     }
