@@ -75,7 +75,7 @@ public class VisibleSwitch : MonoBehaviour {
 
         if (this.arrowImage != null) {
 
-            Hashtable param = iTween.Hash("z", this.visibleState ? VisibleSwitch.degreesValueWhenVisible : VisibleSwitch.degreesValueWhenHide, "easetype", "linear", "time", 0.4f, "islocal", true);
+            Hashtable param = iTween.Hash("z", this.visibleState ? VisibleSwitch.degreesValueWhenVisible : VisibleSwitch.degreesValueWhenHide, "easetype", "linear", "time", AnimationsConsts.ShowHidePanelArrowRotationAnimationDuration, "islocal", true);
             iTween.RotateTo(this.arrowImage.gameObject, param);
         }
     }
