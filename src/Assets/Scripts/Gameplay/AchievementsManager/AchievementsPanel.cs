@@ -15,7 +15,7 @@ public class AchievementsPanel : MonoBehaviour
     const int maxAchievementsAmountOnScreen = 4;
 
     AchievementView[] achievementsViews = new AchievementView[maxAchievementsAmountOnScreen];
-    List<ComplexAchievementData> achievemtnsToDisplayData = new List<ComplexAchievementData>();
+    List<ComplexAchievementData> achievementsToDisplayData = new List<ComplexAchievementData>();
     const float displayerLoopWaitTime = 0.5f;
     bool displayerLoopRunning;
 
@@ -31,13 +31,13 @@ public class AchievementsPanel : MonoBehaviour
 
     void OnAnchievementUnlocked(object sender, ComplexAchievementData achievmentData)
     {
-        achievemtnsToDisplayData.Add(achievmentData);
+        achievementsToDisplayData.Add(achievmentData);
         startDisplayerLoopIfNeeded();
     }
 
     void startDisplayerLoopIfNeeded()
     {
-        if(!displayerLoopRunning && achievemtnsToDisplayData.Count > 0)
+        if(!displayerLoopRunning && achievementsToDisplayData.Count > 0)
         {
             StartCoroutine(displayerLoop());
         }
@@ -46,7 +46,7 @@ public class AchievementsPanel : MonoBehaviour
     IEnumerator displayerLoop()
     {
         displayerLoopRunning = true;
-        while(achievemtnsToDisplayData.Count > 0)
+        while(achievementsToDisplayData.Count > 0)
         {
             showAchievementInFreeSlot();
 
@@ -58,7 +58,7 @@ public class AchievementsPanel : MonoBehaviour
     void showAchievementInFreeSlot()
     {
         bool achievementToDisplayAndFreeSlotFound = false;
-        if(achievemtnsToDisplayData.Count > 0)
+        if(achievementsToDisplayData.Count > 0)
         {
             for (int i = 0; i < achievementsViews.Length; i++)
             {
@@ -66,7 +66,7 @@ public class AchievementsPanel : MonoBehaviour
                 {
                     GameObject achievementViewGameObject = Instantiate(achievementViewPrefab, transform, false);
                     achievementsViews[i] = achievementViewGameObject.GetComponent<AchievementView>();
-                    achievementsViews[i].Setup(achievemtnsToDisplayData[0]);
+                    achievementsViews[i].Setup(achievementsToDisplayData[0]);
                     achievementsViews[i].Show(getPositionForAchievementViewId(i), OnAchievementViewHide);
                     achievementToDisplayAndFreeSlotFound = true;
                     break;
@@ -75,7 +75,7 @@ public class AchievementsPanel : MonoBehaviour
 
             if (achievementToDisplayAndFreeSlotFound)
             {
-                achievemtnsToDisplayData.RemoveAt(0);
+                achievementsToDisplayData.RemoveAt(0);
             }
         }   
     }
