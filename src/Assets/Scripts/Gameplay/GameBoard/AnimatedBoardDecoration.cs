@@ -57,12 +57,12 @@ public class AnimatedBoardDecoration : MonoBehaviour
         defaultStateHash = animator.GetCurrentAnimatorStateInfo(animatorLayerIndex).shortNameHash;
         if (runtimeAnimatorController != null)
         {
-            AnimationClip[] animatonClips = runtimeAnimatorController.animationClips;
-            for (int i = 0; i < animatonClips.Length; i++)
+            AnimationClip[] animationClips = runtimeAnimatorController.animationClips;
+            for (int i = 0; i < animationClips.Length; i++)
             {
-                if(Animator.StringToHash(animatonClips[i].name) != defaultStateHash)
+                if(Animator.StringToHash(animationClips[i].name) != defaultStateHash)
                 {
-                    animationNames.Add(animatonClips[i].name);
+                    animationNames.Add(animationClips[i].name);
                 }
             }
         }
@@ -103,7 +103,7 @@ public class AnimatedBoardDecoration : MonoBehaviour
     {
         setupNewPosition();
         setupNewScale();
-        playAnimatonSate(normalizedTime);
+        playAnimationState(normalizedTime);
     }
 
     protected void setupNewPosition()
@@ -127,7 +127,7 @@ public class AnimatedBoardDecoration : MonoBehaviour
         }
     }
 
-    protected void playAnimatonSate(float normalizedTime)
+    protected void playAnimationState(float normalizedTime)
     {
         if (animationNames.Count > 0)
         {
