@@ -451,7 +451,7 @@ public class CameraScroll : MonoBehaviour
 		Vector3 newPosition = Vector3.Lerp(prevPos, nextPos, animationPositionFactor);
 
 		// rough equality
-		if (Vector2.Distance(newPosition, nextPos) <= zoomSpeed || prevPos == nextPos) { 
+		if (Vector2.Distance(newPosition, nextPos) <= 0.01f || prevPos == nextPos) { 
 			keyFrameID++;
 			animationPositionFactor = 0.0f;
 			animationAcceleration = 0;
