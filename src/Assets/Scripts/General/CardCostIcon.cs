@@ -18,9 +18,9 @@ public class CardCostIcon : MonoBehaviour {
 		if (coinImage != null) {
 			valueIcon.sprite = QuanovoAtlasesCollector.Instance.UIAtlas.GetSpriteByName(string.Format(coinValueSpriteName, cost));
 			if (unaffordable) {
-				StartCoroutine(iTweenUI.FadeInImage(redGlowImage, 0.4f, iTween.EaseType.linear));
+				StartCoroutine(iTweenUI.FadeInImage(redGlowImage, AnimationsConsts.QuickFadeAnimationDuration, iTween.EaseType.linear));
 			} else {
-				StartCoroutine(iTweenUI.FadeOutImage(redGlowImage, 0.4f, iTween.EaseType.linear));
+				StartCoroutine(iTweenUI.FadeOutImage(redGlowImage, AnimationsConsts.QuickFadeAnimationDuration, iTween.EaseType.linear));
 			}
 		}
 	}
