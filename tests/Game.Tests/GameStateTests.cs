@@ -249,7 +249,7 @@ public class GameStateTests
         {
             Assert.True(builders.MakeMove(MoveInfo.GetSkipActionMoveInfo(0)));
         }
-        Assert.True(builders.HasCurrentPlayerEnougdGoodsToClaimBuilldersCard());
+        Assert.True(builders.HasCurrentPlayerEnoughGoodsToClaimBuildersCard());
         Assert.True(builders.MakeMove(MoveInfo.GetDecideIfClaimBuildersCardMoveInfo(0, false)));
         Assert.False(builders.IsAnyActionExpected);
         Assert.Equal(ActionType.DecideIfClaimBuilders, builders.FirstMoveToUndo.ActionInfo.ActionType);

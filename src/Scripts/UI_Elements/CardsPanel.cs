@@ -261,7 +261,7 @@ public class CardsPanel : MonoBehaviour
 
                     List<GoodInfo> goods = gs.CurrentPlayer.GetOwnedGoodsHardCopy();
 
-                    bigBuilldersCardView.Setup(0, !gs.HasCurrentPlayerEnougdGoodsToClaimBuilldersCard(), goods, gs.IsAnyActionExpected);
+                    bigBuilldersCardView.Setup(0, !gs.HasCurrentPlayerEnoughGoodsToClaimBuildersCard(), goods, gs.IsAnyActionExpected);
                     break;
                 case ExpansionCardType.Settlers:
                     bigCard = Instantiate(bigSettlersCardPrefab).GetComponent<BigCardView>();

@@ -572,7 +572,7 @@ public class GameState
             && hasExpectedAction(ActionType.PlaceNewArmies) && (ignoreMoney || state.Players[playerId].Money >= settlersCost);
     }
 
-    public bool HasCurrentPlayerEnougdGoodsToClaimBuilldersCard()
+    public bool HasCurrentPlayerEnoughGoodsToClaimBuildersCard()
     {
         return GoodInfo.DoesGoodsCollectionContainsGoodsCollection(CurrentPlayer.OwnedGoods, GetBuildersGoodsCollection());
     }
@@ -1056,7 +1056,7 @@ public class GameState
 
     private bool canClaimBuilders()
     {
-        return state.MountainsBuildersSettlersGame && !state.BuilderCardUsed && HasCurrentPlayerEnougdGoodsToClaimBuilldersCard();
+        return state.MountainsBuildersSettlersGame && !state.BuilderCardUsed && HasCurrentPlayerEnoughGoodsToClaimBuildersCard();
     }
 
     // The Builders card is offered (as the expected action DecideIfClaimBuilders) once the card's actions are done or
