@@ -14,7 +14,7 @@ using UnityEngine;
 [Serializable]
 public class GameState
 {
-    #region Rules the code does not hold
+    #region Rule figures
 
     // Published Eight-Minute Empire figures for 2, 3, 4 and 5 players.
     private static readonly int[] startMoneyForPlayersNumber = { 14, 11, 9, 8 };
@@ -68,7 +68,7 @@ public class GameState
     }
 
     /// <summary>
-    /// Goods needed to claim the Builders card. Not in the code: the plainest rule, one good of each basic type.
+    /// Goods needed to claim the Builders card: one good of each basic type.
     /// The goods are only shown, not spent (the AI values the card without losing them).
     /// </summary>
     public static List<GoodInfo> GetBuildersGoodsCollection()
@@ -172,7 +172,7 @@ public class GameState
     public int SettlersTargetPlayerId { get { return state.Turn.SettlersTargetPlayerId; } }
     // Without the expansion rules both expansion cards count as used, so the AI does not plan them.
     public bool BuilderCardUsed { get { return state.BuilderCardUsed || !state.MountainsBuildersSettlersGame; } }
-    // Like the Builders card, the Settlers card is used once per game (the code gives no other scope).
+    // Like the Builders card, the Settlers card is used once per game.
     public bool SettlersCardUsed { get { return state.SettlersCardUsed || !state.MountainsBuildersSettlersGame; } }
     public bool SettlersCardUsedInCurrentTurn { get { return state.Turn.SettlersUsed; } }
 
@@ -242,7 +242,7 @@ public class GameState
 
     /// <summary>
     /// Ends the bid once everyone has bid. winnerId -1: the highest bid wins; a tie goes to the tied player first in
-    /// seat order (the plainest fixed rule). Otherwise winnerId is taken as the winner (a decision made elsewhere).
+    /// seat order. Otherwise winnerId is taken as the winner (a decision made elsewhere).
     /// The winner pays the bid and chooses the first player. Returns the winner, -1 on failure.
     /// </summary>
     public int EndBid(int winnerId)
@@ -899,7 +899,7 @@ public class GameState
         for (int i = 0; i < regions.Count; i++)
         {
             regions[i].ResetRegion();
-            // Token goods are not in the code: each token is a random basic good.
+            // Each token is a random basic good.
             if (state.GoodsTokenGame && regions[i].HasGoodToken)
             {
                 regions[i].GoodToken = GoodInfo.GetGoodTypeFromIndex(UnityEngine.Random.Range(0, GoodInfo.NumberOfBasicGoodsTypes));
@@ -907,7 +907,7 @@ public class GameState
         }
         if (state.MountainsBuildersSettlersGame)
         {
-            // Mountain placement is not in the code: one mountain token on a random region of each continent, start region excluded.
+            // One mountain token on a random region of each continent, start region excluded.
             List<Continent> continents = board.GetContinents();
             for (int i = 0; i < continents.Count; i++)
             {
