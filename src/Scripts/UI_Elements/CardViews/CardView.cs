@@ -32,7 +32,7 @@ public class CardView : MonoBehaviour
         redGlowImage.gameObject.SetActive(true);
         if (unaffordable)
         {
-            StartCoroutine(iTweenUI.FadeImageToAlpha(redGlowImage, 0.8509804f, AnimationsConsts.QuickFadeAnimationDuration, iTween.EaseType.linear));
+            StartCoroutine(iTweenUI.FadeImageToAlpha(redGlowImage, AnimationsConsts.UnaffordableCardRedGlowImageAlphaValue, AnimationsConsts.QuickFadeAnimationDuration, iTween.EaseType.linear));
         }
         else
         {
