@@ -56,7 +56,7 @@ public class SmallCardView : CardView {
 	public void SetupShade(bool shadeOn) {
 		this.shadingImage.gameObject.SetActive (true);
 		if(shadeOn) {
-			this.StartCoroutine (iTweenUI.FadeImageToAlpha (this.shadingImage, 0.33f, 0.4f, iTween.EaseType.easeInExpo));
+			this.StartCoroutine (iTweenUI.FadeImageToAlpha (this.shadingImage, AnimationsConsts.UnaffordableCardShadeImageAlphaValue, 0.4f, iTween.EaseType.easeInExpo));
 		} else {
 			this.StartCoroutine (iTweenUI.FadeOutImage (this.shadingImage, 0.4f, iTween.EaseType.easeInExpo));
 		}
