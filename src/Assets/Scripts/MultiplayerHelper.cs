@@ -2291,9 +2291,9 @@ public class MultiplayerHelper : MonoBehaviour
         {
             Dictionary<string, string> data = new Dictionary<string, string>
             {
-                { "n", (string)message["n"] },
-                { "m", (string)message["m"] },
-                { "t", ((long)message["t"]).ToString() }
+                { PhotonChatClient.NicknameKey, (string)message[PhotonChatClient.NicknameKey] },
+                { PhotonChatClient.MessageKey, (string)message[PhotonChatClient.MessageKey] },
+                { PhotonChatClient.TimeKey, ((long)message[PhotonChatClient.TimeKey]).ToString() }
             };
 
             photonGameClient.OpWebRpc("ArchieveGlobalChatMessage", data);
