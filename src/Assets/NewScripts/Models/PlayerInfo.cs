@@ -287,7 +287,7 @@ public class PlayerInfo : ISerializable {
 
 	public int GetAmountOfGood(GoodType goodType, bool onlyGoodsFromTokens = false){
 		
-		int amount = 0;
+		int amount;
 		if (onlyGoodsFromTokens) {
 			amount = GoodInfo.GetAmountOfGoodInCollection(ownedGoodsFromTokens, goodType);
 		} else {
@@ -321,8 +321,7 @@ public class PlayerInfo : ISerializable {
 
 	public List<GoodInfo> GetOptimalTransformedUniversalGoods ()
 	{
-		List<GoodInfo> ownedGoodsInfo = GoodInfo.GetOptimalTransformOfUniversalGoodsInGoodsCollection(ownedGoods);
-		return ownedGoodsInfo;
+		return GoodInfo.GetOptimalTransformOfUniversalGoodsInGoodsCollection(ownedGoods);
 	}
 
 	#endregion
