@@ -111,9 +111,7 @@ public class MultiplayerUserAccountWindow : MultiplayerWindowTemplate
 
     protected void OnPushNotificationCheckBoxClicked()
     {
-        bool requestInProgress = false;
-
-        requestInProgress = MultiplayerHelper.Instance.SendSetPushNotificationsRequest(pushNotificationToggle.isOn);
+        bool requestInProgress = MultiplayerHelper.Instance.SendSetPushNotificationsRequest(pushNotificationToggle.isOn);
 
         if (requestInProgress)
         {
