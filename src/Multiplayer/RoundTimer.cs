@@ -46,8 +46,8 @@ public class RoundTimer : MonoBehaviour {
 
 	#region multiplayer events
 
-	private void OnTimeElapsed(object sender, float remianingTime) {
-		int remainingRoundedTime = (int)remianingTime;
+	private void OnTimeElapsed(object sender, float remainingTime) {
+		int remainingRoundedTime = (int)remainingTime;
 
 		if(this.isActiveAndEnabled &&
 			GameState.GameStateInstance.MultiplayerGame &&
@@ -57,14 +57,14 @@ public class RoundTimer : MonoBehaviour {
 
 			this.prevTime = remainingRoundedTime;
 
-			TimeSpan ts = TimeSpan.FromSeconds(remianingTime);
+			TimeSpan ts = TimeSpan.FromSeconds(remainingTime);
 
 			String labelText = string.Format("{0}:{1:00}",
 				(int)ts.TotalMinutes,ts.Seconds);
 
 			this.timerLabel.text = labelText;
 
-			float amount = 1.0f - (remianingTime/180.0f);
+			float amount = 1.0f - (remainingTime/MultiplayerHelper.DefaultTurnTime);
 
 			this.timerImage.fillAmount = amount;
 
