@@ -89,7 +89,7 @@ public class MultiplayerOpenAndSavedRoomsWindow : MultiplayerWindowTemplate
 
         // setup room lists:
         savedGamesPanel.OnRoomSelected += OnRoomSelected;
-        savedGamesPanel.OnRoomAbandonSelected += OnAbandomRoomSelected;
+        savedGamesPanel.OnRoomAbandonSelected += OnAbandonRoomSelected;
         savedGamesPanel.OnBuyMapClicked += OnBuyMapClicked;
         savedGamesPanel.OnBuyMountainsClicked += OnBuyMountainsClicked;
         openRoomsPanel.OnRoomSelected += OnRoomSelected;
@@ -349,7 +349,7 @@ public class MultiplayerOpenAndSavedRoomsWindow : MultiplayerWindowTemplate
         }
     }
 
-    protected virtual void OnAbandomRoomSelected(RoomListElement roomListElement)
+    protected virtual void OnAbandonRoomSelected(RoomListElement roomListElement)
     {
         SavedRoomListElement savedElement = roomListElement as SavedRoomListElement;
 
@@ -507,7 +507,7 @@ public class MultiplayerOpenAndSavedRoomsWindow : MultiplayerWindowTemplate
     {
         bool isAnyFilterOn = filterRoomsPanel.IsAnyFilterOn;
 
-        bool isSavedGamesListFull = savedGamesList.Count >= 8;
+        bool isSavedGamesListFull = savedGamesList.Count >= MultiplayerHelper.GamesForPlayerLimit;
 
         confirmButton.interactable = !isSavedGamesListFull;
         createRoomButton.interactable = !isSavedGamesListFull;
