@@ -279,7 +279,7 @@ public class PhotonChatClient : MonoBehaviour, IChatClientListener
         }
     }
 
-    public void GetGlobalChatHisotry(out ChatMessageInfo[] messages)
+    public void GetGlobalChatHistory(out ChatMessageInfo[] messages)
     {
         messages = new ChatMessageInfo[globalChatHistory.Count];
 

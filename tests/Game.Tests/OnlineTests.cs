@@ -345,7 +345,7 @@ public class OnlineTests : IDisposable
             new Hashtable { { PhotonChatClient.NicknameKey, "Carl" }, { PhotonChatClient.MessageKey, "Before" }, { PhotonChatClient.TimeKey, sent - 1000 } },
             new Hashtable { { PhotonChatClient.NicknameKey, "Dora" }, { PhotonChatClient.MessageKey, "First" }, { PhotonChatClient.TimeKey, sent - 2000 } } });
         ChatMessageInfo[] globalHistory;
-        bobChat.GetGlobalChatHisotry(out globalHistory);
+        bobChat.GetGlobalChatHistory(out globalHistory);
         Assert.Equal(new[] { "First", "Before", "Hello everyone" }, Array.ConvertAll(globalHistory, m => m.Message));
 
         // The room chat: sent to all in the room, kept in the room by the master client.

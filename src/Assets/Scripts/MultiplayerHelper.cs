@@ -1500,7 +1500,7 @@ public class MultiplayerHelper : MonoBehaviour
         if (photonChatClient != null)
         {
             getted = true;
-            photonChatClient.GetGlobalChatHisotry(out infos);
+            photonChatClient.GetGlobalChatHistory(out infos);
             for (int i = 0; i < infos.Length; i++)
             {
                 messagesInfo.Add(infos[i]);
