@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public class PhotonServicer : MonoBehaviour {
-    public delegate void ServiceMethod(bool backgorundCall = false);
+    public delegate void ServiceMethod(bool backgroundCall = false);
 
     static float serviceTimeInterval = 0.1f;
     const float minServiceTimeInterval = 0.05f;
