@@ -144,7 +144,7 @@ public class PhotonGameClient : LoadBalancingClient
                 if ((int)photonEvent[ExitGames.Client.Photon.LoadBalancing.ParameterCode.ActorNr] != LocalPlayer.ID)
                 {
                     bool isLeaveEvent = false;
-                    object isInactive = null;
+                    object isInactive;
                     if (photonEvent.Parameters.TryGetValue(ExitGames.Client.Photon.LoadBalancing.ParameterCode.IsInactive, out isInactive))
                     {
                         isLeaveEvent = (bool)isInactive;
@@ -171,7 +171,7 @@ public class PhotonGameClient : LoadBalancingClient
         }
 
         //każdy custom event
-        if ((int)photonEvent.Code < 200 && OnCustomSteamEvent != null)
+        if (photonEvent.Code < 200 && OnCustomSteamEvent != null)
         {
             OnCustomSteamEvent(this, photonEvent);
         }
@@ -291,7 +291,7 @@ public class PhotonGameClient : LoadBalancingClient
                     {
                         Dictionary<string, object> message = pair.Value as Dictionary<string, object>;
 
-                        long time = 0;
+                        long time;
                         messages[messages_index] = new Hashtable();
 
                         if (long.TryParse(pair.Key, out time))
