@@ -501,8 +501,7 @@ public class PlayFabIntegration : MonoBehaviour
 
     private string getSavedLocalyUserID()
     {
-        string userID = PlayerPrefs.GetString(userIDPrefsKey, string.Empty);
-        return userID;
+        return PlayerPrefs.GetString(userIDPrefsKey, string.Empty);
     }
 
     private void GetPhotonAuthentication()
@@ -762,7 +761,7 @@ public class PlayFabIntegration : MonoBehaviour
         //Email Notifications
         if (userData.TryGetValue(emailNotificationsKey, out userDataRecord))
         {
-            bool boolValue = false;
+            bool boolValue;
             if (Boolean.TryParse(userDataRecord.Value, out boolValue))
             {
                 EmailNotifications = boolValue;
@@ -776,7 +775,7 @@ public class PlayFabIntegration : MonoBehaviour
         //PushNotifiactions
         if (userData.TryGetValue(pushNotificationsKey, out userDataRecord))
         {
-            bool boolValue = false;
+            bool boolValue;
             if (Boolean.TryParse(userDataRecord.Value, out boolValue))
             {
                 PushNotifications = boolValue;
@@ -851,10 +850,10 @@ public class PlayFabIntegration : MonoBehaviour
         }
     }
 
-    public void CreateSharedGroup(string gropuId)
+    public void CreateSharedGroup(string groupId)
     {
         CreateSharedGroupRequest request = new CreateSharedGroupRequest();
-        request.SharedGroupId = gropuId;
+        request.SharedGroupId = groupId;
         PlayFabClientAPI.CreateSharedGroup(request, OnCreateSharedGroupSuccess, OnPlayFabError);
     }
 
