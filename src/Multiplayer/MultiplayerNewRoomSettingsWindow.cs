@@ -66,7 +66,7 @@ public class MultiplayerNewRoomSettingsWindow : MultiplayerWindowTemplate
 
         List<string> timeLimitForMoveOptions = new List<string>();
         timeLimitForMoveOptions.Add(Localization.Get(noTimeLimitLocalizationKey));
-        TimeSpan timeLimitTime = TimeSpan.FromSeconds(180.0);
+        TimeSpan timeLimitTime = TimeSpan.FromSeconds(MultiplayerHelper.DefaultTurnTime);
         timeLimitForMoveOptions.Add(Localization.Get(timeLimitLocalizationKey) + " " + GlobalConsts.GetTimeString(timeLimitTime));
         timeLimitForMoveDropdown.AddOptions(timeLimitForMoveOptions);
     }
@@ -145,7 +145,7 @@ public class MultiplayerNewRoomSettingsWindow : MultiplayerWindowTemplate
     protected void OnChoosePlayerColorButtonClicked()
     {
         PlayerColor newColor = currentlySelectedPlayerColor;
-        if ((int)newColor >= (int)PlayerColor.Orange)
+        if (newColor >= PlayerColor.Orange)
         {
             newColor = PlayerInfo.GetPlayerColorFromIndex(0);
         }
@@ -175,7 +175,7 @@ public class MultiplayerNewRoomSettingsWindow : MultiplayerWindowTemplate
                                                     NewGameData.Instance.GoodTokens,
                                                     NewGameData.Instance.ThreeGamesSet,
                                                     NewGameData.Instance.MountainsExpansionRules,
-                                                    timeLimitForMoveDropdown.value != 0 ? 180f : 0.0f,
+                                                    timeLimitForMoveDropdown.value != 0 ? MultiplayerHelper.DefaultTurnTime : 0.0f,
                                                     passwordInput.text
                                                     );
             ShowLoadingOrInternetConnectionProblemPopUp(result);
