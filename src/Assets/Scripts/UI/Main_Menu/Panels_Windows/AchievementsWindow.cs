@@ -100,11 +100,11 @@ public class AchievementsWindow : MainMenuWindowTemplate
     {
         if (newCount == 0)
         {
-            achievementsCounter.text = string.Format("{0}/{1}", AchievementsManager.GetNumberOfUnlockedAchievements(), 75);
+            achievementsCounter.text = string.Format("{0}/{1}", AchievementsManager.GetNumberOfUnlockedAchievements(), AchievementsManager.AchievementsCount);
         }
         else
         {
-            achievementsCounter.text = string.Format("{0}/{1}", newCount, 75);
+            achievementsCounter.text = string.Format("{0}/{1}", newCount, AchievementsManager.AchievementsCount);
         }
 
     }
