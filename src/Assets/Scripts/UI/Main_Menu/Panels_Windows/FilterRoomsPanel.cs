@@ -23,9 +23,9 @@ public class FilterRoomsPanel : MonoBehaviour
     [SerializeField] private Sprite mountainsNegativeStateSprite;
     [SerializeField] private Sprite mountainsNoAffectStateSprite;
 
-    private TogglesFilterButtonState goodTokenFilterState = 0;
-    private TogglesFilterButtonState threeGamesSetFilterState = 0;
-    private TogglesFilterButtonState mountainsFilterState = 0;
+    private TogglesFilterButtonState goodTokenFilterState = TogglesFilterButtonState.NoAffect;
+    private TogglesFilterButtonState threeGamesSetFilterState = TogglesFilterButtonState.NoAffect;
+    private TogglesFilterButtonState mountainsFilterState = TogglesFilterButtonState.NoAffect;
 
     //Delegates
     public delegate void OnFilterStateHasChangedHandler(FilterRoomsPanel sender);
@@ -65,15 +65,15 @@ public class FilterRoomsPanel : MonoBehaviour
         updateFiltersSprites();
     }
 
-    public List<RoomGameInfo> FilterRoomsList(List<RoomGameInfo> roomsListToFliter)
+    public List<RoomGameInfo> FilterRoomsList(List<RoomGameInfo> roomsListToFilter)
     {
         if (mapsDropdown.value != 0)
         {
-            for (int i = roomsListToFliter.Count - 1; i >= 0; i--)
+            for (int i = roomsListToFilter.Count - 1; i >= 0; i--)
             {
-                if (roomsListToFliter[i].MapNumber != (mapsDropdown.value))
+                if (roomsListToFilter[i].MapNumber != (mapsDropdown.value))
                 {
-                    roomsListToFliter.RemoveAt(i);
+                    roomsListToFilter.RemoveAt(i);
                 }
             }
         }
@@ -87,11 +87,11 @@ public class FilterRoomsPanel : MonoBehaviour
                 isOn = true;
             }
 
-            for (int i = roomsListToFliter.Count - 1; i >= 0; i--)
+            for (int i = roomsListToFilter.Count - 1; i >= 0; i--)
             {
-                if (roomsListToFliter[i].GoodTokens != isOn)
+                if (roomsListToFilter[i].GoodTokens != isOn)
                 {
-                    roomsListToFliter.RemoveAt(i);
+                    roomsListToFilter.RemoveAt(i);
                 }
             }
         }
@@ -105,11 +105,11 @@ public class FilterRoomsPanel : MonoBehaviour
                 isOn = true;
             }
 
-            for (int i = roomsListToFliter.Count - 1; i >= 0; i--)
+            for (int i = roomsListToFilter.Count - 1; i >= 0; i--)
             {
-                if (roomsListToFliter[i].ThreeGamesSet != isOn)
+                if (roomsListToFilter[i].ThreeGamesSet != isOn)
                 {
-                    roomsListToFliter.RemoveAt(i);
+                    roomsListToFilter.RemoveAt(i);
                 }
             }
         }
@@ -123,11 +123,11 @@ public class FilterRoomsPanel : MonoBehaviour
                 isOn = true;
             }
 
-            for (int i = roomsListToFliter.Count - 1; i >= 0; i--)
+            for (int i = roomsListToFilter.Count - 1; i >= 0; i--)
             {
-                if (roomsListToFliter[i].MountainsExpansion != isOn)
+                if (roomsListToFilter[i].MountainsExpansion != isOn)
                 {
-                    roomsListToFliter.RemoveAt(i);
+                    roomsListToFilter.RemoveAt(i);
                 }
             }
         }
@@ -136,16 +136,16 @@ public class FilterRoomsPanel : MonoBehaviour
         {
             string filterText = searchByNameInput.text.ToUpperInvariant();
 
-            for (int i = roomsListToFliter.Count - 1; i >= 0; i--)
+            for (int i = roomsListToFilter.Count - 1; i >= 0; i--)
             {
-                if (roomsListToFliter[i].DisplayRoomName.ToUpperInvariant().Contains(filterText) == false)
+                if (roomsListToFilter[i].DisplayRoomName.ToUpperInvariant().Contains(filterText) == false)
                 {
-                        roomsListToFliter.RemoveAt(i);
+                        roomsListToFilter.RemoveAt(i);
                 }
             }
         }
 
-        return roomsListToFliter;
+        return roomsListToFilter;
     }
 
     protected void Awake()
@@ -157,7 +157,7 @@ public class FilterRoomsPanel : MonoBehaviour
 
             dropdownOptions.Add(Localization.Get("AllMapsKey"));
 
-            for (int i = 0; i < 7; i++)
+            for (int i = 0; i < GlobalConsts.MapsCount; i++)
             {
                 dropdownOptions.Add(GlobalConsts.GetMapName(i + 1));
             }
@@ -168,7 +168,7 @@ public class FilterRoomsPanel : MonoBehaviour
         {
             mapsDropdown.onValueChanged.AddListener((int newValue) =>
             {
-                OnMapsDropdownValueHaChanged();
+                OnMapsDropdownValueHasChanged();
             });
         }
 
@@ -176,7 +176,7 @@ public class FilterRoomsPanel : MonoBehaviour
         {
             searchByNameInput.onValueChanged.AddListener((string newValue) =>
             {
-                OnSearchByNameInputValueHaChanged();
+                OnSearchByNameInputValueHasChanged();
             });
         }
 
@@ -235,12 +235,12 @@ public class FilterRoomsPanel : MonoBehaviour
         callOnFillterStateHasChanged();
     }
 
-    protected void OnMapsDropdownValueHaChanged()
+    protected void OnMapsDropdownValueHasChanged()
     {
         callOnFillterStateHasChanged();
     }
 
-    protected void OnSearchByNameInputValueHaChanged()
+    protected void OnSearchByNameInputValueHasChanged()
     {
         callOnFillterStateHasChanged();
     }
@@ -253,7 +253,7 @@ public class FilterRoomsPanel : MonoBehaviour
         }
         else
         {
-            state = (TogglesFilterButtonState)(state + 1);
+            state = state + 1;
         }
 
         return state;
