@@ -201,7 +201,7 @@ public class MainMenuWindowTemplate : MonoBehaviour
 		{
 			windowToHide.windowCanvasGroup.interactable = false;
 			windowToHide.windowCanvasGroup.blocksRaycasts = false;
-			yield return windowToHide.StartCoroutine(iTweenUI.FadeOutCanvasGroup(windowToHide.windowCanvasGroup, 0.2f, windowToHide, iTween.EaseType.linear));
+			yield return windowToHide.StartCoroutine(iTweenUI.FadeOutCanvasGroup(windowToHide.windowCanvasGroup, AnimationsConsts.MainMenuWindowFadeAnimationDuration, windowToHide, iTween.EaseType.linear));
 			windowToHide.gameObject.SetActive(false);
 		}
 	}
@@ -213,7 +213,7 @@ public class MainMenuWindowTemplate : MonoBehaviour
 			windowToShow.gameObject.SetActive(true);
 			windowToShow.windowCanvasGroup.interactable = true;
 			windowToShow.windowCanvasGroup.blocksRaycasts = true;
-			yield return windowToShow.StartCoroutine(iTweenUI.FadeInCanvasGroup(windowToShow.windowCanvasGroup, 0.2f, windowToShow, iTween.EaseType.linear));
+			yield return windowToShow.StartCoroutine(iTweenUI.FadeInCanvasGroup(windowToShow.windowCanvasGroup, AnimationsConsts.MainMenuWindowFadeAnimationDuration, windowToShow, iTween.EaseType.linear));
 		}
 	}
 
