@@ -30,7 +30,7 @@ public class MapListElement : MonoBehaviour
 	[SerializeField]
 	private CanvasGroup mainContentCanvasGroup = null;
 	//----- normal -----
-	public delegate void OnMapSelectHandler(MapListElement sefnder);
+	public delegate void OnMapSelectHandler(MapListElement sender);
 	public event OnMapSelectHandler OnMapClicked;
 	public event OnMapSelectHandler OnBuyMapClicked;
 
