@@ -37,7 +37,7 @@ public class MapsWindow : MainMenuWindowTemplate
 		if (allExpansionsBundleListElement != null)
 		{
 			allExpansionsBundleListElement.Setup(GlobalConsts.GetAllMapsPackInAppID(), Purchaser.Instance.HowManyPercentMapBundleIsCheaper());
-			allExpansionsBundleListElement.OnBuyClicked += OnBuyMapsInAppsBudleButtonClicked;
+			allExpansionsBundleListElement.OnBuyClicked += OnBuyMapsInAppsBundleButtonClicked;
 		}
 
 		if (gameSettingsPanel != null)
@@ -146,13 +146,13 @@ public class MapsWindow : MainMenuWindowTemplate
 	//------ functions ----------
 	private void fillMapList()
 	{
-		for (int i = 0; i < 7; i++)
+		for (int i = 0; i < GlobalConsts.MapsCount; i++)
 		{
 			GameObject mapListElementAsGO = GameObject.Instantiate(mapListElementPrefab, mapsListContainerTransform, false);
 			maps.Add(mapListElementAsGO.GetComponent<MapListElement>());
 			maps[i].Setup(i + 1);
 			maps[i].OnMapClicked += OnMapClicked;
-			maps[i].OnBuyMapClicked += OnBuyMapClicekd;
+			maps[i].OnBuyMapClicked += OnBuyMapClicked;
 			mapsPicker.AddElement(maps[i].GetComponent<RectTransform>());
 		}
 	}
@@ -160,17 +160,17 @@ public class MapsWindow : MainMenuWindowTemplate
 	private void refreshMapListElements()
 	{
 		bool bundleButtonEarlier = allExpansionsBundleListElement.gameObject.activeSelf;
-		bool bunbleButtonActiveNow = Purchaser.Instance.IsMapBundleProfitable();
+		bool bundleButtonActiveNow = Purchaser.Instance.IsMapBundleProfitable();
 
 		for (int i = 0; i < maps.Count; i++)
 		{
 			maps[i].Refresh();
 		}
 
-		if (bundleButtonEarlier != bunbleButtonActiveNow)
+		if (bundleButtonEarlier != bundleButtonActiveNow)
 		{
-			allExpansionsBundleListElement.gameObject.SetActive(bunbleButtonActiveNow);
-			if (bunbleButtonActiveNow)
+			allExpansionsBundleListElement.gameObject.SetActive(bundleButtonActiveNow);
+			if (bundleButtonActiveNow)
 			{
 				mapsPicker.AddElement(allExpansionsBundleListElement.transform as RectTransform);
 			}
@@ -180,7 +180,7 @@ public class MapsWindow : MainMenuWindowTemplate
 			}
 		}
 
-		if (bunbleButtonActiveNow)
+		if (bundleButtonActiveNow)
 		{
 			allExpansionsBundleListElement.Refresh(Purchaser.Instance.HowManyPercentMapBundleIsCheaper());
 		}
@@ -267,7 +267,7 @@ public class MapsWindow : MainMenuWindowTemplate
 	}
 
 	//wciśnięto guzik zakupu mapy lub guzik lock w elemencie mapy.
-	private void OnBuyMapClicekd(MapListElement mapListElement)
+	private void OnBuyMapClicked(MapListElement mapListElement)
 	{
 		if (!GlobalConsts.IsMapBought(mapListElement.MapNumber))
 		{
@@ -289,7 +289,7 @@ public class MapsWindow : MainMenuWindowTemplate
 	}
 
 	//wciśnięto guzik zakupu pakietu wszystkich map
-	private void OnBuyMapsInAppsBudleButtonClicked(PurchasableListElement sender)
+	private void OnBuyMapsInAppsBundleButtonClicked(PurchasableListElement sender)
 	{
 		BuyAllMapsPack();
 	}
