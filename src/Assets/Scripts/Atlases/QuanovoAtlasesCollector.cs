@@ -21,7 +21,7 @@ public class QuanovoAtlasesCollector : MonoBehaviour {
 
     public static QuanovoAtlasesCollector CreateInstanceIfNeeded() {
         if (singletonInstance == null) {
-            GameObject go = Instantiate(Resources.Load<GameObject>(prefabPath));
+            Instantiate(Resources.Load<GameObject>(prefabPath));
             Debug.Log("QuanovoAtlasesCollector załadowany");
         }
 
