@@ -4,7 +4,7 @@ using UnityEngine;
 public class QuanovoSpriteMask : MonoBehaviour {
 	public const string StencileReferenceValueShaderParamName ="_StencilRefValue";
 	const int maxStencilReferenceNumber =255 ;
-	static int[] usedStencilReferencesValues =new int[255];
+	static int[] usedStencilReferencesValues =new int[maxStencilReferenceNumber];
 	protected SpriteRenderer spriteRenderer;
 	public int StencilReferenceValue { get;  protected set; }
 	protected Shader shader;
