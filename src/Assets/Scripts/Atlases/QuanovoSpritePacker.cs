@@ -14,7 +14,7 @@ public class QuanovoSpritePacker : MonoBehaviour {
 	}
 
 	public Sprite GetSpriteByName(string name) {
-		Sprite spriteToReturn = null;
+		Sprite spriteToReturn;
 
 		dictionaryOfSprites.TryGetValue(name, out spriteToReturn);
 		return spriteToReturn;
