@@ -129,7 +129,7 @@ public static class GlobalPrefs
 
     public static bool IsAnyLanguageSet
     {
-        get { return Language != (Language)0; }
+        get { return Language != Language.NotSet; }
     }
 
     public static bool IsAsianLanguageExeptKoreanSet()
