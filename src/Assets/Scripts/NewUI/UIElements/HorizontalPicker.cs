@@ -274,9 +274,9 @@ public class HorizontalPicker : MonoBehaviour, IDragHandler, IEndDragHandler {
 
                 if (currentElementId != newPage) {
                     Vector2 currentElementPosition = getElementsContainerPositionForElement (currentElementId);
-                    Vector2 newpElementPosition = getElementsContainerPositionForElement (newPage);
+                    Vector2 newElementPosition = getElementsContainerPositionForElement (newPage);
 
-                    if ((newpElementPosition - currentElementPosition).magnitude * 0.8f > (newpElementPosition - elementsContainer.anchoredPosition).magnitude) {
+                    if ((newElementPosition - currentElementPosition).magnitude * 0.8f > (newElementPosition - elementsContainer.anchoredPosition).magnitude) {
                         setNewCurrentElement (newPage);
                     }
                 }
