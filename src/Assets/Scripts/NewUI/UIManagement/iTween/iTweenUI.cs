@@ -205,7 +205,7 @@ public static class iTweenUI {
 
     private static IEnumerator removeOldAnimationfromGameObjectIfExist<T>(GameObject gameObject) where T : iTweenUIAnimator {
         
-        iTweenUIAnimator oldAnimator = gameObject.GetComponent<T> () as iTweenUIAnimator;
+        iTweenUIAnimator oldAnimator = gameObject.GetComponent<T> ();
 
         while (oldAnimator != null) {
             oldAnimator.OnAnimationCopleted ();
@@ -213,13 +213,13 @@ public static class iTweenUI {
 
             yield return new WaitForEndOfFrame ();
 
-            oldAnimator = gameObject.GetComponent<T> () as iTweenUIAnimator;
+            oldAnimator = gameObject.GetComponent<T> ();
         }
     }
 
     private static void startITweenValueAnimation<T>(Hashtable iTweenHash, GameObject gameObject, float animationDuration) where T : iTweenUIAnimator {
 
-        iTweenUIAnimator animator = gameObject.AddComponent<T> () as iTweenUIAnimator;
+        iTweenUIAnimator animator = gameObject.AddComponent<T> ();
 
         if (animator != null) {
 
