@@ -111,10 +111,10 @@ public class MainCanvasManager : MonoBehaviour
 			if(dpiScreen != 0)
 			{
 				// use dpi because645 it get needed size to reference resolution uses pixels
-				float diagonalDpi = Mathf.Sqrt(Screen.width * Screen.width + Screen.height * Screen.height);
-				float diagonalMilimeters = diagonalDpi / dpiScreen;
+				float diagonalPixels = Mathf.Sqrt(Screen.width * Screen.width + Screen.height * Screen.height);
+				float diagonalInches = diagonalPixels / dpiScreen;
 
-				// diagonalMilimeters represent a diagonal of propotionate right triangle with sides height (height of screen) and width baser on screenRatio
+				// diagonalInches represent a diagonal of propotionate right triangle with sides height (height of screen) and width baser on screenRatio
 				// indicate hypotenuse of this triangle as h and side length as x where width = x * screenRatio and height = x
 				// construct a pytagorean theorem in form h * h = (x * screenRatio) * (x * screenRatio) + x * x
 				//                                         h * h = x * x * screenRatio * screenRatio + x * x
@@ -122,15 +122,15 @@ public class MainCanvasManager : MonoBehaviour
 				//                                         x * x = h * h / (screenRatio * screenRatio + 1)
 				// x = Sqrt(h * h / (screenRatio * screenRatio + 1))
 
-				float sideLenghtOfTheRealTrianlge = Mathf.Sqrt((diagonalMilimeters * diagonalMilimeters)
+				float sideLenghtOfTheRealTriangle = Mathf.Sqrt((diagonalInches * diagonalInches)
 				                                                   / (screenRatio * screenRatio + 1));
 
 				if(PlatformVerifier.IsCurrentPlatformAnyAndroidPlatform()
 				   || PlatformVerifier.IsCurrentPlatform(PlatformVerifier.PlatformType.iOS))
 				{
-					if(sideLenghtOfTheRealTrianlge > 2.4f)
+					if(sideLenghtOfTheRealTriangle > 2.4f)
 					{
-						refReso.y = 45f * (sideLenghtOfTheRealTrianlge - 2.4f) + minimalCustomHeight;
+						refReso.y = 45f * (sideLenghtOfTheRealTriangle - 2.4f) + minimalCustomHeight;
 					}
 					else
 					{
@@ -139,7 +139,7 @@ public class MainCanvasManager : MonoBehaviour
 				}
 				else if(PlatformVerifier.IsStandalonePlatform())
 				{
-					refReso.y = 100f * sideLenghtOfTheRealTrianlge;
+					refReso.y = 100f * sideLenghtOfTheRealTriangle;
 				}
 				else
 				{
