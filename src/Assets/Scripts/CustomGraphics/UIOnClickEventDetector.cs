@@ -10,8 +10,8 @@ public class UIOnClickEventDetector : MonoBehaviour
 	UnityEngine.Events.UnityAction onClickAction;
 	UnityEngine.UI.Button button;
 
-    EventTrigger eventTriger;
-    EventTrigger.Entry eventTrigerEntry;
+    EventTrigger eventTrigger;
+    EventTrigger.Entry eventTriggerEntry;
 	
 	void Awake()
 	{
@@ -26,19 +26,19 @@ public class UIOnClickEventDetector : MonoBehaviour
 		}
         else
         {
-            eventTriger = GetComponent<EventTrigger>();
-            if (eventTriger == null)
+            eventTrigger = GetComponent<EventTrigger>();
+            if (eventTrigger == null)
             {
-                eventTriger = gameObject.AddComponent<EventTrigger>();
+                eventTrigger = gameObject.AddComponent<EventTrigger>();
             }
             
-            eventTrigerEntry = new EventTrigger.Entry();
-            eventTrigerEntry.eventID = EventTriggerType.PointerClick;
-            eventTrigerEntry.callback.AddListener(
+            eventTriggerEntry = new EventTrigger.Entry();
+            eventTriggerEntry.eventID = EventTriggerType.PointerClick;
+            eventTriggerEntry.callback.AddListener(
                 (eventData) => {
                     fireOnClickEvent();
                 });
-            eventTriger.triggers.Add(eventTrigerEntry);
+            eventTrigger.triggers.Add(eventTriggerEntry);
         }
 	}
 
@@ -48,7 +48,7 @@ public class UIOnClickEventDetector : MonoBehaviour
         {
             bool canFireEvent = true;
 
-            if (eventTriger != null)
+            if (eventTrigger != null)
             {
                 CanvasGroup canvasGroup = GetComponentInParent<CanvasGroup>();
                 while (canFireEvent && canvasGroup != null)
@@ -77,9 +77,9 @@ public class UIOnClickEventDetector : MonoBehaviour
 			button.onClick.RemoveListener(onClickAction);
 		}
 
-        if (eventTriger != null && eventTrigerEntry != null)
+        if (eventTrigger != null && eventTriggerEntry != null)
         {
-            eventTriger.triggers.Remove(eventTrigerEntry);
+            eventTrigger.triggers.Remove(eventTriggerEntry);
         }
 
     }
