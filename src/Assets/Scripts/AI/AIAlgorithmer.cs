@@ -538,7 +538,7 @@ public class AIAlgorithmer
         return hashValue;
     }
 
-    protected void boardGoodsArray2Hash(long hash, int[] result)//because of how hash function work we will get numbers in reverse order and fill the array backwards
+    protected void hash2BoardGoodsArray(long hash, int[] result)//because of how hash function work we will get numbers in reverse order and fill the array backwards
     {
         for (int i = 0; i < result.Length; i++)
         {

@@ -998,7 +998,7 @@ MoveInfo afterMoveToChange = null;
                     (bestMove_Others.ContainsKey(keyValueConcat)))
                 {
                     //converts goodCode(long) to list of goods property (int[])
-                    boardGoodsArray2Hash(goods[k], goodsTmp);
+                    hash2BoardGoodsArray(goods[k], goodsTmp);
                     bool builderUsedForPlayer = false;
                     double tmpMoveHeuristic = bestMove_MoveArmies.ContainsKey(keyValueConcat) ? bestHeuristic_MoveArmies[keyValueConcat] : bestHeuristic_Others[keyValueConcat];
                     if (((heuristic < tmpMoveHeuristic) && randomBool()) ||
