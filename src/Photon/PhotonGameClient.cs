@@ -17,7 +17,7 @@ public class PhotonGameClient : LoadBalancingClient
     public delegate void OnOtherPlayerLeaveRoomHandler(object sender, ExitGames.Client.Photon.EventData photonEvent);
     public delegate void OnOtherPlayerAbandonRoomHandler(object sender, ExitGames.Client.Photon.EventData photonEvent);
     public delegate void OnPropertiesUpdatedHandler(object sender, ExitGames.Client.Photon.EventData photonEvent);
-    public delegate void OnCustomSteamEventHandler(object sender, ExitGames.Client.Photon.EventData photonEvent);
+    public delegate void OnCustomEventHandler(object sender, ExitGames.Client.Photon.EventData photonEvent);
     public delegate void OnErrorEstablishingPhotonConnectionHandler(object sender);
     public delegate void OnDisconnectHandler(object sender);
 
@@ -30,7 +30,7 @@ public class PhotonGameClient : LoadBalancingClient
     public event OnOtherPlayerLeaveRoomHandler OnOtherPlayerLeaveRoom;
     public event OnOtherPlayerAbandonRoomHandler OnOtherPlayerAbandonRoom;
     public event OnPropertiesUpdatedHandler OnPropertiesUpdated;
-    public event OnCustomSteamEventHandler OnCustomSteamEvent;
+    public event OnCustomEventHandler OnCustomEvent;
     public event OnErrorEstablishingPhotonConnectionHandler OnErrorEstablishingPhotonConnection;
     public event OnDisconnectHandler OnDisconnect;
 
@@ -171,9 +171,9 @@ public class PhotonGameClient : LoadBalancingClient
         }
 
         //każdy custom event
-        if (photonEvent.Code < 200 && OnCustomSteamEvent != null)
+        if (photonEvent.Code < 200 && OnCustomEvent != null)
         {
-            OnCustomSteamEvent(this, photonEvent);
+            OnCustomEvent(this, photonEvent);
         }
     }
 

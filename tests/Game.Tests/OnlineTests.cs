@@ -178,7 +178,7 @@ public class OnlineTests : IDisposable
     static List<EventData> Events(PhotonGameClient client)
     {
         List<EventData> events = new List<EventData>();
-        client.OnCustomSteamEvent += (sender, photonEvent) => events.Add(photonEvent);
+        client.OnCustomEvent += (sender, photonEvent) => events.Add(photonEvent);
         return events;
     }
 

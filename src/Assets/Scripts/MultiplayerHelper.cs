@@ -1957,7 +1957,7 @@ public class MultiplayerHelper : MonoBehaviour
             photonGameClient.OnOtherPlayerLeaveRoom += OnOtherPlayerLeaveRoom;
             photonGameClient.OnOtherPlayerAbandonRoom += OnOtherPlayerAbandonRoom;
             photonGameClient.OnPropertiesUpdated += OnPropertiesUpdated;
-            photonGameClient.OnCustomSteamEvent += OnCustomSteamEvent;
+            photonGameClient.OnCustomEvent += OnCustomEvent;
             photonGameClient.OnDisconnect += OnDisconnected;
             photonGameClient.OnErrorEstablishingPhotonConnection += OnErrorEstablishingPhotonConnection;
             photonGameClient.OnGlobalChatHistoryRecived += OnGlobalChatHistoryRecived;
@@ -2091,7 +2091,7 @@ public class MultiplayerHelper : MonoBehaviour
     {
     }
     
-    private void OnCustomSteamEvent(object sender, EventData photonEvent)
+    private void OnCustomEvent(object sender, EventData photonEvent)
     {
         switch (photonEvent.Code)
         {
